@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Linq;
+using CnControls;
+using GALMEZA.Game;
+using GALMEZA.Game.Effects.ParticleControleble;
+using UnityEngine;
+[CreateAssetMenu(menuName = "ScriptableObjects/BowAttack")]
+public class BowAttack : AttackWeapon
+{
+    [Header("Bow")]
+    public Transform ArrowDot;
+    public Transform ArrowTarget;
+    public override GameItems.AttackType Type => GameItems.AttackType.Bow;
+    public override bool CanStart
+    {
+        get
+        {
+            bool CanStart = _attack.GetSupply(_attack.EquipedWeapon) != null;
+            if (!CanStart)
+                TipsController.Instance.SetTip("Wrong Supply Equiped.", false);
+            return CanStart;
+        }
+    }
+
+    public override void OnBegin()
+    {
+        var supplyDot = PlayerEquipManager.Instance.EquipedItems.FirstOrDefault(x => x.Key.EquipReference == GameItems.EquipReference.Supply);
+        var supplyRecord = supplyDot.Value;
+
+        var Arrow = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(Resources.Load("Items/" + supplyRecord.Name) as GameObject, ArrowDot.position, ArrowDot.rotation, ArrowDot, Vector3.one);
+        _attack.StartCoroutine(Sync(Arrow.transform, ArrowTarget));
+    }
+
+    public override IEnumerator WaitForPeak(Animator Animator)
+    {
+        Animator.SetBool("IsAttack", true);
+        while (Animator.GetFloat("AttackProgress") < 1)
+        {
+            yield return null;
+        }
+        while (CnInputManager.GetButton("Screen Touch"))
+        {
+            yield return null;
+        }
+        Animator.SetBool("IsAttack", false);
+        while (Animator.GetFloat("AttackProgress") > 0.9f)
+            yield return null;
+    }
+
+    IEnumerator Sync(Transform arrowDot, Transform arrowTarget)
+    {
+        while (ArrowDot.childCount > 0)
+        {
+            arrowDot.up = arrowTarget.position - arrowDot.position;
+            yield return null;
+        }
+    }
+}

@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using GALMEZA.Game;
+using GALMEZA.Patterns;
+using UnityEngine;
+using Game;
+using Game.DataBase;
+using Game.UI;
+using GALMEZA.Game.SaveSystem;
+using GALMEZA.Game.TopDownView;
+using GALMEZA.Patterns.Base;
+using UnityEngine.UI;
+using UnityEngine.XR.WSA;
+
+public class ContextMenuUIController : Singleton<ContextMenuUIController> 
+{
+    
+    [SerializeField]
+    private GameObject _buttonPrefab;
+
+    [SerializeField]
+    private Transform _root;
+
+    [SerializeField]
+    private Behaviour[] _disableComponents;
+
+    public Vector3 SpawnOffset = new Vector3(0, 75, 0);
+
+    private static InventoryRecord _activeInventoryRecord;
+
+    public static InventoryRecord ActiveInventoryRecord
+    {
+        get { return _activeInventoryRecord; }
+        set { _activeInventoryRecord = value; }
+    }
+
+    public static event Action<InventoryRecord> OnChooseItemHandler;
+    public static event Action<InventoryRecord> OnEat;
+    public static event Action<InventoryRecord> OnCallEquip;
+    public static event Action<InventoryRecord> OnTakeSupply;
+    public static event Action<InventoryRecord> OnBuild;
+    public static event Action<InventoryRecord> OnUseFinished;
+    public static event Action<InventoryRecord> OnThrow;
+
+    private Dictionary<ItemTypes, Action<InventoryRecord>> ActionDictionary = new Dictionary<ItemTypes, Action<InventoryRecord>>()
+    {
+        { ItemTypes.Armour, id =>
+            {
+                Debug.Log("Use Armour");
+                if (OnCallEquip != null) OnCallEquip(id);
+            }
+        },
+        { ItemTypes.Destroy, id =>
+            {
+                DataBaseManager.Instance.RemoveInventoryRecord(id);
+            }
+        },
+        { ItemTypes.Weapon, id =>
+            {
+                  if (OnCallEquip != null) OnCallEquip(id);
+                Debug.Log("Use Weapon");
+            }
+        },
+        { ItemTypes.Consumable, id =>
+            {
+                if (OnEat != null) OnEat(id);
+                Debug.Log("Use Consumable");
+            }
+        },
+        { ItemTypes.Constructions, id =>
+            {
+                if (OnBuild != null) OnBuild(id);
+
+                GameUIManager.Instance.SetActiveController( ControllerNames.BuildController );
+                Debug.Log("Use Constructions");
+            }
+        },
+        { ItemTypes.Supply, id =>
+            {
+                if (OnTakeSupply != null) OnTakeSupply(id);
+                Debug.Log("Use Supply");
+            }
+        },
+
+        { ItemTypes.Chest, id =>
+            {
+                   SingletonMonoBehaviour<OpenPackUIController>.Instance.Initialize(id);
+                Debug.Log("Use Chest");
+         
+            }
+        },
+        { ItemTypes.Crystals, id =>
+            {
+                if (id.Count <= 0)
+                    return;
+
+                id.Count--;
+                ShopManager.Activate(new ShopBalance()
+                {
+                    Chance = 1f,
+                    ItemCount = 300,
+                    ShopKey = "ADS_CRYSTAL"
+                });
+                Debug.Log("Use Crystels");
+            }
+        },
+    };
+
+    public Dictionary<ItemTypes, string> ActionNameDictionary = new Dictionary<ItemTypes, string>()
+    {
+        { ItemTypes.Destroy, "Destroy" },
+        { ItemTypes.Armour, "Equip Armour" },
+        { ItemTypes.Weapon, "Equip Weapon" },
+        { ItemTypes.Consumable, "Eat / Drink" },
+        { ItemTypes.Constructions, "Build" },
+        { ItemTypes.Supply, "Take" },
+        { ItemTypes.Chest, "Open" },
+        { ItemTypes.Crystals, "Crash" }
+
+    };
+    
+    private void Awake()
+    {
+        DisableAndClear();
+    }
+
+    private void OnEnable()
+    {
+    }
+
+    private void OnDisable()
+    {
+    }
+    
+    public void SetActive(SimpleUISlot slot)
+    {
+        if (slot == null)
+        {
+            DisableAndClear();
+            return;
+        }
+
+        InventoryRecord record = slot.OnClickData as InventoryRecord;
+
+        if (record == null)
+        {
+            DisableAndClear();
+            Debug.LogError("Not Inventory Record;");
+            return;
+        }
+
+        if (_activeInventoryRecord != null && record.Id == _activeInventoryRecord.Id)
+        {
+            DisableAndClear();
+            return;
+        }
+
+        _activeInventoryRecord = record;
+
+        if (OnChooseItemHandler != null)
+            OnChooseItemHandler(record);
+
+        Debug.Log("ContextMenu SetActive " + record.Id);
+        ItemTypes type = (ItemTypes)UltimateDataService.ToItemType(record.Id);
+        SmartPool.Instance.DespawnAll(_root);
+        
+
+        if (ActionDictionary.ContainsKey((ItemTypes)type))
+        {
+            var obj = SmartPool.Instance.Spawn(_buttonPrefab, _root, Vector3.one);
+            var view = obj.GetComponent<SimpleUISlot>();
+            view.Clear();
+            view.Init(ActionNameDictionary[type]);
+
+            view.SetCallback(record, obj2 =>
+            {
+                if (record.Count > 0)
+                {
+                    ActionDictionary[type](record);
+                }
+
+                if (OnUseFinished != null)
+                    OnUseFinished(record);
+
+                DisableAndClear();
+            });
+        }
+        else
+        {
+            Debug.LogError(type + " Action Not Found!");
+            DisableAndClear();
+            return;
+        }
+
+        transform.SetParent(slot.transform);
+        transform.localPosition = Vector3.zero + SpawnOffset;
+        transform.localScale = Vector3.one;
+        SetActiveBehaviours(true);
+    }
+
+    private void SetActiveBehaviours(bool state)
+    {
+        foreach (var b in _disableComponents)
+        {
+            b.enabled = state;
+        }
+    }
+
+    public void SpawnActionSlots(InventoryRecord record, Transform root)
+    {
+        if (record == null)
+        {
+            DisableAndClear(null,root);
+            Debug.LogError("Not Inventory Record;");
+            return;
+        }
+
+        _activeInventoryRecord = record;
+
+        if (OnChooseItemHandler != null)
+            OnChooseItemHandler(record);
+        ItemTypes type = (ItemTypes)UltimateDataService.ToItemType(record.Id);
+
+        Debug.Log("ContextMenu SetActive " + record.Id + " Action Type " + type);
+        SmartPool.Instance.DespawnAll(root);
+
+        CreateButton(record, type, root);
+
+    }
+
+    public void CreateButton(InventoryRecord record, ItemTypes type, Transform root)
+    {
+        if (ActionDictionary.ContainsKey(type))
+        {
+            var obj = SmartPool.Instance.Spawn(_buttonPrefab, root, Vector3.one);
+            var view = obj.GetComponent<SimpleUISlot>();
+            view.Clear();
+            view.Init(ActionNameDictionary[type]);
+
+            view.SetCallback(record, obj2 =>
+            {
+                if (record.Count > 0)
+                {
+                    ActionDictionary[type](record);
+                }
+
+                if (OnUseFinished != null)
+                    OnUseFinished(record);
+            });
+        }
+        else
+        {
+            Debug.LogError("[ContextMenu] Action Not Found!" + type);
+            DisableAndClear(null, root);
+        }
+    }
+
+    public void DisableAndClear(InventoryRecord record = null, Transform root = null)
+    {
+        if (root == null)
+            root = _root;
+
+        SmartPool.Instance.DespawnAll(root);
+        _activeInventoryRecord = record;
+        transform.SetParent(null);
+    
+        SetActiveBehaviours(false);
+    }
+}

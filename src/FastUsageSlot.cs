@@ -1,0 +1,20 @@
+using Game.DataBase;
+using GameItems;
+using GALMEZA.Game.UI.Slot;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using GALMEZA.Game.SaveLoadModule;
+
+public class FastUsageSlot : BaseSlot
+{
+    public override void InitializeSlot(int id, int count)
+    {
+
+    }
+
+    public override void SetActive()
+    {
+
+    }
+}

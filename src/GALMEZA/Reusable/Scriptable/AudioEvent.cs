@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace GALMEZA.Reusable.Scriptable {
+    public abstract class AudioEvent : ScriptableObject {
+        public abstract void Play(AudioSource source);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Game.DataBase
+{
+	public class Chest : BaseItem
+	{
+        public Chest() { }
+		public int Capasity { get; set; }
+	}
+}

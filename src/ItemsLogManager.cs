@@ -1,0 +1,62 @@
+using Game.DataBase;
+using GALMEZA.Patterns;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ItemsLogManager : Singleton<ItemsLogManager>
+{
+    public static ItemsLogManager instance;
+    public GameObject prefab;
+    public Transform root;
+
+    private void OnEnable()
+    {
+        DataBaseManager.OnGetDrop += AddLog;
+        DataBaseManager.OnLooseDrop += AddLogLoosed;
+    }
+
+    private void OnDisable()
+    {
+        DataBaseManager.OnGetDrop -= AddLog;
+        DataBaseManager.OnLooseDrop -= AddLogLoosed;
+    }
+
+    public void AddLog(int id, int count)
+    {
+        var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab);
+        obj.transform.SetParent(root ? root : transform);
+        obj.transform.localScale = Vector3.one;
+        obj.GetComponent<SimpleUISlot>().Init(id.ToString(), null, default(Color), 0f);
+    }
+
+    public void AddLog(List<InventoryRecord> list)
+    {
+        foreach (var rec in list)
+        {
+            AddLog(rec);
+        }
+    }
+    public void AddLog(InventoryRecord rec)
+    {
+        var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
+        var slot = obj.GetComponent<SimpleUISlot>();
+        slot.Clear();
+        slot.Init(rec.Name + " x" + rec.Count, DataBaseManager.ToSprite(rec.Id), Color.white, 0.0f);
+
+        AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Despawn(obj, 2);
+    }
+
+    public void AddLogLoosed(List<InventoryRecord> list)
+    {
+        foreach (var rec in list)
+        {
+            var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
+            var slot = obj.GetComponent<SimpleUISlot>();
+            slot.Clear();
+            slot.Init(rec.Name + " x" + rec.Count + " lost. " , DataBaseManager.ToSprite(rec.Id), Color.red + Color.grey, 0.0f);
+            slot.SetTextColor(Color.red + Color.grey);
+            AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Despawn(obj, 2);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Bag is the only destination defined for a moved icon.
+ */
+using UnityEngine;
+
+
+public enum MoveIconDestination
+{
+    Bag
+}

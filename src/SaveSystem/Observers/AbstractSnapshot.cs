@@ -1,0 +1,7 @@
+namespace SaveSystem.Observers
+{
+    public abstract class AbstractSnapshot
+    {
+        public abstract string GetData();
+    }
+}

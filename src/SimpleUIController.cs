@@ -1,0 +1,13 @@
+using GALMEZA.Game;
+using UI;
+using UnityEngine;
+
+public class SimpleUIController : UIController {
+    public override Game.UI.ControllerNames Name
+    {
+        get
+        {
+            return Game.UI.ControllerNames.None;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using GALMEZA.Game.Interact;
+using GALMEZA.Game.ShelterMeta;
+using GALMEZA.Game.Person;
+using UnityEngine;
+
+public class SleepingPlaceInteractable : InteractableBase
+{
+    public Transform layingPosition;
+
+    public override IconPath IconName { get { return IconPath.SleepIcon; } }
+    public override bool CanInteract { get { return enabled && gameObject.activeInHierarchy; } }
+    public override float InteractTime { get { return 0.25f; } }
+    public override void Use()
+    {
+        SetSpawnPoint();
+    }
+
+    public void SetSpawnPoint()
+    {
+        GameOverManager.Instance.SetRaspawnPosition(SingletonMonoBehaviour<PersonInput>.Instance.transform.position);
+    }
+
+    private void OnEnable()
+    {
+        GALMEZA.Patterns.Base.SetLayerRecursive(gameObject, 29);
+    }
+
+    public void SetLaying()
+    {
+    }
+}

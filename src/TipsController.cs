@@ -1,0 +1,102 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TipsController : SingletonMonoBehaviour<TipsController>
+{
+	[SerializeField]
+	private Text _tipText;
+
+	[Header("Nullable")]
+	[SerializeField]
+	private Image _background;
+
+	[Header("Nullable")]
+	[SerializeField]
+	private Image _border;
+
+	public IEnumerator tip;
+
+	private static bool isBlockedTip;
+
+	private void Start()
+	{
+		SetActive(state: false);
+	}
+
+	public static void SetBlock(bool state)
+	{
+		isBlockedTip = state;
+	}
+
+	public IEnumerator Tip(string msg)
+	{
+		SetActive(state: true);
+		_tipText.text = ((Localization.GetTip(msg) == string.Empty) ? msg : Localization.GetTip(msg));
+		_tipText.color = Color.white;
+		yield return new WaitForSeconds(3f);
+		SetActive(state: false);
+		tip = null;
+	}
+
+	public void SetTip(string msg, bool isBlocked = false)
+	{
+		if (string.IsNullOrEmpty(msg))
+		{
+			Debug.Log("Try set null message.");
+		}
+		else if (base.gameObject.activeInHierarchy && !isBlockedTip)
+		{
+			if (isBlocked)
+			{
+				isBlockedTip = isBlocked;
+			}
+			if (tip != null)
+			{
+				StopCoroutine(tip);
+			}
+			tip = Tip(msg);
+			StartCoroutine(tip);
+		}
+	}
+
+	public void StartStaticTip(string msg)
+	{
+		if (tip != null)
+		{
+			StopCoroutine(tip);
+			tip = null;
+		}
+		if ((bool)_background)
+		{
+			_background.enabled = true;
+		}
+		if ((bool)_border)
+		{
+			_border.enabled = true;
+		}
+		_tipText.text = ((Localization.GetTip(msg) == string.Empty) ? msg : Localization.GetTip(msg));
+		_tipText.color = Color.white;
+	}
+
+	public void SetActive(bool state = false)
+	{
+		if (!state && tip != null)
+		{
+			StopCoroutine(tip);
+			tip = null;
+		}
+		if ((bool)_background)
+		{
+			_background.enabled = state;
+		}
+		if ((bool)_border)
+		{
+			_border.enabled = state;
+		}
+		if ((bool)_tipText)
+		{
+			_tipText.enabled = state;
+		}
+	}
+}

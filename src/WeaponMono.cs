@@ -1,0 +1,9 @@
+/*
+ * Holds a public attack state number on a game object.
+ */
+using UnityEngine;
+
+public class WeaponMono : MonoBehaviour
+{
+    public int attackState = 0;
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using Zenject;
+using UnityEngine.UI;
+using GameUI.Quest;
+
+namespace Zenject
+{
+    public class QuestUIInstaller : MonoInstaller<QuestUIInstaller>
+    {
+        [SerializeField]
+        private GameObject _questViewPrototype;
+
+        public override void InstallBindings()
+        {
+            Container.BindMemoryPool<QuestUIView, QuestUIController.Pool>().
+                WithInitialSize(10).
+                FromComponentInNewPrefab(_questViewPrototype);
+        }
+    }
+}
