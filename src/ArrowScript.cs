@@ -1,4 +1,3 @@
-using DataBase;
 using GALMEZA;
 using System.Collections;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using GALMEZA.Game.Entity;
 using UnityEngine;
 
 public class BaseEffector: MonoBehaviour,IEffector

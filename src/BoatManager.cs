@@ -1,4 +1,3 @@
-using Game.Services.GManager;
 using UnityEngine;
 
 public class BoatManager : SingletonMonoBehaviour<BoatManager>

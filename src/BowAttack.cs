@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using CnControls;
 using GALMEZA.Game;
-using GALMEZA.Game.Effects.ParticleControleble;
 using UnityEngine;
 [CreateAssetMenu(menuName = "ScriptableObjects/BowAttack")]
 public class BowAttack : AttackWeapon

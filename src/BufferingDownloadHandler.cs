@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using AssetBundles;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 
 public class BufferingDownloadHandler : DownloadHandlerScript
 {

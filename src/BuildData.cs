@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GALMEZA.Game.SaveLoadModule;
+using GALMEZA.Patterns;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;

@@ -3,7 +3,7 @@
  * physics layer and keeps _root active only while the box is empty. The gizmo draws the same box,
  * green when empty and red otherwise.
  */
-using Layers;
+using static Layers;
 using UnityEngine;
 
 [ExecuteInEditMode]

@@ -6,7 +6,6 @@ using UnityEngine;
 using System.Linq;
 using Game.DataBase;
 using GALMEZA.Game;
-using GALMEZA.Game.SaveSystem;
 
 public class CloudServicesManager : AutoSingletonMonoBehaviour<CloudServicesManager>
 {

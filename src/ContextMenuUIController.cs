@@ -6,9 +6,7 @@ using UnityEngine;
 using Game;
 using Game.DataBase;
 using Game.UI;
-using GALMEZA.Game.SaveSystem;
-using GALMEZA.Game.TopDownView;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using UnityEngine.UI;
 using UnityEngine.XR.WSA;
 

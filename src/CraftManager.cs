@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using GALMEZA.Patterns;
 using GALMEZA.Game.SaveLoadModule;
 using UnityEngine;

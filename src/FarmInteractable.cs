@@ -1,4 +1,4 @@
-using Database;using Game.DataBase;using Game.UI;using GALMEZA.Game.Farm.UI;using GameItems;using GALMEZA.Game.Interact;using GALMEZA.Game.Person;using GALMEZA.Game.SaveLoadModule;using GALMEZA.Patterns;using System;using UnityEngine;
+using Game.DataBase;using Game.UI;using GALMEZA.Game.Farm.UI;using GameItems;using GALMEZA.Game.Interact;using GALMEZA.Game.Person;using GALMEZA.Game.SaveLoadModule;using GALMEZA.Patterns;using System;using UnityEngine;
 
 public class FarmInteractable : InteractableBase
 {

@@ -1,6 +1,5 @@
 using Game.DataBase;
 using GameItems;
-using GALMEZA.Game.UI.Slot;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

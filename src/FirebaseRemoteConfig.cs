@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Firebase.RemoteConfig;
 using GALMEZA.Patterns;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using System.Linq;
 using System;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using GALMEZA.Game.Effects.ParticleControleble;
 using CnControls;
 using System;
 using Game.Fishing;

@@ -4,9 +4,7 @@
  * zone at the camera position, and sends that zone's state to both machines. In the editor,
  * OnValidate sends the inspector-chosen state instead.
  */
-using GALMEZA.Audio;
 using UnityEngine;
-using GALMEZA.Core;
 
 public class GameSoundManager : MonoBehaviour {
 

@@ -24,7 +24,7 @@ public class ItemsLogManager : Singleton<ItemsLogManager>
 
     public void AddLog(int id, int count)
     {
-        var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab);
+        var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab);
         obj.transform.SetParent(root ? root : transform);
         obj.transform.localScale = Vector3.one;
         obj.GetComponent<SimpleUISlot>().Init(id.ToString(), null, default(Color), 0f);
@@ -39,24 +39,24 @@ public class ItemsLogManager : Singleton<ItemsLogManager>
     }
     public void AddLog(InventoryRecord rec)
     {
-        var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
+        var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
         var slot = obj.GetComponent<SimpleUISlot>();
         slot.Clear();
         slot.Init(rec.Name + " x" + rec.Count, DataBaseManager.ToSprite(rec.Id), Color.white, 0.0f);
 
-        AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Despawn(obj, 2);
+        AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(obj, 2);
     }
 
     public void AddLogLoosed(List<InventoryRecord> list)
     {
         foreach (var rec in list)
         {
-            var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
+            var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
             var slot = obj.GetComponent<SimpleUISlot>();
             slot.Clear();
             slot.Init(rec.Name + " x" + rec.Count + " lost. " , DataBaseManager.ToSprite(rec.Id), Color.red + Color.grey, 0.0f);
             slot.SetTextColor(Color.red + Color.grey);
-            AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Despawn(obj, 2);
+            AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(obj, 2);
         }
     }
 }

@@ -9,9 +9,6 @@
  */
 using AssetBundles;
 using Game;
-using Game.DimmedMarkers;
-using Game.Migrations;
-using Serialization;
 using System;
 using System.Collections;
 using System.Collections.Generic;

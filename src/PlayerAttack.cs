@@ -6,11 +6,9 @@ using UnityEngine;
 using GALMEZA.Game;
 using GALMEZA.Game.Person;
 using GALMEZA.Patterns;
-using GALMEZA.Game.SwitchItem;
 
 using Game.DataBase;
 using GALMEZA.Reusable;
-using GALMEZA.Game.Hit;
 using GameItems;
 
 [RequireComponent(typeof(AudioSource))]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GALMEZA.Game;
+using SaveLoadModule = GALMEZA.Game.SaveLoadModule;
 using Game.DataBase;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using GALMEZA.Game.AI;
 using CnControls;
 using VacuumShaders.CurvedWorld;
 using Game.Fishing;
-using GALMEZA.Game.Effects.ParticleControleble;
 using System;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using GALMEZA.Game;
-using UI;
 using UnityEngine;
 
 public class SimpleUIController : UIController {

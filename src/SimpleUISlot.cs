@@ -1,4 +1,3 @@
-using GALMEZA.Modifiers;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

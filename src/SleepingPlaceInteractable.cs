@@ -1,5 +1,4 @@
 using GALMEZA.Game.Interact;
-using GALMEZA.Game.ShelterMeta;
 using GALMEZA.Game.Person;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using GALMEZA.Game.Interact;
 using UnityEngine;
 using GALMEZA.Game.SaveLoadModule;
 using GALMEZA.Reusable.Scriptable;
-using GALMEZA.Patterns.Observer;
 
 public class XMassInteractable : GALMEZA.Game.Interact.InteractableBase
 {
@@ -173,7 +172,7 @@ public class XMassInteractable : GALMEZA.Game.Interact.InteractableBase
     {
         if (_canvas == null)
         {
-            var canv = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(worldTimeCanvas, transform.position, Quaternion.identity);
+            var canv = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(worldTimeCanvas, transform.position, Quaternion.identity);
             canv.transform.SetParent(transform);
             _canvas = canv.GetComponent<SimpleWorldCanvas>();
             _canvas.Init(Camera.main);

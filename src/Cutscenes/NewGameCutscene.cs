@@ -6,7 +6,6 @@ using CnControls;
 using Game.UI;
 using HelperSystem;
 using HelperSystem.Actions;
-using HelperSystem.Components;
 using GALMEZA.Game.Person;
 using GALMEZA.Patterns;
 using UnityEngine;

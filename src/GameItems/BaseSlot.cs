@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using DataBase;
 using GALMEZA;
 
 namespace GameItems {

@@ -6,7 +6,7 @@ using System.IO;
 using System.Collections.Generic;
 
 using GALMEZA.Game.SaveLoadModule;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 
 using GameUI.Gestures;
 using GameUI.Helper;

@@ -5,7 +5,6 @@ using System;
 using Core.QuestSystem.Data;
 using Core.QuestSystem;
 using Core.QuestSystem.Rewards;
-using SaveSystem.Model;
 using Core.QuestSystem.Observers;
 
 using UnityEngine.SceneManagement;

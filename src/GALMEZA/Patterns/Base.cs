@@ -324,7 +324,7 @@ namespace GALMEZA.Patterns
 				go.transform.GetChild(i).gameObject.layer = layer;
 			}
 		}
-		public static Vector3 ToVector (string sVector,Vector3 defaultValue = default(Vector3))
+		public static Vector3 ToVector (this string sVector,Vector3 defaultValue = default(Vector3))
 		{
 			if (string.IsNullOrEmpty(sVector)) {
 				Debug.LogError ("Parse Falied Return default");

@@ -1,6 +1,5 @@
-using DataBaseManager;
+using static DataBaseManager;
 using Game;
-using Game.SaveLoadModule;
 using GALMEZA.Game.SaveLoadModule;
 using System;
 using System.Collections.Generic;
@@ -294,13 +293,13 @@ namespace GALMEZA.Patterns
                 case BuildType.Floor:
                     return null;
                 case BuildType.Wall:
-                    var result = matrix.NotNullElements(matrixPosition + buildObject.Size, Vector3.one - Vector3.up);
+                    var result = matrix.NotNullElements<BuildObject>(matrixPosition + buildObject.Size, Vector3.one - Vector3.up);
                     Debug.Log(buildObject.BuildType + " " + result);
                     return result;
                 case BuildType.Stairs:
                     return null;
                 case BuildType.Pole:
-                    var res = matrix.NotNullElements(matrixPosition + buildObject.Size, Vector3.one - Vector3.up);
+                    var res = matrix.NotNullElements<BuildObject>(matrixPosition + buildObject.Size, Vector3.one - Vector3.up);
                     Debug.Log(buildObject.BuildType + " " + res.Count + " " + (matrixPosition + buildObject.Size + Vector3.up));
                     return res;
                 case BuildType.Roof:
@@ -379,7 +378,7 @@ namespace GALMEZA.Patterns
 
         public static Vector3[] DeactivateCombines(Matrix<BuildObject> matrix, BuildObject buildObject, Vector3 matrixPosition)
         {
-            var edges = matrix.NotNullElementsPositions(matrixPosition, (Vector3.right + Vector3.forward) * 2).Where(x => (x.second - matrixPosition).x != (x.second - matrixPosition).z).ToList();
+            var edges = matrix.NotNullElementsPositions<BuildObject>(matrixPosition, (Vector3.right + Vector3.forward) * 2).Where(x => (x.second - matrixPosition).x != (x.second - matrixPosition).z).ToList();
 
             Vector3[] whatSideAttach = new Vector3[edges.Count];
 
@@ -398,7 +397,7 @@ namespace GALMEZA.Patterns
 
         public static void DeactivateCombinesNearby(Matrix<BuildObject> matrix, BuildObject buildObject, Vector3 matrixPosition)
         {
-            var edges = matrix.NotNullElementsPositions(matrixPosition, (Vector3.right + Vector3.forward) * 2).Where(x => (x.second - matrixPosition).x != (x.second - matrixPosition).z).ToList();
+            var edges = matrix.NotNullElementsPositions<BuildObject>(matrixPosition, (Vector3.right + Vector3.forward) * 2).Where(x => (x.second - matrixPosition).x != (x.second - matrixPosition).z).ToList();
          
             for (int i = 0; i < edges.Count; i++)
             {

@@ -2,7 +2,6 @@
 
 using System;
 using SQLite4Unity3d;
-using GALMEZA.General;
 using GALMEZA.Patterns;
 
 #endregion

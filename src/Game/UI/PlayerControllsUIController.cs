@@ -1,13 +1,8 @@
-using Game.Controller;
 using Game.DataBase;
-using Game.Game.Interact;
-using Game.UI.Window;
 using GALMEZA;
 using GALMEZA.Game;
-using GALMEZA.Game.Controllers;
 using GALMEZA.Game.Interact;
 using GALMEZA.Patterns;
-using GALMEZA.Patterns.Observer;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,9 +4,6 @@
  * Claiming grants the next day's balance through ShopManager, writes the inventory record and
  * advances the day, then shows the close button.
  */
-using GameUI.ComplexView;
-using GALMEZA.Audio;
-using GALMEZA.Core;
 using GALMEZA.Services.DailyBonus;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 using GALMEZA.Game.Person;
-using GALMEZA.Game.Person.Submodules;
-using GALMEZA.Game.City.BuildSystem;
 
 namespace HelperSystem.Conditions
 {

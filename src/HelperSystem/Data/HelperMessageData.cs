@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml.Serialization;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 using GameUI.Gestures;
 using GameUI.Helper;
 

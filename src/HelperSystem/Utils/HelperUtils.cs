@@ -1,4 +1,3 @@
-using Database;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

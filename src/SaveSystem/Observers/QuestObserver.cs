@@ -1,7 +1,6 @@
 using Core.QuestSystem;
 using Core.QuestSystem.Configuration;
 using Newtonsoft.Json;
-using GALMEZA.Game.DataBase;
 using GALMEZA.Game.SaveLoadModule;
 using System.Collections.Generic;
 

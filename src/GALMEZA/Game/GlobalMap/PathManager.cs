@@ -4,8 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.AI;
 using GALMEZA.Game.GlobalMap;
-using GALMEZA.Game.GlobalMap.RadarMap;
-using GALMEZA.Patterns.Base;
+using static GALMEZA.Patterns.Base;
 
 namespace GALMEZA.Game.GlobalMap
 {

@@ -1,7 +1,5 @@
 using DG.Tweening;
 using GALMEZA.Patterns;
-using GALMEZA.Patterns.Fsm;
-using GALMEZA.Reusable.SortableList;
 using UnityEngine;
 
 namespace GALMEZA.Game.Interact

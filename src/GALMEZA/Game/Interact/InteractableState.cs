@@ -1,4 +1,3 @@
-using GALMEZA.Patterns.Fsm;
 using GALMEZA.Patterns;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using GALMEZA.Patterns;
-using GALMEZA.Patterns.Fsm;
 using UnityEngine;
 using GALMEZA.Reusable.Scriptable;
 

@@ -1,9 +1,9 @@
+using GALMEZA.Effects2D;
 using GALMEZA.Patterns;
 using UnityEngine;
 using System.Collections;
 using GameItems;
 using System.Collections.Generic;
-using GALMEZA.Patterns.Observer;
 using System.Linq;
 
 namespace GALMEZA.Game.Interact
@@ -141,7 +141,7 @@ namespace GALMEZA.Game.Interact
 
         public void SpawnPickupable(GameObject prefab, Vector3 position, Quaternion rot)
         {
-            var obj = AutoSingletonMonoBehaviour<GALMEZA.Patterns.SmartPool>.Instance.Spawn(prefab, position, rot);
+            var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, position, rot);
             var dbItem = obj.GetComponentInParent<DropBase>();
 
             var value = itemsToAdd.FirstOrDefault(x => x.items != null && x.items[0].record.Id == dbItem.items[0].record.Id);

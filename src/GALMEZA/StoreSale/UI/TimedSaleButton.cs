@@ -1,6 +1,5 @@
 using System.Collections;
 using GameUI.Shop;
-using GameUI.UiControllers;
 using UnityEngine;
 using UnityEngine.UI;
 

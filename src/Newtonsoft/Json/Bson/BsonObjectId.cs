@@ -12,7 +12,7 @@ namespace Newtonsoft.Json.Bson
 
     public BsonObjectId(byte[] value)
     {
-      ValidationUtils.ArgumentNotNull(value, "value");
+      if (value == null) throw new ArgumentNullException("value");
 
       if (value.Length != 12)
         throw new Exception("An ObjectId must be 12 bytes");

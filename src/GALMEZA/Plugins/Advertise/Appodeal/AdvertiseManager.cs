@@ -15,6 +15,7 @@ using AppodealAds.Unity.Api;
 
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
+    using Appodeal = AppodealAds.Unity.Api.Appodeal;
     public class AdvertiseManager : AutoSingletonMonoBehaviour<AdvertiseManager>
     {
         public const string IS_ADS_DISABLED_KEY = "IS_ADS_DISABLED_KEY";

@@ -10,6 +10,7 @@ using UnityEngine;
 
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
+    using Appodeal = AppodealAds.Unity.Api.Appodeal;
     public class InterstitialAdListener : AdListener, AppodealAds.Unity.Common.IInterstitialAdListener
     {
         public override int ListenerType

@@ -11,6 +11,7 @@ using UnityEngine;
 
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
+    using Appodeal = AppodealAds.Unity.Api.Appodeal;
     public class NonSkippableVideoAdListener : AdListener, INonSkippableVideoAdListener
     {
         public override int ListenerType

@@ -11,6 +11,7 @@ using UnityEngine;
 
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
+    using Appodeal = AppodealAds.Unity.Api.Appodeal;
     public class RewardedAdListener : AdListener, IRewardedVideoAdListener
     {
         /// <summary>

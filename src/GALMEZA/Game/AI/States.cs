@@ -1,0 +1,15 @@
+// Missing type: the states of the smart AI's state machine (keys only).
+namespace GALMEZA.Game.AI
+{
+    public enum States
+    {
+        Idle,
+        Patrol,
+        Escape,
+        Purscue,
+        Attack,
+        Evade,
+        Tame,
+        Die
+    }
+}

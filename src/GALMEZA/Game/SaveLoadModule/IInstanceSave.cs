@@ -1,0 +1,6 @@
+// Missing type: an object saved under its own handler id.
+namespace GALMEZA.Game.SaveLoadModule {
+    public interface IInstanceSave {
+        int HandlerId { get; set; }
+    }
+}

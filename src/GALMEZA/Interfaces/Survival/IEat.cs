@@ -1,0 +1,7 @@
+// Missing type: marker of a survivor that eats (PlayerStats); nothing calls through it.
+namespace GALMEZA.Interfaces.Survival
+{
+    public interface IEat
+    {
+    }
+}

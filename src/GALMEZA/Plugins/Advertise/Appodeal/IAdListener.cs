@@ -1,0 +1,7 @@
+// Missing type: marker of an Appodeal callback listener (AdListener); nothing calls through it.
+namespace GALMEZA.Plugins.Advertise.Appodeal
+{
+    public interface IAdListener
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// Missing type: schedules and cancels local notifications.
+using System;
+
+namespace GALMEZA.Services.Push
+{
+    public interface ILocalPushService
+    {
+        void CreatePush(string title, string message, DateTime fireTime);
+        void CancelAllNotifications();
+    }
+}

@@ -1,0 +1,9 @@
+// Missing type: material of a hit object (picks the hit particles).
+namespace GameItems {
+    public enum DamageType
+    {
+        Tree,
+        Rock,
+        Animal
+    }
+}

@@ -1,0 +1,9 @@
+// Missing type: the equipment slot an item takes; stored on item rows by name.
+namespace GameItems {
+    public enum EquipReference
+    {
+        None,
+        Weapon,
+        Supply
+    }
+}

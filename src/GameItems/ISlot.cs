@@ -1,0 +1,6 @@
+// Missing type: marker of an inventory slot view.
+namespace GameItems {
+    public interface ISlot
+    {
+    }
+}

@@ -1,0 +1,46 @@
+// Missing type: a game event the helper listens for.
+namespace HelperSystem
+{
+    public enum HelperEventType
+    {
+        TutorialPhase1,
+        TutorialPhase2,
+        TutorialPhase3,
+        TutorialPhase4,
+        OpenInventory,
+        OpenStore,
+        OpenHud,
+        OpenBackpack,
+        OpenCraft,
+        Run,
+        Crouch,
+        MapOpened,
+        BedPicked,
+        BedPlaced,
+        WallPicked,
+        RoofPicked,
+        PlayerLevelUp,
+        StatsLowFood,
+        StatsLowHealth,
+        StatsLowWarm,
+        StatsLowWater,
+        StatsLowEnergy,
+        WorkbenchEatPlaced,
+        WorkbenchSmithyPlaced,
+        WorkbenchStonePlaced,
+        WorkbenchWoodPlaced,
+        FastUsageOpened,
+        InventoryOpenConstructions,
+        InventoryOpenArmor,
+        InventoryOpenEat,
+        InventoryOpenWeapons,
+        DetectResource,
+        EqupBow,
+        EquipFishingRod,
+        EquipBucket,
+        EquipMeleeWeapon,
+        FishingTap,
+        FishingSwipe,
+        CraftItemSelected
+    }
+}

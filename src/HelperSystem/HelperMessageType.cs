@@ -1,0 +1,43 @@
+// Missing type: a helper (tutorial) message; helperConfig.xml and the helper progress save it by name.
+namespace HelperSystem
+{
+    public enum HelperMessageType
+    {
+        TutorialPhase1,
+        TutorialPhase2,
+        TutorialPhase3,
+        TutorialPhase4,
+        InventoryOpened,
+        StoreOpened,
+        OpenHud,
+        PlayerMenuOpened,
+        CraftOpened,
+        RunButton,
+        CrouchButton,
+        BedPicked,
+        WallPicked,
+        RoofPicked,
+        PlayerLevelUp,
+        PlayerUnderwater,
+        StatsLowFood,
+        StatsLowEnergy,
+        StatsLowWarm,
+        StatsLowWater,
+        InventoryOpenConstructions,
+        InventoryOpenEat,
+        InventoryOpenWeapons,
+        WorkbenchEatPlaced,
+        WorkbenchSmithyPlaced,
+        WorkbenchStonePlaced,
+        WorkbenchWoodPlaced,
+        DetectResource,
+        EquipBow,
+        EquipFishingRod,
+        EquipBucket,
+        EquipMeleeWeapon,
+        FishingTap,
+        FishingSwipe,
+        CraftItemSelected,
+        HasItemToEquip
+    }
+}

@@ -1,0 +1,8 @@
+// Missing type: a helper condition, action or message, keyed by its message.
+namespace HelperSystem
+{
+    public interface IHelperUnit
+    {
+        HelperMessageType GetHelperMessageID();
+    }
+}

@@ -1,0 +1,68 @@
+// Engine stand-in: a NavMeshAgent that steps straight toward its destination at its speed each frame; no navmesh is computed (every point is on it).
+namespace UnityEngine.AI
+{
+    public struct NavMeshHit
+    {
+        public Vector3 position, normal;
+        public float distance;
+        public int mask;
+        public bool hit;
+    }
+
+    public class NavMeshPath
+    {
+        public Vector3[] corners { get; internal set; } = new Vector3[0];
+    }
+
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+        /// <summary>With no navmesh here, the point itself is the nearest point on it.</summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, mask = areaMask, hit = true };
+            return true;
+        }
+    }
+
+    public class NavMeshAgent : Behaviour
+    {
+        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance;
+        public bool updateRotation = true;
+        public bool isStopped { get; set; }
+        public bool hasPath { get; private set; }
+        public Vector3 destination { get; private set; }
+        public Vector3 velocity { get; private set; }
+        public bool isOnNavMesh => isActiveAndEnabled;
+        public bool pathPending => false;
+        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destination) : 0f;
+        public Vector3 desiredVelocity => hasPath && remainingDistance > stoppingDistance ? (destination - transform.position).normalized * speed : Vector3.zero;
+        public NavMeshPath path => new NavMeshPath { corners = hasPath ? new[] { transform.position, destination } : new Vector3[0] };
+
+        public bool SetDestination(Vector3 target)
+        {
+            if (!isOnNavMesh) { Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh."); return false; }
+            destination = target;
+            hasPath = true;
+            return true;
+        }
+        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
+        public void Move(Vector3 offset) => transform.position += offset;
+        public bool Warp(Vector3 newPosition) { transform.position = newPosition; ResetPath(); return true; }
+
+        void Update()
+        {
+            velocity = Vector3.zero;
+            if (!hasPath || isStopped) return;
+            Vector3 to = destination - transform.position;
+            float dist = to.magnitude, step = Mathf.Min(speed * Time.deltaTime, dist - stoppingDistance);
+            if (dist < 1e-4f) { hasPath = false; return; }
+            if (step <= 0f) return;
+            transform.position += to / dist * step;
+            velocity = Time.deltaTime > 0f ? to / dist * step / Time.deltaTime : Vector3.zero;
+            Vector3 flat = new Vector3(to.x, 0f, to.z);
+            if (updateRotation && flat.sqrMagnitude > 1e-8f)
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * Time.deltaTime);
+        }
+    }
+}
