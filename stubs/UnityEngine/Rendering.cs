@@ -146,6 +146,7 @@ namespace UnityEngine
         Vector3[] m_vertices = new Vector3[0];
         public Vector3[] vertices { get => (Vector3[])m_vertices.Clone(); set { m_vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
         public Vector3[] normals { get; set; } = new Vector3[0];
+        public Vector4[] tangents { get; set; } = new Vector4[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
