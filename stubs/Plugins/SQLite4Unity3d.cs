@@ -96,7 +96,7 @@ namespace SQLite4Unity3d
             {
                 var t = ColumnType;
                 string sqlType;
-                if (t == typeof(long) || t == typeof(uint) || t == typeof(ulong)) sqlType = "bigint";
+                if (t == typeof(long) || t == typeof(uint) || t == typeof(ulong) || t == typeof(DateTime)) sqlType = "bigint";   // DateTime as ticks, as sqlite-net binds it
                 else if (t.IsEnum || t == typeof(bool) || t == typeof(byte) || t == typeof(sbyte) || t == typeof(short) || t == typeof(ushort) || t == typeof(int)) sqlType = "integer";
                 else if (t == typeof(float) || t == typeof(double) || t == typeof(decimal)) sqlType = "float";
                 else if (t == typeof(string)) sqlType = "varchar";
@@ -111,6 +111,7 @@ namespace SQLite4Unity3d
                 if (v == null) return null;
                 if (ColumnType.IsEnum) return Enum.ToObject(ColumnType, v);
                 if (ColumnType == typeof(bool)) return Convert.ToInt64(v) != 0;
+                if (ColumnType == typeof(DateTime)) return new DateTime(Convert.ToInt64(v));
                 if (ColumnType == typeof(string)) return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
                 if (ColumnType == typeof(byte[])) return v as byte[];
                 return Convert.ChangeType(v, ColumnType, System.Globalization.CultureInfo.InvariantCulture);

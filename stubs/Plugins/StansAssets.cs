@@ -130,7 +130,7 @@ public class GooglePlaySavedGamesManager : SA.Common.Pattern.Singleton<GooglePla
     public void LoadAvailableSavedGames() { ActionAvailableGameSavesLoaded(new GooglePlayResult(false, NotConnected)); }
 }
 
-/// <summary>Push registration fails (no Google services here); no message ever arrives, so the last message stays empty.</summary>
+/// <summary>Push registration fails (no Google services here); no message arrives, so the last message stays empty unless a test stores one.</summary>
 public class GoogleCloudMessageService : SA.Common.Pattern.Singleton<GoogleCloudMessageService>
 {
     public static event Action<string> ActionCouldMessageLoaded = delegate { };
@@ -138,7 +138,7 @@ public class GoogleCloudMessageService : SA.Common.Pattern.Singleton<GoogleCloud
     public static event Action<string, Dictionary<string, object>> ActionGCMPushReceived = delegate { };
     public static event Action<string, Dictionary<string, object>> ActionGCMPushLaunched = delegate { };
 
-    public string lastMessage { get; private set; }
+    public string lastMessage { get; set; }
 
     public void Init() { }
     public void RgisterDevice() { ActionCMDRegistrationResult(new GP_GCM_RegistrationResult(false, "Google Play services not available")); }
