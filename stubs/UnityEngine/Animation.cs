@@ -12,7 +12,6 @@ namespace UnityEngine
         readonly string m_name;
         internal AnimatorStateInfo(string name) { m_name = name; }
         public bool IsName(string name) => name == m_name;
-        public float normalizedTime => 0f;
     }
 
     public class Animator : Behaviour
@@ -36,7 +35,6 @@ namespace UnityEngine
         public void ResetTrigger(string name) => m_params[name] = false;
 
         public void SetLayerWeight(int layerIndex, float weight) => m_layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => m_layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
         /// <summary>No state machine runs, so every layer stays in its entry state, "Default".</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo("Default");
 
@@ -47,10 +45,6 @@ namespace UnityEngine
         public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => IK(goal).rot = goalRotation;
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) => IK(goal).posWeight = value;
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) => IK(goal).rotWeight = value;
-        public Vector3 GetIKPosition(AvatarIKGoal goal) => IK(goal).pos;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => IK(goal).rot;
-        public float GetIKPositionWeight(AvatarIKGoal goal) => IK(goal).posWeight;
-        public float GetIKRotationWeight(AvatarIKGoal goal) => IK(goal).rotWeight;
     }
 
     public class Animation : Behaviour { }

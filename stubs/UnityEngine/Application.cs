@@ -31,7 +31,6 @@ namespace UnityEngine
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string identifier => "com.example.game";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
         public static void OpenURL(string url) => Debug.Log("[Application] OpenURL " + url);

@@ -12,13 +12,6 @@ namespace UnityEngine
 
         public Object LoadAsset(string name, Type type) => null;
         public T LoadAsset<T>(string name) where T : Object => null;
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
-        {
-            var r = new AssetBundleRequest { asset = LoadAsset(name, type) };
-            r.Complete();
-            return r;
-        }
-        public string[] GetAllScenePaths() => new string[0];
         public void Unload(bool unloadAllLoadedObjects) { m_bytes = null; DestroyImmediate(this); }
     }
 
@@ -29,7 +22,5 @@ namespace UnityEngine
 
     public class AssetBundleManifest : Object
     {
-        public string[] GetAllAssetBundles() => new string[0];
-        public string[] GetAllDependencies(string assetBundleName) => new string[0];
     }
 }

@@ -43,7 +43,6 @@ namespace UnityEngine
             var l = new Vector3((position.x * 2f - 1f) * h.x * s, (position.y * 2f - 1f) * h.y * s, position.z);
             return transform.position + transform.rotation * l;
         }
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
         public Ray ViewportPointToRay(Vector3 position)
         {
             Vector3 o = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -86,7 +85,6 @@ namespace UnityEngine
     {
         Vector3[] m_positions = new Vector3[0];
         public int positionCount { get => m_positions.Length; set => Array.Resize(ref m_positions, Mathf.Max(0, value)); }
-        public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
         public void SetPositions(Vector3[] positions) => Array.Copy(positions, m_positions, Mathf.Min(positions.Length, m_positions.Length));
     }
 
@@ -95,7 +93,6 @@ namespace UnityEngine
         static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
         static readonly Dictionary<int, object> s_globals = new Dictionary<int, object>();
         static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
-        public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
         public static Shader Find(string name) { if (!s_shaders.TryGetValue(name, out var s)) s_shaders[name] = s = new Shader { name = name }; return s; }
         public static int PropertyToID(string name) { if (!s_ids.TryGetValue(name, out int id)) s_ids[name] = id = s_ids.Count + 1; return id; }
@@ -128,7 +125,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => Values[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureScale { get => Get("_MainTex_Scale", Vector2.one); set => Values["_MainTex_Scale"] = value; }
     }
 
@@ -250,14 +246,6 @@ namespace UnityEngine
                 if (t <= at(keys[i])) { float span = at(keys[i]) - at(keys[i - 1]); return lerp(val(keys[i - 1]), val(keys[i]), span > 0f ? (t - at(keys[i - 1])) / span : 1f); }
             return val(keys[keys.Length - 1]);
         }
-    }
-
-    public static class QualitySettings
-    {
-        static int s_level = 2;
-        public static string[] names { get; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        public static int GetQualityLevel() => s_level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_level = Mathf.Clamp(index, 0, names.Length - 1);
     }
 
     public static class Screen

@@ -44,7 +44,6 @@ namespace UnityEngine
             return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).FirstOrDefault(f => Path.GetFileName(f) == name || Path.GetFileNameWithoutExtension(f) == name);
         }
 
-        public static void UnloadAsset(Object assetToUnload) { }
         internal static void Reset() => s_loaded.Clear();
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
         public int handle => m_Handle;
         public string name => Data?.name;
         public bool isLoaded => Data != null && Data.loaded;
-        public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() { var d = Data; return Lifecycle.SceneObjects().Where(g => g.m_scene == d && g.transform.parent == null).ToArray(); }
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;

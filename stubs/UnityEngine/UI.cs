@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() => 0;
     }
 
     /// <summary>Runtime listeners only (no scene holds persistent ones here); Invoke calls them in the order they were added.</summary>
@@ -59,10 +58,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget { get; set; } = true;
         // nothing is drawn, so there is no mesh to rebuild
         public virtual void SetVerticesDirty() { }
-        public virtual void SetAllDirty() => SetVerticesDirty();
     }
 
     public class MaskableGraphic : Graphic { }
@@ -166,8 +163,6 @@ namespace UnityEngine.UI
     {
         readonly List<UIVertex> m_verts = new List<UIVertex>();
         readonly List<int> m_indices = new List<int>();
-        public int currentVertCount => m_verts.Count;
-        public int currentIndexCount => m_indices.Count;
         public void Clear() { m_verts.Clear(); m_indices.Clear(); }
         public void AddVert(UIVertex v) => m_verts.Add(v);
         public void AddTriangle(int idx0, int idx1, int idx2) { m_indices.Add(idx0); m_indices.Add(idx1); m_indices.Add(idx2); }
