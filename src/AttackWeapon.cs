@@ -28,6 +28,7 @@ public class AttackWeapon : AttackWeaponBase
                 damage += supply.Damage;
             }
             envObject.GetDamage(damage, Penetration, _attack.transform, hit.point, hit.collider);
+            GameSignals.Attack?.Fire(EventConstants.Attack.ATTACK, envObject.SourceId.ToString(), _attack.EquipedWeapon.Id.ToString());
             PlayerEquipManager.Instance.Disdurable(_attack.EquipedWeaponDurability, _attack.EquipedWeapon);
             if (envObject.Effector)
                 envObject.Effector.SpawnParticles(hit);

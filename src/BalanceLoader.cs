@@ -30,7 +30,10 @@ public class BalanceLoader : MonoBehaviour
 
     public const string DirectorySeparatorChar = "/";
 
-    public const string FINAL_BALANCE_PATH = SERVER_PATH + DirectorySeparatorChar + OS + DirectorySeparatorChar + BUNDLE_INDIFICATOR + DirectorySeparatorChar + BUNDLE_FOLDER + DirectorySeparatorChar + BALANCE_VERSION + DirectorySeparatorChar;
+    /// <summary>Setting: the balance server.</summary>
+    public static string ServerUrl = SERVER_PATH;
+
+    public static string FINAL_BALANCE_PATH => ServerUrl + DirectorySeparatorChar + OS + DirectorySeparatorChar + BUNDLE_INDIFICATOR + DirectorySeparatorChar + BUNDLE_FOLDER + DirectorySeparatorChar + BALANCE_VERSION + DirectorySeparatorChar;
 
     IEnumerator _initialize;
 
@@ -106,6 +109,7 @@ public class BalanceLoader : MonoBehaviour
 
         if (Connected && _balanceConfig.version != PlayerPrefs.GetInt(DOWNLOADED_CONFIG_VERSION_KEY))
         {
+            var failed = false;
             for (int index = 0; index < _balanceConfig.BalanceFiles.Length; index++)
             {
                 string key = _balanceConfig.BalanceFiles[index];
@@ -121,8 +125,8 @@ public class BalanceLoader : MonoBehaviour
                     continue;
                 }
                 yield return Base.WWWLoad(FINAL_BALANCE_PATH + key,
-                    progress => _uiController.UpdateProgress(((index)/_balanceConfig.BalanceFiles.Length) + progress), 
-                    error => Debug.LogError("[BalanceLoader] -> LoadingBundleError: " + key + " Error: " + error),
+                    progress => _uiController.UpdateProgress((index + progress) / _balanceConfig.BalanceFiles.Length), 
+                    error => { failed = true; Debug.LogError("[BalanceLoader] -> LoadingBundleError: " + key + " Error: " + error); },
                     (byte[] data) =>
                     {
                         Debug.LogError("[BalanceLoader] -> Loaded: " + key);
@@ -130,7 +134,9 @@ public class BalanceLoader : MonoBehaviour
                     });
             }
 
-            PlayerPrefs.SetInt(DOWNLOADED_CONFIG_VERSION_KEY, _balanceConfig.version);
+            // A failed file keeps the old version, so the next start downloads again.
+            if (!failed)
+                PlayerPrefs.SetInt(DOWNLOADED_CONFIG_VERSION_KEY, _balanceConfig.version);
         }
 
         _uiController.SetTitle(Connected ? "Download Complete" : "Unable to connect to the internet");

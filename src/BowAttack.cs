@@ -10,6 +10,7 @@ public class BowAttack : AttackWeapon
     [Header("Bow")]
     public Transform ArrowDot;
     public Transform ArrowTarget;
+    GameObject _arrow;
     public override GameItems.AttackType Type => GameItems.AttackType.Bow;
     public override bool CanStart
     {
@@ -27,8 +28,8 @@ public class BowAttack : AttackWeapon
         var supplyDot = PlayerEquipManager.Instance.EquipedItems.FirstOrDefault(x => x.Key.EquipReference == GameItems.EquipReference.Supply);
         var supplyRecord = supplyDot.Value;
 
-        var Arrow = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(Resources.Load("Items/" + supplyRecord.Name) as GameObject, ArrowDot.position, ArrowDot.rotation, ArrowDot, Vector3.one);
-        _attack.StartCoroutine(Sync(Arrow.transform, ArrowTarget));
+        _arrow = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(Resources.Load("Items/" + supplyRecord.Name) as GameObject, ArrowDot.position, ArrowDot.rotation, ArrowDot, Vector3.one);
+        _attack.StartCoroutine(Sync(_arrow.transform, ArrowTarget));
     }
 
     public override IEnumerator WaitForPeak(Animator Animator)
@@ -45,6 +46,16 @@ public class BowAttack : AttackWeapon
         Animator.SetBool("IsAttack", false);
         while (Animator.GetFloat("AttackProgress") > 0.9f)
             yield return null;
+    }
+
+    public override IEnumerator OnPeak()
+    {
+        var target = _attack.GetHittedAll<EnvironmentObject>(CrossHairUIController.Instance.attackRay, out RaycastHit hit, 0.3f);
+        yield return base.OnPeak();
+        var supply = PlayerEquipManager.Instance.EquipedItems.FirstOrDefault(x => x.Key.EquipReference == GameItems.EquipReference.Supply);
+        PlayerEquipManager.Instance.Disdurable(supply.Value, supply.Key);
+        _arrow.transform.SetParent(null);
+        _arrow.GetComponent<ArrowScript>().LaunchTo(target);
     }
 
     IEnumerator Sync(Transform arrowDot, Transform arrowTarget)

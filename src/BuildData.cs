@@ -101,7 +101,7 @@ public class BuildData : BuildObject, IEnvironmentDestoyReaction
     {
         base.OnEnable();
         BuildController.OnPlacingObjectChange += SetActiveDot;
-        if (_eo != null)
+        if (Eo != null)
         {
             _eo.OnDestroyHandlerLocal += Remove;
         }
@@ -112,7 +112,7 @@ public class BuildData : BuildObject, IEnvironmentDestoyReaction
         base.OnDisable();
         SetActiveDot(null);
         BuildController.OnPlacingObjectChange -= SetActiveDot;
-        if (_eo != null)
+        if (Eo != null)
         {
             _eo.OnDestroyHandlerLocal -= Remove;
         }

@@ -18,7 +18,7 @@ public class CarcassData : ScriptableObject {
         var buildTypes = Enum.GetNames(typeof(BuildType));
         RotationSteps = new CarcassRotationStep[buildTypes.Length];
         for (byte i = 0; i < buildTypes.Length; i++) {
-            RotationSteps[i] = new CarcassRotationStep() {BuildType = (BuildType) i, Name = buildTypes[i]};
+            RotationSteps[i] = new CarcassRotationStep() {BuildType = (BuildType) Enum.Parse(typeof(BuildType), buildTypes[i]), Name = buildTypes[i]};
         }
     }
 }

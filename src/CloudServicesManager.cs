@@ -106,7 +106,8 @@ public class CloudServicesManager : AutoSingletonMonoBehaviour<CloudServicesMana
 
             if (waitForLoad.ContainsKey(saveName))
             {
-                waitForLoad[saveName].Invoke(result);
+                if (waitForLoad[saveName] != null)
+                    waitForLoad[saveName].Invoke(result);
                 waitForLoad.Remove(saveName);
             }
             else

@@ -22,7 +22,7 @@ public class CraftManager : Singleton<CraftManager>
     private GameWorkbench _activeWorkbench;
     private IEnumerator _crafting;
 
-    private CraftingData _craftingData;
+    public CraftingData _craftingData;
     private CraftingData _activeWorkbenchData;
 
     public const string SAVE_DATA_KEY = "CACHED_CRAFT_DATA";
@@ -287,6 +287,7 @@ public class CraftManager : Singleton<CraftManager>
             };
 
             GoogleAnalyticsService.SendEvent("Craft", "Finished", invRecords[i].Name);
+            GameSignals.Craft?.Fire(EventConstants.Craft.CRAFT_OBJECT, invRecords[i].Id.ToString(), invRecords[i].Count.ToString());
         }
 
         var extraRecords = DataBaseManager.Instance.AddInventoryRecords(invRecords.ToList());
@@ -344,7 +345,7 @@ public class CraftManager : Singleton<CraftManager>
 
         Debug.Log("TOTAL SEC: " + _activeWorkbenchData.CurrentDeltaTime.TotalSeconds);
 
-        if (_activeWorkbenchData.DeltaTime.TotalSeconds > total)
+        if (_activeWorkbenchData.CurrentDeltaTime.TotalSeconds > total)
         {
             GoogleAnalyticsService.SendEvent("Craft", "Acceleration: ", total);
             _activeWorkbenchData.EndTime =  _activeWorkbenchData.EndTime.AddSeconds(-total);
@@ -371,6 +372,8 @@ public class CraftManager : Singleton<CraftManager>
     private void OnSaveHandler(int id)
     {
         SaveData(SAVE_DATA_KEY, _craftingData);
+        foreach (var workbench in FindObjectsOfType<GameWorkbench>())
+            SaveData(SAVE_DATA_KEY + workbench.InstanceSave.HandlerId, workbench.WorkbenchData);
     }
 
     private void SaveData(string key, CraftingData data)
@@ -395,7 +398,7 @@ public class CraftManager : Singleton<CraftManager>
 
     public CraftingData LoadData(string key)
     {
-        string s = SaveController.GetKey<string>(SAVE_DATA_KEY, SaveController.GlobalSaveId);
+        string s = SaveController.GetKey<string>(key, SaveController.GlobalSaveId);
 
         if (string.IsNullOrEmpty(s))
         {

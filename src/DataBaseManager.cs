@@ -188,6 +188,7 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
         Debug.Log("AddInventoryRecord: " + recordToAdd.Id);
         var bdRecord = recordToAdd.Copy();
         GameDataBase.AddRecord(bdRecord, (rec) => rec.Id == bdRecord.Id, (record, record1) => record + record1);
+        GameSignals.Inventory?.Fire(EventConstants.Inventory.GET_ITEM, bdRecord.Id.ToString(), bdRecord.Count.ToString());
 
         if (OnGetDrop != null)
             OnGetDrop(new List<InventoryRecord>() {recordToAdd});
@@ -247,6 +248,7 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
 
         GameDataBase.AddRecords(recordToAdd.ToArray(), (rec1, rec2) => rec1.Id == rec2.Id,
             (record, record1) => record + record1);
+        foreach (var added in recordToAdd) GameSignals.Inventory?.Fire(EventConstants.Inventory.GET_ITEM, added.Id.ToString(), added.Count.ToString());
 
         return destroyList;
     }
@@ -324,8 +326,9 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
 
     void OnChangeId(int i)
     {
-        _gameDataBase.CloseConnection();
-        _gameDataBase.CreateConnection(gameDataBaseName);
+        if (_gameDataBase != null)
+            _gameDataBase.CloseConnection();
+        DropGamaDataCache();
     }
 
     void OnArmourEquipedHandler(Armour armour, bool state)

@@ -1,9 +1,9 @@
 /*
  * Drives a day cycle. Every frame it pushes the nearest fire position and the stored ambient, sky
- * and wind values to global shader properties. Every _updateInterval seconds it updates the
- * weather components, samples the gradients and wind curve at the cycle's Percents, and keeps the
- * results for the next push. The cycle wraps at MaxValue and advances only in play mode with
- * UpdateInEditor set, where it also sets TOD_Sky's hour. Its Percents is written on save and
+ * and wind values to global shader properties and updates the weather components, which fade by
+ * the frame's time. Every _updateInterval seconds it samples the gradients and wind curve at the
+ * cycle's Percents, and keeps the results for the next push. The cycle wraps at MaxValue and
+ * advances only in play mode with UpdateInEditor set, where it also sets TOD_Sky's hour. Its Percents is written on save and
  * restored on load through SaveController events.
  */
 using System.Collections.Generic;
@@ -61,13 +61,13 @@ public class DayCycleManager : SingletonMonoBehaviour<DayCycleManager>
 
         SetColor();
 
+        UpdateComponents();
+        UpdateShaderProperties();
+
         // Throttles the sampling, so the SetColor call above sends values from the previous
         // sample.
         if (_timer + _updateInterval > Time.time)
             return;
-
-        UpdateComponents();
-        UpdateShaderProperties();
 
         // The modulo restarts the cycle instead of letting it run past MaxValue.
         DayCycle.CurrentValue = DayCycle.CurrentValue % DayCycle.MaxValue;
@@ -127,11 +127,11 @@ public class DayCycleManager : SingletonMonoBehaviour<DayCycleManager>
         if (SimplGameFires.Count != 0)
         {
             float distance = float.PositiveInfinity;
-            Vector3 position = Vector3.zero;
+            Vector3 position = Camera.main ? Camera.main.transform.position : Vector3.zero;
 
             foreach (Transform fire in SimplGameFires)
             {
-                // Distances are measured from the world origin, since position stays zero, and
+                // Distances are measured from the main camera (the world origin without one), and
                 // squared distances are enough for comparison. Equal distances go to the later
                 // fire, because only strictly greater ones are skipped.
                 float curDistance = Vector3.SqrMagnitude(fire.position - position);

@@ -60,6 +60,7 @@ public class ErrorDialog : MonoBehaviour
         { ErrorType.RewardNotReady,"Reward video not yet available."},
         { ErrorType.IslandLoad,"Island was loaded."},
         { ErrorType.ServicesNotConnected,"Connect with your Google Play Services account to be able to make purchases."},
+        { ErrorType.NotEnoughtCrystalls,"Not enough crystals!"},
     };
 
     private List<ErrorType> _showWithStore = new List<ErrorType>
@@ -89,6 +90,7 @@ public class ErrorDialog : MonoBehaviour
         AsyncOperation operation = (AsyncOperation)SceneManager.LoadSceneAsync("ErrorScene", LoadSceneMode.Additive);
 
         yield return operation;
+        _enumerator = null;
 
         if (onComplete != null)
             onComplete();

@@ -31,6 +31,7 @@ public class EventAggregator
 		_player.Listen(OnEventRecieved);
 		_inventory.Listen(OnInventoryRecieved);
 		_attack.Listen(OnAttackRecieved);
+		GameSignals.Set(this, craft, player, inventory, attack);
 	}
 
 	/// <summary>

@@ -14,5 +14,6 @@ public class FirstWreckEvent : GameTimeEvent
             return;
         }
         this.TimeEvent = new TimeEvent(EVENT_KEY, 0f, WreckManager.WRECK_MINUTES_LENGTH);
+        this.TimeEvent.Initialization(false);
     }
 }

@@ -120,7 +120,6 @@ public class GameOverManager : SingletonMonoBehaviour<GameOverManager>
         dieTime = TimeManager.CurrentDateTime;
 
         PersonInput.Instance.transform.position = SpawnLocation;
-        GameUIManager.Instance.SetActiveController(ControllerNames.GameOverUIController);
         PlayerStats.Instance.SetStats(0.25f);
 
         GoogleAnalyticsService.SendEvent("Game", GAME_OVER_KEY, "false");

@@ -44,7 +44,7 @@ public class GameOverUIConroller : UIController
 
     public void RespawnNow()
     {
-        int delta = (int)(TimeLasts.TotalSeconds / 2);
+        int delta = Math.Max(0, (int)(TimeLasts.TotalSeconds / 2));
 
         if (Wallet.GetCurrency("SOFT") >= delta)
         {

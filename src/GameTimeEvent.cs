@@ -14,7 +14,9 @@ public class GameTimeEvent : MonoBehaviour
             Initialize();
         }
         if (TimeEvent.IsActive()) {
-            manager.AddEvent(EVENT_KEY, manager.Awalible.PeekRandom());
+            // The generator follows from the start time, so the same event picks the same
+            // generator (and its saved layout) after a restart.
+            manager.AddEvent(EVENT_KEY, manager.Awalible[(int)(TimeEvent.StartTime.Ticks / System.TimeSpan.TicksPerSecond % manager.Awalible.Length)]);
         }
         if (TimeEvent.IsEnded()) {
             Debug.LogError("TimeEvent.IsEnded()");

@@ -42,6 +42,7 @@ public class GameWorkbench : InteractableBase
     void Start()
     {
         gameObject.SetLayer(29);
+        foreach (var state in _wbStates) GameSignals.Craft?.Fire(EventConstants.Craft.ADD_WORKBENCH, (int)state.Type + "|" + state.Level, string.Empty);
     }
 
 
@@ -49,13 +50,15 @@ public class GameWorkbench : InteractableBase
 
     public override void Use()
     {
+        if (WorkbenchData == null)
+            OnSetHandler();
         if (OnSetActive != null)
             OnSetActive(this);
     }
 
     public void OnSetHandler()
     {
-        WorkbenchData = Singleton<CraftManager>.Instance.LoadData("CACHED_CRAFT_DATA" + InstanceSave.HandlerId);
+        WorkbenchData = Singleton<CraftManager>.Instance.LoadData(CraftManager.SAVE_DATA_KEY + InstanceSave.HandlerId);
     }
 
     public InstanceSave InstanceSave

@@ -43,8 +43,8 @@ public class SeamlessWorld
 		}
 	}
 	/// <summary>
-	/// Lower-cased SceneName, so scene "IslandA" is bundle "islanda". Bundle checks, notLoadBundles
-	/// and unload requests use this form, while loaded-scene lookups use SceneName.
+	/// Lower-cased SceneName, so scene "IslandA" is bundle "islanda". Bundle checks and
+	/// notLoadBundles use this form, while loaded-scene lookups and unload requests use SceneName.
 	/// </summary>
 	public string BundleName
 	{
@@ -79,8 +79,8 @@ public class SeamlessWorld
 	}
 
 	/// <summary>
-	/// IslandSize.x truncated to an int (50.9 gives 50). The distance checks use it both as the
-	/// width for the centre offset and as extra reach added to the radius.
+	/// IslandSize.x truncated to an int (50.9 gives 50). The distance checks use it, with z, for
+	/// the centre offset and as extra reach added to the radius.
 	/// </summary>
 	public int x
 	{
@@ -286,9 +286,9 @@ public class LocationManager_v2 : MonoBehaviour
 	{
 		foreach (var ws in segments)
 		{
-			// Example: root (2,0,3), scale 100 and x 60 give centre (230,0,330). That island is
-			// queued if it lies within 250 + 60 = 310 units.
-			var center = ws.IslandRoot * segmentScale + (Vector3.one - Vector3.up) * ws.x / 2f;
+			// Example: root (2,0,3), scale 100, x 60 and z 40 give centre (230,0,320). That island
+			// is queued if it lies within 250 + 60 = 310 units.
+			var center = ws.IslandRoot * segmentScale + new Vector3(ws.x, 0, ws.z) / 2f;
 			Debug.Log(center);
 			if (Vector3.Distance(oldPos, center) > visibilityRadius + ws.x)
 			{
@@ -314,7 +314,7 @@ public class LocationManager_v2 : MonoBehaviour
 		visibilityRadius = 200;
 		foreach (var ws in segments)
 		{
-			var center = ws.IslandRoot * segmentScale + (Vector3.one - Vector3.up) * ws.x / 2f;
+			var center = ws.IslandRoot * segmentScale + new Vector3(ws.x, 0, ws.z) / 2f;
 			if (Vector3.Distance(oldPos, center) < visibilityRadius + ws.x)
 			{
 				if (SceneManager.GetSceneByName(ws.SceneName).isLoaded)
@@ -339,7 +339,7 @@ public class LocationManager_v2 : MonoBehaviour
 				{
 					// An unload is queued even if the scene is not loaded, because UnloadScenes
 					// checks isLoaded before unloading.
-					scenesToRemove.Add(ws.BundleName);
+					scenesToRemove.Add(ws.SceneName);
 				}
 			}
 		}
@@ -402,7 +402,7 @@ public class LocationManager_v2 : MonoBehaviour
 					// The load is not awaited. SceneLoaded later removes the queue entry.
 					SceneLoader.Instance.LoadSceneAsync(scene.SceneName, LoadSceneMode.Additive);
 				}
-				else if (AssetBundleManager.IsBundleCached(scene.SceneName) || Base.CheckInternetConnection())
+				else if (AssetBundleManager.IsBundleCached(scene.BundleName) || Base.CheckInternetConnection())
 				{
 					Debug.LogError(" ContentManager LoadSceneAnync");
 					// The load is awaited, and its callback re-enables the controller.

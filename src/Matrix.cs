@@ -115,7 +115,7 @@ public class Matrix<T> : Object where T : MonoBehaviour
 
 	        for (int j = 0; j < matrixPart.Size.y; j++)
 	        {
-		        if (Elements.CheckOutOfRange((int)sm[i].ParsedMatrixPosition.x , (int)sm[i].ParsedMatrixPosition.z, (int)sm[i].ParsedMatrixPosition.y + j))
+		        if (Elements.CheckOutOfRange((int)sm[i].ParsedMatrixPosition.x , (int)sm[i].ParsedMatrixPosition.y + j, (int)sm[i].ParsedMatrixPosition.z))
 		        {
 			        SplunkController.Instance.LogException(string.Format("[Out Of Range] Insert {0} (Swap Y And Z), i: {1} ; MatrixSize : {2}",sm[i].ParsedMatrixPosition, j,  pivot.MatrixSize),string.Empty);
 			        continue;

@@ -74,7 +74,7 @@ public class OpenPackUIController : SingletonMonoBehaviour<OpenPackUIController>
 
 		ActiveBalances = pack;
 
-		while (_uiSlots.Count < 10) {
+		while (_uiSlots.Count < 10 && ActiveBalances.pairs.pairs.Length > 0) {
 			foreach (var b in ActiveBalances.pairs.pairs) {
 				var go = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(simpleUiSlot, root, Vector3.one);
 				var splt = go.GetComponent<SimpleUISlot>();

@@ -41,6 +41,7 @@ public class PathTimeController : MonoBehaviour {
 
 			if (BoatManager.Instance.BoatController._agent.remainingDistance < BoatManager.Instance.BoatController._agent.stoppingDistance) {
 				SetActive(null);
+				if (OnTimeFinished != null) OnTimeFinished();
 			}
 		}
 	}

@@ -261,6 +261,7 @@ public class PlayerEquipManager : SingletonMonoBehaviour<PlayerEquipManager>
         {
             Debug.LogError("Equip System: EquipedCount++");
             record.EquipedCount++;
+            GameSignals.Inventory?.Fire(EventConstants.Inventory.EQUIP_ITEM, record.Id.ToString(), string.Empty);
         }          
         if (equipedItem.EquipReference == GameItems.EquipReference.None)
         {

@@ -18,7 +18,7 @@ public class PlayerNameManager : MonoBehaviour
 		Debug.Log("ActionGameSaveResult: " + result.Message);
 		if (result.isSuccess) 
 		{
-			InputField.text =  result.Snapshot.meta.Title;
+			InputField.text =  Encoding.Default.GetString(result.Snapshot.bytes);
 		} 
 		else 
 		{

@@ -17,7 +17,7 @@ public class PlayerStaminaManager : MonoBehaviour
 
 	public bool DrowStamina()
 	{ 
-		if(PersonInput.Instance._moveState == PersonInput.PersonMoveState.Run && PersonInput.Instance.HorizontalInput + PersonInput.Instance.VerticalInput > 0.8)
+		if(PersonInput.Instance._moveState == PersonInput.PersonMoveState.Run && Mathf.Abs(PersonInput.Instance.HorizontalInput) + Mathf.Abs(PersonInput.Instance.VerticalInput) > 0.8)
 				return true;
 
 		if(PersonInput.Instance._moveState == PersonInput.PersonMoveState.Swim)

@@ -63,7 +63,7 @@ public class PlayerStats : EnvironmentObject, IWater, IEat, ISaveObject
 
     public void SetDefaultStats()
     {
-        Health = new GALMEZA.Reusable.RangedFloatValue(0, 600, 400);
+        Health.SetValues(0, 600, 400);
         Energy = new GALMEZA.Reusable.RangedFloatValue(0, 100, 100);
         Thirst = new GALMEZA.Reusable.RangedFloatValue(0, 4000, 2000);
         Hunger = new GALMEZA.Reusable.RangedFloatValue(0, 1500, 800);
@@ -259,6 +259,7 @@ public class PlayerStats : EnvironmentObject, IWater, IEat, ISaveObject
         Energy.CurrentValue += food.EnergyRegen;
 
         record.Count--;
+        GameSignals.Player?.Fire(EventConstants.Player.EAT, record.Id.ToString());
     }
 
     public static event Action<float, bool> OnHealthChange;
@@ -317,7 +318,7 @@ public class PlayerStats : EnvironmentObject, IWater, IEat, ISaveObject
             _lastCriticalWater = Thirst.CurrentValue == 0;
             GoogleAnalyticsService.SendEvent("Player", "IsCriticalWater", _lastCriticalWater.ToString());
         }
-        return Thirst.CurrentValue <= Thirst.CurrentValue * 0.1f;
+        return Thirst.CurrentValue <= Thirst.MaxValue * 0.1f;
     }
     public bool IsLowWater()
     {

@@ -105,12 +105,12 @@ public class Player_Scr : MonoBehaviour
         newRot.x = Mathf.Clamp(newRot.x, minLimit, maxLimit);
 
         // Yaw is rebuilt each pass from the camera's current yaw plus input. Values above 180
-        // become 360 minus the value, so 350 becomes 10 before clamping to _minY.._maxY. Roll
+        // are taken as negative, so 350 becomes -10 before clamping to _minY.._maxY. Roll
         // stays 0 because newRot.z is never set.
         newRot.y = camTrans.eulerAngles.y + CnInputManager.GetAxis("MouseTouchX") * sens * Time.deltaTime;
 
         if (newRot.y > 180)
-            newRot.y = 360 - newRot.y;
+            newRot.y -= 360;
         newRot.y = Mathf.Clamp(newRot.y, _minY, _maxY);
 
         camTrans.eulerAngles = newRot;
@@ -161,7 +161,7 @@ public class Player_Scr : MonoBehaviour
 
     public void Move(float value)
     {
-
+        anim.SetFloat("Vert", value);
     }
 
     public void SetTrigger(AnimatorStateType state)

@@ -9,6 +9,7 @@ public class RegularWreckEvent : GameTimeEvent
         if (this.TimeEvent != null && this.TimeEvent.IsInited) {
             this.TimeEvent.Dispose();
             this.TimeEvent.Delete();
+            this.TimeEvent.Wait = WreckManager.WRECK_MINUTES_LENGTH + WreckManager.WRECK_MINUTES_LENGTH/2;
             this.TimeEvent.Initialization(false);
             return;
         }

@@ -4,9 +4,13 @@ public class SafePlayerPrefs
 {
     public const string CHECH_SUM_KEY = "CHECKSUM";
 
+    /// <summary>A string hash that stays the same from run to run (string.GetHashCode changes with each process).</summary>
     public static int GenerateChecksum(string keyValue)
     {
-        return keyValue.GetHashCode();
+        int hash = 0;
+        foreach (char c in keyValue)
+            hash = hash * 31 + c;
+        return hash;
     }
 
     public static bool HasKey(string key)
@@ -16,18 +20,18 @@ public class SafePlayerPrefs
     public static void SetString(string key, string value)
     {
         PlayerPrefs.SetString(key, value);
-        PlayerPrefs.SetInt((CHECH_SUM_KEY + key).GetHashCode().ToString(), value.GetHashCode());
+        PlayerPrefs.SetInt(GenerateChecksum(CHECH_SUM_KEY + key).ToString(), GenerateChecksum(value));
     }
 
     public static string GetString(string key, string defaultValue = "")
     {
         string value = defaultValue;
         value = PlayerPrefs.GetString(key, defaultValue);
-        int checkValue = PlayerPrefs.GetInt((CHECH_SUM_KEY + key).GetHashCode().ToString());
-        if (value.GetHashCode() != checkValue)
+        int checkValue = PlayerPrefs.GetInt(GenerateChecksum(CHECH_SUM_KEY + key).ToString());
+        if (GenerateChecksum(value) != checkValue)
         {
             Debug.LogError("[SafePlayerPrefs] " + key + " Has Been Modified " + value);
-            Debug.LogError("Saved " + value.GetHashCode() + " Load " + checkValue);
+            Debug.LogError("Saved " + GenerateChecksum(value) + " Load " + checkValue);
             value = defaultValue;
         }
 
@@ -36,7 +40,7 @@ public class SafePlayerPrefs
     public static void SetInt(string key, int value)
     {
         PlayerPrefs.SetInt(key, value);
-        PlayerPrefs.SetInt((CHECH_SUM_KEY + key).GetHashCode().ToString(), value.GetHashCode());
+        PlayerPrefs.SetInt(GenerateChecksum(CHECH_SUM_KEY + key).ToString(), value.GetHashCode());
     }
 
     public static int GetInt(string key, int defaultValue = 0)
@@ -44,7 +48,7 @@ public class SafePlayerPrefs
         int value = defaultValue;
         value = PlayerPrefs.GetInt(key, defaultValue);
 
-        int checkValue = PlayerPrefs.GetInt((CHECH_SUM_KEY + key).GetHashCode().ToString());
+        int checkValue = PlayerPrefs.GetInt(GenerateChecksum(CHECH_SUM_KEY + key).ToString());
         if (checkValue != defaultValue && value.GetHashCode() != checkValue)
         {
             Debug.LogError(key + " Has Been Modified");
@@ -56,14 +60,14 @@ public class SafePlayerPrefs
     public static void SetFloat(string key, float value)
     {
         PlayerPrefs.SetFloat(key, value);
-        PlayerPrefs.SetInt((CHECH_SUM_KEY + key).GetHashCode().ToString(), value.GetHashCode());
+        PlayerPrefs.SetInt(GenerateChecksum(CHECH_SUM_KEY + key).ToString(), value.GetHashCode());
     }
 
     public static float GetFloat(string key, float defaultValue = 0)
     {
         float value = defaultValue;
         value = PlayerPrefs.GetFloat(key, defaultValue);
-        int checkValue = PlayerPrefs.GetInt((CHECH_SUM_KEY + key).GetHashCode().ToString());
+        int checkValue = PlayerPrefs.GetInt(GenerateChecksum(CHECH_SUM_KEY + key).ToString());
         if (checkValue != defaultValue && value.GetHashCode() != checkValue)
         {
             value = defaultValue;

@@ -48,7 +48,7 @@ public class SettingsUIController : UIController
 
     public void Play()
     {
-        GameUIManager.Instance.SetActiveController(ControllerNames.PlayerControllerUI);
+        GameUIManager.Instance.SetActiveController(ControllerNames.Gameplay);
     }
 
     /// <summary>

@@ -128,7 +128,7 @@ public class ShopManager : AutoSingletonMonoBehaviour<ShopManager>
                 Wallet.AddCurrency("SOFT", balance.ItemCount);
             };
            
-            AutoSingletonMonoBehaviour<GALMEZA.Plugins.Advertise.Appodeal.AdvertiseManager>.Instance.RequestAds(128, GALMEZA.Plugins.Advertise.Appodeal.AdvertiseManager.ShowFailBehavior.JustCache);
+            AutoSingletonMonoBehaviour<GALMEZA.Plugins.Advertise.Appodeal.AdvertiseManager>.Instance.RequestAds(128, GALMEZA.Plugins.Advertise.Appodeal.AdvertiseManager.ShowFailBehavior.ShowOnLoad);
         } },
         {"BUY_GOLD", (balance) =>
         {
@@ -217,6 +217,12 @@ public class ShopManager : AutoSingletonMonoBehaviour<ShopManager>
         if (!Game.UI.GameUIManager.Instance)
         {
             Debug.LogWarning("[ShopManager] cant call error. GameUIManager == NULL");
+            return;
+        }
+
+        if (!ErrorDialog.HasInstance)
+        {
+            ErrorDialog.CreateInstance(Instance, SetHardError);
             return;
         }
 

@@ -14,16 +14,18 @@ public class ShopSaleUIController : MonoBehaviour
     [SerializeField]
     Text _timerText;
 
-    void Start()
-    {
-        _firstLaunch = TimeManager.GetFirstLaunchTime();
-        _saleTime = _firstLaunch.AddHours(24);
-    }
-
     TimeSpan ts;
 
     void Update()
     {
+        // The sale runs on the game clock, so it starts counting once the clock is known.
+        if (!TimeManager.IsInited)
+            return;
+        if (_saleTime == default(DateTime))
+        {
+            _firstLaunch = TimeManager.GetFirstLaunchTime();
+            _saleTime = _firstLaunch.AddHours(24);
+        }
         ts = _saleTime - TimeManager.CurrentDateTime;
         if (ts.TotalSeconds <= 0)
         {

@@ -98,6 +98,10 @@ public class SimpleUISlot : MonoBehaviour
         OnClick = onClickCallback;
         OnClickData = onClickData;
     }
+    public void SetCallback(object onClickData)
+    {
+        OnClickData = onClickData;
+    }
     public void Click()
     {
         if (OnClick != null)

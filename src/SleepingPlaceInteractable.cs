@@ -12,6 +12,7 @@ public class SleepingPlaceInteractable : InteractableBase
     public override void Use()
     {
         SetSpawnPoint();
+        GameSignals.Player?.Fire(EventConstants.Player.SLEEP, string.Empty);
     }
 
     public void SetSpawnPoint()

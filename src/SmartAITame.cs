@@ -104,7 +104,7 @@ public class SmartAITame : InteractableBase
 					FarmUIController.OnItemMoved -= _currentTame.Tame;
 				}
 			}
-			if (value != null)
+			if (value != null && value != _currentTame)
 			{
 				FarmUIController.OnItemMoved += value.Tame;
 			}
@@ -128,7 +128,9 @@ public class SmartAITame : InteractableBase
 			_TameCanvasGameObject.transform.localScale = Vector3.one;
 			_tameUIController = _TameCanvasGameObject.GetComponent<SmartAITameUIController>();
 		}
+		GameSignals.Player?.Fire(EventConstants.Player.TAME, Entity.SourceId.ToString());
 		SmartAITame.OnTameThis?.Invoke(this);
+		CurrentTame = null;
 	}
 
 	public void OpenInventory()

@@ -102,10 +102,10 @@ public class TimeEvent
 	{
 		Debug.Log("DelayerTimerInitialization");
 		TimeManager.OnTimeInited -= DelayedTimerInitialization;
-		// Only StartTime is set and saved here, because SecondsToEnd and IsEnded derive the end
-		// from Duration.
 		StartTime = TimeManager.CurrentDateTime.AddMinutes(Wait);
+		EndTime = StartTime.AddMinutes(Duration);
 		PlayerPrefs.SetString(SaveKey, StartTime.ToString());
+		PlayerPrefs.SetString(EndSaveKey, EndTime.ToString());
 	}
 
 	public void Dispose()
@@ -118,6 +118,7 @@ public class TimeEvent
 		Debug.LogError("[TimeEvent] Timer Delete " + SaveKey);
 
 		PlayerPrefs.DeleteKey(SaveKey);
+		PlayerPrefs.DeleteKey(EndSaveKey);
 	}
 
 	public float SecondsFromStart()
@@ -195,8 +196,7 @@ public class TimeEvent
 
 	public bool IsActive()
 	{
-		// Before StartTime is set it holds DateTime's default value, so IsStarted is true as soon
-		// as the clock is ready.
-		return IsStarted() && !IsEnded();
+		// Before StartTime is set (the clock was not ready at creation) the event is not active.
+		return IsInited && IsStarted() && !IsEnded();
 	}
 }

@@ -48,6 +48,9 @@ public class TimeManager : MonoBehaviour
     public const string FIRST_LAUNCH_KEY = "FIRST_LAUNCH_KEY";
     public const string TIME_KEY = "TIME_MANAGER";
 
+    /// <summary>Setting: the web server whose Date header sets the clock.</summary>
+    public static string TimeServerUrl = "http://www.microsoft.com";
+
     private IEnumerator _getTime;
 
     private void Awake()
@@ -72,13 +75,14 @@ public class TimeManager : MonoBehaviour
 
     public static DateTime GetFirstLaunchTime()
     {
-        // When no time is stored, the current time is saved and returned, so every later call
-        // returns that same moment.
+        // When no time is stored, the current time is returned, and saved once the clock is known,
+        // so every later call returns that same moment.
         if (PlayerPrefs.HasKey (FIRST_LAUNCH_KEY))  
             return DateTime.Parse (PlayerPrefs.GetString (FIRST_LAUNCH_KEY));
         else
         {
-            PlayerPrefs.SetString(FIRST_LAUNCH_KEY, CurrentDateTime.ToString());
+            if (IsInited)
+                PlayerPrefs.SetString(FIRST_LAUNCH_KEY, CurrentDateTime.ToString());
             Debug.LogError ("!HasKey(FIRST_LAUNCH_KEY)");
             return CurrentDateTime;
         }
@@ -98,7 +102,7 @@ public class TimeManager : MonoBehaviour
 
     public IEnumerator GetTime()
     {
-        var myHttpWebRequest = (HttpWebRequest)WebRequest.Create("http://www.microsoft.com");
+        var myHttpWebRequest = (HttpWebRequest)WebRequest.Create(TimeServerUrl);
         yield return myHttpWebRequest;
 
         WebResponse response = null;

@@ -125,17 +125,14 @@ public class UltimateDataService
         {
             _connection.CreateTable<T>();
         }
-        else
+        var deletedTableList = _deleteTable.FirstOrDefault(x => (x.Key == typeof(T))).Value as List<T>;
+        if (deletedTableList != null)
         {
-            var deletedTableList = _deleteTable.FirstOrDefault(x => (x.Key == typeof(T))).Value as List<T>;
-            if (deletedTableList != null)
+            foreach (var deletedRow in deletedTableList)
             {
-                foreach (var deletedRow in deletedTableList)
-                {
-                    _connection.Delete(deletedRow);
-                }
-                deletedTableList.Clear();
+                _connection.Delete(deletedRow);
             }
+            deletedTableList.Clear();
         }
         _connection.InsertAll(datas, "OR REPLACE");
     }
@@ -247,7 +244,7 @@ public class UltimateDataService
 
     public void RemoveRecord<T>(T obj) where T : new()
     {
-        var cachedTable = _chachedTables[typeof(T)] as List<T>;
+        var cachedTable = _chachedTables.FirstOrDefault(x => (x.Key == typeof(T))).Value as List<T>;
         var deletedTableList = _deleteTable.FirstOrDefault(x => (x.Key == typeof(T))).Value as List<T>;
 
         if (deletedTableList == null)
@@ -376,7 +373,7 @@ public class UltimateDataService
         {
             Debug.LogError(string.Format("Table [{0}] Didnt exist on Path: {1} ", typeof(T).Name, dbPath));
 
-            return null;
+            return new T[0];
         }
 
         Debug.LogError(string.Format("Cached table [{0}] not found. Try to UltimateDataToCache() First", typeof(T).Name));
@@ -456,6 +453,11 @@ public class UltimateDataService
             return default(T);
 
         return table.FirstOrDefault(predicate);
+    }
+
+    public T[] GetRecords<T>(Func<T, bool> predicate) where T : new()
+    {
+        return GetCachedTableOrCreate<T>().Where(predicate).ToArray();
     }
 
     public static int ToItemType(int id)

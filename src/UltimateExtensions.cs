@@ -6,6 +6,17 @@ using UnityEngine;
 
 public static class UltimateExtensions
 {
+    public static Game.DataBase.ItemTypes ToItemType(this int id)
+    {
+        return (Game.DataBase.ItemTypes)UltimateDataService.ToItemType(id);
+    }
+
+    /// <summary>The group of an UltimateData row from its Type column, which holds the ItemTypes name.</summary>
+    public static int ToItemType(this string type)
+    {
+        return (int)System.Enum.Parse(typeof(Game.DataBase.ItemTypes), type);
+    }
+
     public static T ToClass<T>(this IEnumerable<UltimateData> datas) where T : new()
     {
         T data = new T();

@@ -4,6 +4,7 @@ namespace GameItems {
     {
         None,
         Weapon,
-        Supply
+        Supply,
+        Armour
     }
 }

@@ -9,12 +9,15 @@ namespace Zenject
     {
         [SerializeField]
         private GameObject _questViewPrototype;
+        [SerializeField]
+        private QuestUIInfo _questInfo;
 
         public override void InstallBindings()
         {
             Container.BindMemoryPool<QuestUIView, QuestUIController.Pool>().
                 WithInitialSize(10).
                 FromComponentInNewPrefab(_questViewPrototype);
+            Container.Bind<QuestUIInfo>().FromInstance(_questInfo);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Library stand-in: Firebase (app dependency check, Cloud Messaging events, Remote Config); no Firebase service is reached: no message arrives and a fetch brings no remote values.
+// Library stand-in: Firebase (app dependency check, Cloud Messaging events, Remote Config); no Firebase service is reached: no message arrives, and a fetch brings remote values only from the server that FirebaseRemoteConfig.ServerUrl names (a JSON object of key to text).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,11 +78,15 @@ namespace Firebase.RemoteConfig
         public DateTime ThrottledEndTime { get; internal set; }
     }
 
-    /// <summary>Keeps the defaults set by SetDefaults and answers them; a fetch completes with no remote values (status Failure).</summary>
+    /// <summary>Keeps the defaults set by SetDefaults and answers them; a fetch GETs ServerUrl (status Success) or, with no server, ends in Failure.</summary>
     public static class FirebaseRemoteConfig
     {
         static Dictionary<string, object> s_defaults = new Dictionary<string, object>();
         static readonly Dictionary<string, string> s_active = new Dictionary<string, string>();
+        static Dictionary<string, string> s_fetched;
+
+        /// <summary>Setting: the server that answers a fetch with the remote values; null: none.</summary>
+        public static string ServerUrl;
 
         public static ConfigInfo Info { get; } = new ConfigInfo();
 
@@ -101,12 +105,32 @@ namespace Firebase.RemoteConfig
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
             Info.FetchTime = DateTime.Now;
-            Info.LastFetchStatus = LastFetchStatus.Failure;
-            Info.LastFetchFailureReason = FetchFailureReason.Error;
-            return Task.CompletedTask;
+            Info.LastFetchStatus = LastFetchStatus.Pending;
+            var url = ServerUrl;
+            return Task.Run(async () =>
+            {
+                try
+                {
+                    if (url == null) throw new InvalidOperationException("no remote config server");
+                    using (var http = new System.Net.Http.HttpClient())
+                        s_fetched = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(await http.GetStringAsync(url));
+                    Info.LastFetchStatus = LastFetchStatus.Success;
+                }
+                catch (Exception)
+                {
+                    Info.LastFetchStatus = LastFetchStatus.Failure;
+                    Info.LastFetchFailureReason = FetchFailureReason.Error;
+                }
+            });
         }
 
-        /// <summary>Nothing was fetched, so there is nothing to activate.</summary>
-        public static bool ActivateFetched() { return false; }
+        /// <summary>Makes the fetched values the active ones; false when nothing was fetched.</summary>
+        public static bool ActivateFetched()
+        {
+            if (s_fetched == null) return false;
+            foreach (var pair in s_fetched) s_active[pair.Key] = pair.Value;
+            s_fetched = null;
+            return true;
+        }
     }
 }

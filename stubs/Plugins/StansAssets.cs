@@ -80,10 +80,10 @@ public class GP_GCM_RegistrationResult : GooglePlayResult
     public GP_GCM_RegistrationResult(bool succeeded, string message, string deviceId = null) : base(succeeded, message) { RegistrationDeviceId = deviceId; }
 }
 
-/// <summary>Google Play sign-in: no account on this machine, so the player stays disconnected.</summary>
+/// <summary>Google Play sign-in: no account on this machine, so the player stays disconnected (a host or test may set State, as a player signed in on the device).</summary>
 public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnection>
 {
-    public static GPConnectionState State { get; private set; } = GPConnectionState.STATE_DISCONNECTED;
+    public static GPConnectionState State { get; set; } = GPConnectionState.STATE_DISCONNECTED;
     public bool IsConnected { get { return State == GPConnectionState.STATE_CONNECTED; } }
 
     public void Connect() { Debug.Log("[GooglePlay] sign-in unavailable: not connected"); }
@@ -99,6 +99,9 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
     /// <summary>Null while no player is signed in.</summary>
     public GooglePlayerTemplate player;
 
+    /// <summary>The device's Google accounts: none here.</summary>
+    public List<string> DeviceAccounts { get; } = new List<string>();
+
     public void SendGiftRequest(GPGameRequestType type, int requestLifetimeDays, Texture2D icon, string description, string playload)
     {
         Debug.Log("[GooglePlay] game request not sent: not connected");
@@ -107,10 +110,13 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
     public void ShowRequestsAccepDialog() { Debug.Log("[GooglePlay] requests dialog unavailable: not connected"); }
 }
 
-/// <summary>Saved games: every request answers with a failed result, as without a signed-in player.</summary>
+/// <summary>Saved games: while signed in, snapshots are files in the data folder's GooglePlaySaves; without a signed-in player every request fails.</summary>
 public class GooglePlaySavedGamesManager : SA.Common.Pattern.Singleton<GooglePlaySavedGamesManager>
 {
     const string NotConnected = "Google Play not connected";
+
+    static bool Connected { get { return GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED; } }
+    static string Folder { get { return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.persistentDataPath, "GooglePlaySaves")).FullName; } }
 
     public static event Action<GP_SpanshotLoadResult> ActionGameSaveResult = delegate { };
     public static event Action<GP_SpanshotLoadResult> ActionGameSaveLoaded = delegate { };
@@ -122,12 +128,34 @@ public class GooglePlaySavedGamesManager : SA.Common.Pattern.Singleton<GooglePla
 
     public void CreateNewSnapshot(string name, string description, Texture2D coverImage, byte[] data, long playedTime)
     {
-        ActionGameSaveResult(new GP_SpanshotLoadResult(false, NotConnected));
+        if (!Connected) { ActionGameSaveResult(new GP_SpanshotLoadResult(false, NotConnected)); return; }
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(Folder, name), data);
+        ActionGameSaveResult(new GP_SpanshotLoadResult(true, "Saved", Snapshot(name)));
     }
 
-    public void LoadSpanshotByName(string name) { ActionGameSaveLoaded(new GP_SpanshotLoadResult(false, NotConnected)); }
+    public void LoadSpanshotByName(string name)
+    {
+        if (!Connected) ActionGameSaveLoaded(new GP_SpanshotLoadResult(false, NotConnected));
+        else if (!System.IO.File.Exists(System.IO.Path.Combine(Folder, name))) ActionGameSaveLoaded(new GP_SpanshotLoadResult(false, "No saved game " + name));
+        else ActionGameSaveLoaded(new GP_SpanshotLoadResult(true, "Loaded", Snapshot(name)));
+    }
 
-    public void LoadAvailableSavedGames() { ActionAvailableGameSavesLoaded(new GooglePlayResult(false, NotConnected)); }
+    public void LoadAvailableSavedGames()
+    {
+        if (!Connected) { ActionAvailableGameSavesLoaded(new GooglePlayResult(false, NotConnected)); return; }
+        AvailableGameSaves = new List<GP_SnapshotMeta>();
+        foreach (var file in System.IO.Directory.GetFiles(Folder)) AvailableGameSaves.Add(Snapshot(System.IO.Path.GetFileName(file)).meta);
+        ActionAvailableGameSavesLoaded(new GooglePlayResult(true, "Loaded"));
+    }
+
+    static GP_Snapshot Snapshot(string name)
+    {
+        var path = System.IO.Path.Combine(Folder, name);
+        var snapshot = new GP_Snapshot { bytes = System.IO.File.ReadAllBytes(path) };
+        snapshot.meta.Title = name;
+        snapshot.meta.LastModifiedTimestamp = new DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds();
+        return snapshot;
+    }
 }
 
 /// <summary>Push registration fails (no Google services here); no message arrives, so the last message stays empty unless a test stores one.</summary>
@@ -209,6 +237,7 @@ public class UM_BillingConnectionResult
 
 public class UM_InAppProduct
 {
+    public string id;
     public string Description, DisplayName, LocalizedPrice;
     public Texture2D Texture;
 }
@@ -232,6 +261,8 @@ public static class UM_InAppPurchaseManager
 {
     public static UM_BillingClient Client { get; } = new UM_BillingClient();
 
-    /// <summary>No product list is ever loaded: every SKU is unknown.</summary>
-    public static UM_InAppProduct GetProductById(string id) { return null; }
+    /// <summary>The products of the plugin's settings: none here unless a host or test adds them.</summary>
+    public static List<UM_InAppProduct> InAppProducts { get; } = new List<UM_InAppProduct>();
+
+    public static UM_InAppProduct GetProductById(string id) { return InAppProducts.Find(p => p.id == id); }
 }

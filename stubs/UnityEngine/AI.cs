@@ -55,7 +55,7 @@ namespace UnityEngine.AI
             if (!hasPath || isStopped) return;
             Vector3 to = destination - transform.position;
             float dist = to.magnitude, step = Mathf.Min(speed * Time.deltaTime, dist - stoppingDistance);
-            if (dist < 1e-4f) { hasPath = false; return; }
+            if (dist < 1e-4f || dist <= stoppingDistance + 1e-4f) { hasPath = false; return; }   // arrived: no path left
             if (step <= 0f) return;
             transform.position += to / dist * step;
             velocity = Time.deltaTime > 0f ? to / dist * step / Time.deltaTime : Vector3.zero;

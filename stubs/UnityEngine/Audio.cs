@@ -13,4 +13,9 @@ namespace UnityEngine
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
     }
+
+    public static class AudioListener
+    {
+        public static float volume { get; set; } = 1f;
+    }
 }

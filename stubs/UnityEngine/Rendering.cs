@@ -54,6 +54,7 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
     }
 
     public class Renderer : Component
@@ -96,6 +97,7 @@ namespace UnityEngine
 
         public static Shader Find(string name) { if (!s_shaders.TryGetValue(name, out var s)) s_shaders[name] = s = new Shader { name = name }; return s; }
         public static int PropertyToID(string name) { if (!s_ids.TryGetValue(name, out int id)) s_ids[name] = id = s_ids.Count + 1; return id; }
+        public static int globalMaximumLOD { get; set; } = int.MaxValue;
         public static void SetGlobalFloat(string name, float value) => s_globals[PropertyToID(name)] = value;
         public static void SetGlobalFloat(int nameID, float value) => s_globals[nameID] = value;
         public static void SetGlobalColor(string name, Color value) => s_globals[PropertyToID(name)] = value;
@@ -254,6 +256,13 @@ namespace UnityEngine
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; } = true;
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+    }
+
+    public static class QualitySettings
+    {
+        static int s_level;
+        public static void SetQualityLevel(int index) => s_level = index;
+        public static int GetQualityLevel() => s_level;
     }
 
     public static class SystemInfo

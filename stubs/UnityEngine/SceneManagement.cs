@@ -94,7 +94,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
-            if (!s_build.Contains(sceneName)) return null;
+            if (!s_build.Contains(sceneName) && !AssetBundle.HoldsScene(sceneName)) return null;
             var op = new AsyncOperation { m_progress = 0.9f };
             s_pending.Add(new KeyValuePair<AsyncOperation, System.Action>(op, () => Load(sceneName, mode)));
             return op;
@@ -150,6 +150,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             s_scenes.Clear(); s_all.Clear(); s_pending.Clear(); s_active = s_dontDestroy = null;
+            AssetBundle.Reset();
         }
     }
 }

@@ -22,6 +22,7 @@ namespace GALMEZA.Game
         {
             this.gameObject.SetActive(state);
             OnActivate(state);
+            if (state) GameSignals.Events?.ReportEvent(EventConstants.UI.OPEN_MENU, Name.ToString());
         }
 
         public virtual void Initialize()

@@ -204,8 +204,8 @@ namespace GALMEZA.Patterns
 		public static bool CheckInternetConnection ()
 		{
 			// A synchronous request that blocks the calling thread until a response arrives or an
-			// exception is thrown.
-			var request = (HttpWebRequest)WebRequest.Create("http://www.google.com");
+			// exception is thrown. The environment variable GAME_INTERNET_CHECK_URL points it elsewhere.
+			var request = (HttpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("GAME_INTERNET_CHECK_URL") ?? "http://www.google.com");
 
 			try
 			{

@@ -229,7 +229,7 @@ namespace GALMEZA.Patterns
             return false;
         }
 
-        public void MoveDependencies(BuildObject buildData, Vector3 buildDataMatrixPosition, Matrix<BuildObject> matrix)
+        public void MoveDependencies(BuildObject buildData, Vector3 buildDataMatrixPosition, Matrix<BuildObject> matrix, HashSet<BuildObject> visited = null)
         {
             if (buildData == null)
             {
@@ -243,11 +243,30 @@ namespace GALMEZA.Patterns
             if (matrix == null)
             {
                 Debug.Log("FindMatrixById" + buildData.MatrixId);
+                return;
+            }
+            if (visited == null)
+            {
+                visited = new HashSet<BuildObject>();
+            }
+            if (!visited.Add(buildData))
+            {
+                return;
             }
 
-            DropDownElement(matrix, buildData, buildDataMatrixPosition);
+            // a deleted element is no longer in the matrix: only its dependencies move
+            if (matrix.Elements.GetElement(buildDataMatrixPosition) == buildData)
+            {
+                DropDownElement(matrix, buildData, buildDataMatrixPosition);
+            }
 
-            foreach (var carcassDot in Singleton<BuildController>.Instance.CarcassData.Dots)
+            BuildData carcassOwner = buildData as BuildData;
+            if (carcassOwner == null || carcassOwner.CarcassAsset == null)
+            {
+                return;
+            }
+
+            foreach (var carcassDot in carcassOwner.CarcassAsset.Dots)
             {
                 var pos = buildDataMatrixPosition + carcassDot.MatrixLocalDelta;
                 BuildObject bo = matrix.Elements.GetElement(pos);
@@ -263,7 +282,7 @@ namespace GALMEZA.Patterns
                 Debug.Log("Droped Down " + bo + DropDownElement(matrix, bo, pos));
             }
 
-            foreach (var carcassDot in Singleton<BuildController>.Instance.CarcassData.Dots)
+            foreach (var carcassDot in carcassOwner.CarcassAsset.Dots)
             {
                 var pos = buildDataMatrixPosition + carcassDot.MatrixLocalDelta;
                 BuildObject bo = matrix.Elements.GetElement(pos);
@@ -278,7 +297,7 @@ namespace GALMEZA.Patterns
                     continue;
                 }
 
-                MoveDependencies(bod, buildDataMatrixPosition + carcassDot.MatrixLocalDelta, matrix);
+                MoveDependencies(bod, buildDataMatrixPosition + carcassDot.MatrixLocalDelta, matrix, visited);
             }
         }
 
@@ -518,8 +537,7 @@ namespace GALMEZA.Patterns
 
         public static void Save(List<MatrixData> data, MatrixPivot[] pivots)
         {
-            if (data.Count > 0) GameDataBase.Rewrite(data);
-            else Debug.LogError("[SaveLoadMatrix] Try to save NULL");
+            GameDataBase.Rewrite(data);
             if (pivots.Length > 0) GameDataBase.Rewrite(pivots);
             else Debug.LogError("[SaveLoadMatrix] Try to save NULL");
         }

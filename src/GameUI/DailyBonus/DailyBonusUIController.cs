@@ -34,6 +34,8 @@ namespace GameUI.DailyBonus {
 
 			// Close stays hidden until Btn_recieve shows it again after a claim.
 			_buttonClose.SetActive(false);
+			// Claim shows only while a day can be taken, so one day is granted once.
+			_buttonTake.SetActive(DailyBonusData.IsAvailable);
 
 			GoogleAnalyticsService.SendEvent("DailyBonus", "Day", DailyBonusData.CurrentDay, 0);
 			for (int i = 0; i < _views.Length; i++) {

@@ -44,7 +44,7 @@ namespace Core.QuestSystem.Observers
             {
                 itemCount += item.Count;
             }
-            state = Mathf.Clamp(state + itemCount, 0, _targetCount);
+            state = Mathf.Clamp(itemCount, 0, _targetCount);
             WritePair(key, state.ToString());
             WriteProgress($"{state}/{_targetCount}");
             WriteProgressPercent((float)state / _targetCount);

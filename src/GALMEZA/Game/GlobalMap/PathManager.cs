@@ -94,6 +94,7 @@ namespace GALMEZA.Game.GlobalMap
                 Destination = info,
                 Path = SingletonMonoBehaviour<BoatManager>.Instance.BoatController._agent.path.corners
             };
+            Save();
 
             Debug.Log("[PathManager] -> SetActive.");
             _timeContoller.SetActive(SingletonMonoBehaviour<BoatManager>.Instance.BoatController._agent);
@@ -140,6 +141,7 @@ namespace GALMEZA.Game.GlobalMap
             public float RemainDistance;
             public bool Passive;
             public Vector3[] Path;
+            [System.Xml.Serialization.XmlIgnore]
             public IslandInfo Destination;
         }        
     }

@@ -20,7 +20,7 @@ namespace GALMEZA.Game.Interact
         public GameObject iconPrefab;
 
         private List<DropBase> itemsToAdd = new List<DropBase>();
-        private static bool interactionStarted = false;
+        private static bool interactionStarted = true;
         private static IEnumerator pickup;
 
         public Material GetMaterial(IconPath icon)

@@ -19,7 +19,7 @@ namespace GALMEZA.Game.SaveLoadModule {
         static BinSaveToFile _savedKeys;
         private static int _globalSaveId = 99; //Global DEFAULT saveId slot
 
-        public bool isDestroyOnSave = true;
+        public bool isDestroyOnSave = false;
 
         public Dictionary<int, BuildObject> objects = new Dictionary<int, BuildObject>();
         public String[] tirs = {"Cane", "Wooden", "Stone"};
@@ -45,9 +45,7 @@ namespace GALMEZA.Game.SaveLoadModule {
                 }
             }
 
-            if (objHash.Count > 0) {
-                locationKeys.WriteAll(objHash);
-            }
+            locationKeys.WriteAll(objHash);
             
             Debug.Log(objHash.Count+"[SaveController] ->SaveLocation Path : " + LoadPath + locationFileName + saveID);
         }

@@ -295,7 +295,7 @@ namespace GALMEZA.Reusable.SceneLoader
 
 		public IEnumerator LoadLevelFromBundle( string sceneName, LoadSceneMode mode )
 		{
-			yield return BundlesLoader.Instance.LoadSceneAnync( bunldeName, sceneName, mode );
+			yield return BundlesLoader.Instance.LoadSceneAnync( sceneName, bunldeName, mode );
 		}
 
 		/// <summary>

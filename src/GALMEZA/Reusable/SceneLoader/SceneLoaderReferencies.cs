@@ -32,12 +32,10 @@ namespace GALMEZA.Reusable.SceneLoader
             // and companions trigger no further loads unless they are listed as base scenes.
             var loader = SceneReferencies.FirstOrDefault( x => x.BaseScene == scene.name );
 
+            // SceneLoader.Loading waits until the loader's own scene has brought SceneLoader.Instance.
             if(loader != null)
             {
-                foreach (var referencedScene in loader.ReferecedScenes)
-                {
-                    SceneLoader.Instance.LoadSceneAsync(referencedScene, LoadSceneMode.Additive);
-                }
+                StartCoroutine(SceneLoader.Loading(loader.ReferecedScenes));
             }
         }
     }

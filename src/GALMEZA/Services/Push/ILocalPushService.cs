@@ -3,7 +3,7 @@ using System;
 
 namespace GALMEZA.Services.Push
 {
-    public interface ILocalPushService
+    public interface ILocalPushService : IDisposable
     {
         void CreatePush(string title, string message, DateTime fireTime);
         void CancelAllNotifications();

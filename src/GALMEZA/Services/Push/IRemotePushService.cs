@@ -1,7 +1,9 @@
 // Missing type: polls for remote push messages.
+using System;
+
 namespace GALMEZA.Services.Push
 {
-    public interface IRemotePushService
+    public interface IRemotePushService : IDisposable
     {
         void LoadMessage();
     }

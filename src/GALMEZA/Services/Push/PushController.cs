@@ -1,8 +1,9 @@
 /*
- * Single entry point for push notifications. Local pushes go to an AndroidPushService created in
- * OnAwake. Remote messages are polled every five seconds from a GCMRemote that is built on first
- * use. Batches that GCMRemote hands back are rebroadcast through the static
- * OnRemoteMessageRecievedEvent, which listeners subscribe to.
+ * Single entry point for push notifications. Local pushes go to an AndroidPushService (LocalDummy
+ * off Android) created in OnAwake. Remote messages are polled every five seconds from a GCMRemote
+ * that is built on first use. Batches that GCMRemote hands back are rebroadcast through the static
+ * OnRemoteMessageRecievedEvent, which listeners subscribe to. Both services are disposed with the
+ * controller.
  */
 using System;
 using System.Collections.Generic;
@@ -50,10 +51,17 @@ namespace GALMEZA.Services.Push
         protected override void OnAwake()
         {
             base.OnAwake();
-            _localBehavior = new AndroidPushService();
+            _localBehavior = Application.platform == RuntimePlatform.Android ? (ILocalPushService)new AndroidPushService() : new LocalDummy();
             // Polling starts at once and repeats every 5 seconds. It is invoked by method name, so
             // renaming UpdateRemoteMessages stops polling without an error.
             InvokeRepeating("UpdateRemoteMessages", 0, 5f);
+        }
+
+        protected override void OnReleaseResource()
+        {
+            _localBehavior.Dispose();
+            if (remoteBehavior != null)
+                remoteBehavior.Dispose();
         }
 
         public void CreatePush(string title, string msg, DateTime fireTime)

@@ -52,7 +52,8 @@ namespace GALMEZA.Plugins.Advertise.Appodeal
             if(_avalible.Contains(AdvertiseTypes.REWARDED_VIDEO))
             {
                 // Added before RequestAds runs, so the reward callback already exists when the
-                // request checks for it.
+                // request checks for it; removed first, so repeated presses queue it once.
+                RewardedAdListener.OnRewardSuccess -= RewardsList[(int)_reward];
                 RewardedAdListener.OnRewardSuccess += RewardsList[(int)_reward];
             }
 

@@ -119,7 +119,12 @@ namespace GALMEZA.Plugins.Advertise.Appodeal
         private void Initialize()
         {
             if (IsAdsDisabled)
+            {
+                // Rewarded videos still pass RequestAds with ads off, so they keep Appodeal and their listener.
+                Appodeal.initialize(appKey, (int)AppodealAdType.RewardedVideo);
+                ListenerByType((int)AppodealAdType.RewardedVideo).Init(true);
                 return;
+            }
             Appodeal.disableNetwork("inmobi");
             Appodeal.disableNetwork("vungle");
             Appodeal.initialize(appKey, _avalibleTypes);

@@ -1,6 +1,6 @@
 /*
  * Receives remote push batches from PushController and passes each message to its handlers; Start
- * adds a single GoldHandler. Start also hooks the Firebase token and message events, which are
+ * adds a single GoldHandler and shows the daily bonus when a day can be taken. Start also hooks the Firebase token and message events, which are
  * only logged here. Within one batch the gold handler acts at most once: after it handles a
  * message, it is skipped for the rest of that batch.
  */
@@ -43,6 +43,7 @@ namespace GALMEZA.Services.Push.Additional
             FirebaseMessaging.MessageReceived += OnMessageReceived;
             _handlers.Add(new GoldHandler());
             PushController.OnRemoteMessageRecievedEvent += OnRemoteMessagesRecievedEventHandler;
+            DailyBonusData.Show();
         }
 
         void OnDisable()

@@ -91,7 +91,7 @@ namespace GALMEZA.Services.Push.Behaviors
             GoogleCloudMessageService.ActionCouldMessageLoaded -= OnMessageLoaded;
             GoogleCloudMessageService.ActionGCMPushReceived -= OnPushRecieved;
             GoogleCloudMessageService.ActionGCMPushLaunched -= OnPushRecieved;
-            GoogleCloudMessageService.ActionGCMPushLaunched -= OnPushRecieved;
+            GoogleCloudMessageService.ActionCMDRegistrationResult -= OnRegistrationResult;
         }
 
         /// <summary>

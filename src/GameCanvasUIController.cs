@@ -1,0 +1,21 @@
+// Missing type: the gameplay canvas, holding the HUD and the player's controls (joystick, touch pad, attack
+// and use buttons). It is the panel shown for GAME_CANVAS and for Gameplay.
+using GALMEZA.Game;
+using Game.UI;
+using UnityEngine;
+
+public class GameCanvasUIController : UIController
+{
+    public GameObject Hud;
+    public PlayerControllsUIController UserControlls;
+
+    public override ControllerNames Name
+    {
+        get { return ControllerNames.GAME_CANVAS; }
+    }
+
+    public override void SetActive(ControllerNames name)
+    {
+        SetActive(name == Name || name == ControllerNames.Gameplay);
+    }
+}

@@ -1,0 +1,37 @@
+// Missing type: the shop tab of the player canvas. Its content is one scrolled list of sections (the crystal
+// offers, the gold offers of the store...), each under a header; opening a shop scrolls to its section.
+using GALMEZA.Game;
+using UnityEngine;
+
+namespace GameUI.Shop
+{
+    public class GameShopUIController : UIController
+    {
+        // The header of the gold (in-app) section.
+        public RectTransform CoinsContentView;
+        // The section headers by index (3: the crystal offers).
+        [SerializeField]
+        private RectTransform[] _headers = new RectTransform[0];
+        // The scrolled content that holds the sections.
+        [SerializeField]
+        private RectTransform _content;
+
+        public void CreateSlots(int section)
+        {
+            if (section >= 0 && section < _headers.Length) ScrollToHeader(_headers[section]);
+        }
+
+        public void CreateShopSlots()
+        {
+            ScrollToHeader(CoinsContentView);
+        }
+
+        public void ScrollToHeader(RectTransform header)
+        {
+            if (!header || !_content) return;
+            var position = _content.localPosition;
+            position.y = -header.localPosition.y;
+            _content.localPosition = position;
+        }
+    }
+}

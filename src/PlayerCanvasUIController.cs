@@ -1,0 +1,17 @@
+// Missing type: the player menu canvas; its UIControllers are the tabs (inventory first, craft, shop...).
+// It is the panel shown for PLAYER_CANVAS and for Inventory.
+using GALMEZA.Game;
+using Game.UI;
+
+public class PlayerCanvasUIController : UIControllerParent
+{
+    public override ControllerNames Name
+    {
+        get { return ControllerNames.PLAYER_CANVAS; }
+    }
+
+    public override void SetActive(ControllerNames name)
+    {
+        SetActive(name == Name || name == ControllerNames.Inventory);
+    }
+}
