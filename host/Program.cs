@@ -1,0 +1,40 @@
+// The start: plays the Unity player's part. Sets the data folder, loads the game scene (built in code by GameScenes),
+// runs the player loop a frame at a time for the frames or game seconds its arguments give, then leaves as the player does.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int frames = 0;
+            float seconds = 180f;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
+                else if (args[i] == "--seconds") seconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+                else { Console.Error.WriteLine("usage: host [--frames N | --seconds S]"); return 2; }
+            }
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
+                Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(AppContext.BaseDirectory, "data"));
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Debug.Log("[Host] data folder: " + Application.persistentDataPath);
+
+            GameScenes.Load();
+            if (frames <= 0) frames = Mathf.CeilToInt(seconds / Engine.FrameTime);
+            for (int i = 0; i < frames; i++)
+            {
+                Finger.Touch();
+                Engine.Frame();
+            }
+
+            Debug.Log("[Host] leaving after " + Time.frameCount + " frames, " + Time.time.ToString("F1") + " s of game time");
+            Engine.Pause(true);
+            Engine.Quit();
+            return 0;
+        }
+    }
+}
