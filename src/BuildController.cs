@@ -50,15 +50,16 @@ public class BuildController : Singleton<BuildController>
     {
         TurnOff();
 
-        var prefab = Resources.Load<GameObject>("BuildPrimitives/" + DataBaseManager.GetResourcesPath(record.Name));
+        string name = DataBaseManager.IdToName(record.Id);
+        var prefab = name == null ? null : Resources.Load<GameObject>("BuildPrimitives/" + DataBaseManager.GetResourcesPath(name));
         if (prefab == null || prefab.GetComponent<BuildObject>() == null)
         {
-            Debug.LogError("[BuildController] Construction not found: " + record.Name);
+            Debug.LogError("[BuildController] Construction not found: " + record.Id);
             return;
         }
 
         var go = Instantiate(prefab);
-        go.name = record.Name;
+        go.name = name;
         go.SetActive(true);
         _record = record;
         _rotation = Quaternion.identity;
@@ -136,6 +137,7 @@ public class BuildController : Singleton<BuildController>
         if (_dot != null || piece is BuildData)
             MatrixManager.Instance.NewElement(_placing == null ? null : _placing.RootBuildData, piece, _dot);
         piece.Place(piece.InstanceSave, true);
+        GameSignals.Player?.Fire(EventConstants.Player.PLACE_ITEM, _record.Id.ToString());
 
         _record.Count--;
         if (_record.Count <= 0)

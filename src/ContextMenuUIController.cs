@@ -179,6 +179,7 @@ public class ContextMenuUIController : Singleton<ContextMenuUIController>
 
                 if (OnUseFinished != null)
                     OnUseFinished(record);
+                GameSignals.Inventory?.Fire(EventConstants.Inventory.USE_ITEM, record.Id.ToString(), "1");
 
                 DisableAndClear();
             });
@@ -244,6 +245,7 @@ public class ContextMenuUIController : Singleton<ContextMenuUIController>
 
                 if (OnUseFinished != null)
                     OnUseFinished(record);
+                GameSignals.Inventory?.Fire(EventConstants.Inventory.USE_ITEM, record.Id.ToString(), "1");
             });
         }
         else

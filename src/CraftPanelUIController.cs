@@ -35,6 +35,14 @@ public class CraftPanelUIController : MonoBehaviour
     public CraftRecord[] Records { get; private set; }
     public CraftPivot[] Results { get; private set; }
 
+    void OnEnable()
+    {
+        // the tab opened by the player (not at a workbench): the hand recipes, and a hand craft kept from the last session
+        var manager = Singleton<CraftManager>.Instance;
+        if (manager.ActiveWorkbenchData == null)
+            manager.ActiveWorkbench = null;
+    }
+
     public void SetState(CraftStates state)
     {
         State = state;

@@ -54,7 +54,7 @@ public class FarmInteractable : InteractableBase
                     FarmUIController.OnItemMoved -= _activeFarm.InitializeFarm;
                 }
             }
-            if (value != null)
+            if (value != null && value != _activeFarm)
             {
                 Debug.Log("Farm Subscribe");
                 FarmUIController.OnItemMoved += value.InitializeFarm;
@@ -127,6 +127,7 @@ public class FarmInteractable : InteractableBase
             _canvas.Init(Camera.main);
         }
 
+        PlayerStats.OnPlayerUpdate -= UpdateProgress;
         PlayerStats.OnPlayerUpdate += UpdateProgress;
         GoogleAnalyticsService.SendEvent("Farm", "Initialize");
         _canvas.gameObject.SetActive(true);
@@ -156,7 +157,7 @@ public class FarmInteractable : InteractableBase
         {
             if (_growTime == default(DateTime))
             {
-                _growTime = DateTime.Parse(SaveController.GetKey<string>(FARM_KEY + _instanceSave.HandlerId, SaveController.GlobalSaveId));
+                _growTime = DateTime.Parse(SaveController.GetKey<string>(FARM_KEY + InstanceSave.HandlerId, SaveController.GlobalSaveId));
             }
             return _growTime;
         }

@@ -46,6 +46,7 @@ public class PlayerLevelManager : SingletonMonoBehaviour<PlayerLevelManager>
                 GoogleAnalyticsService.SendEvent("Player", "LevelUp", (int)lvl, 0);
                 if (OnPlayerLevelUp != null)
                     OnPlayerLevelUp((int)lvl);
+                GameSignals.Player?.Fire(EventConstants.Player.GET_LEVEL, ((int)lvl).ToString());
             }
             if (OnAddExperience != null)
                 OnAddExperience(CurrentLevel);
@@ -78,6 +79,7 @@ public class PlayerLevelManager : SingletonMonoBehaviour<PlayerLevelManager>
         SaveLoadModule.SaveController.OnLoad += Deserialize;
         CraftManager.OnTakeItem += () => { };
         DataBaseManager.OnGetDrop += OnGetDrop;
+        Game.Fishing.FishingSystem.OnFishingFinished += FishingSucseed;
 
     }
     private void OnDisable()
@@ -86,6 +88,7 @@ public class PlayerLevelManager : SingletonMonoBehaviour<PlayerLevelManager>
         SaveLoadModule.SaveController.OnLoad -= Deserialize;
 
         DataBaseManager.OnGetDrop -= OnGetDrop;
+        Game.Fishing.FishingSystem.OnFishingFinished -= FishingSucseed;
     }
 
     private void OnGetDrop(List<InventoryRecord> list)

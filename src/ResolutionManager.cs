@@ -83,7 +83,7 @@ public class ResolutionManager : SingletonMonoBehaviour<ResolutionManager>
 	{
 		slider.maxValue = _width.MaxValue;
 		slider.minValue = _width.MinValue;
-		_width.Percents = slider.value;
+		_width.CurrentValue = slider.value;
 
 		UpdateResolution();
 	}

@@ -75,14 +75,13 @@ public class TimeManager : MonoBehaviour
 
     public static DateTime GetFirstLaunchTime()
     {
-        // When no time is stored, the current time is returned, and saved once the clock is known,
-        // so every later call returns that same moment.
+        // When no time is stored, the current time is saved and returned, so every later call
+        // returns that same moment.
         if (PlayerPrefs.HasKey (FIRST_LAUNCH_KEY))  
             return DateTime.Parse (PlayerPrefs.GetString (FIRST_LAUNCH_KEY));
         else
         {
-            if (IsInited)
-                PlayerPrefs.SetString(FIRST_LAUNCH_KEY, CurrentDateTime.ToString());
+            PlayerPrefs.SetString(FIRST_LAUNCH_KEY, CurrentDateTime.ToString());
             Debug.LogError ("!HasKey(FIRST_LAUNCH_KEY)");
             return CurrentDateTime;
         }

@@ -151,6 +151,7 @@ public class UltimateDataService
         if (CreateTables.Contains(typeof(T)))
         {
             _connection.CreateTable<T>();
+            CreateTables.Remove(typeof(T));
         }
         else
         {
@@ -244,7 +245,7 @@ public class UltimateDataService
 
     public void RemoveRecord<T>(T obj) where T : new()
     {
-        var cachedTable = _chachedTables.FirstOrDefault(x => (x.Key == typeof(T))).Value as List<T>;
+        var cachedTable = _chachedTables[typeof(T)] as List<T>;
         var deletedTableList = _deleteTable.FirstOrDefault(x => (x.Key == typeof(T))).Value as List<T>;
 
         if (deletedTableList == null)

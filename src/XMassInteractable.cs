@@ -211,7 +211,7 @@ public class XMassInteractable : GALMEZA.Game.Interact.InteractableBase
         get
         {
             if (_growTime == default(DateTime))
-                _growTime = DateTime.Parse(SaveController.GetKey<string>(XMAS_KEY + _instanceSave.HandlerId, SaveController.GlobalSaveId));
+                _growTime = DateTime.Parse(SaveController.GetKey<string>(XMAS_KEY + InstanceSave.HandlerId, SaveController.GlobalSaveId));
             return _growTime;
         }
         set

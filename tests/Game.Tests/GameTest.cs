@@ -19,6 +19,17 @@ namespace Game.Tests
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
             Engine.Reset();
+            // The game keeps its save slot, database connections and armour bonus in statics: each test starts them as a new process does.
+            DataBaseManager.DropGamaDataCache();
+            typeof(DataBaseManager).GetField("_balanceDataBase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            DataBaseManager.InventoryBonusSlots = 0;
+            GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId = 99;
+            TimeManager.IsInited = false;
+            TimeManager.setTime = 0f;
+            Engine.FrameTime = 1f / 60f;
+            foreach (var t in typeof(ShopManager).Assembly.GetTypes())   // an auto-singleton destroyed by a former test is created again
+                if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(AutoSingletonMonoBehaviour<>))
+                    t.BaseType.GetField("_isDestroyed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
         public virtual void Dispose()

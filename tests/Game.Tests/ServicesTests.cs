@@ -4,10 +4,20 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using AppodealAds.Unity.Api;
 using GALMEZA.Plugins.Advertise.Appodeal;
+using GALMEZA.Game.SaveLoadModule;
 using GALMEZA.Plugins.Splunk;
+using GALMEZA.Services.DailyBonus;
+using GALMEZA.Services.Push.Additional;
+using GALMEZA.StoreSale;
+using GALMEZA.StoreSale.UI;
+using GameUI.DailyBonus;
+using GameUI.RateUs;
 using GALMEZA.Services.Push;
 using GALMEZA.Services.Push.Behaviors;
 using GALMEZA.Services.Push.Data;
@@ -29,6 +39,8 @@ namespace Game.Tests
         public override void Dispose()
         {
             Application.logMessageReceived -= OnLog;
+            foreach (var server in _servers) server.Dispose();
+            TimeManager.TimeServerUrl = "http://www.microsoft.com";
             base.Dispose();
         }
 
@@ -235,6 +247,345 @@ namespace Game.Tests
             slot.DoAsk = false;
             slot.AskConfirm();
             Assert.Equal("NO_ADS", bought);
+        }
+
+        // ---- a web server on loopback, the game clock, private serialized fields ----
+
+        /// <summary>Answers each path from Files (404 otherwise), with its own Date header.</summary>
+        sealed class Server : IDisposable
+        {
+            readonly HttpListener _http = new HttpListener();
+            public readonly string Url;
+            public readonly ConcurrentDictionary<string, string> Files = new ConcurrentDictionary<string, string>();
+            public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+            public readonly DateTime Date = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+
+            public Server()
+            {
+                var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+                free.Stop();
+                _http.Prefixes.Add(Url);
+                _http.Start();
+                new Thread(() => { try { while (true) Answer(_http.GetContext()); } catch (Exception) { } }) { IsBackground = true }.Start();
+            }
+
+            void Answer(HttpListenerContext c)
+            {
+                var path = c.Request.Url.AbsolutePath.TrimStart('/');
+                Requests.Enqueue(path);
+                c.Response.Headers["Date"] = Date.ToString("r");
+                if (Files.TryGetValue(path, out var body)) c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
+                else c.Response.StatusCode = 404;
+                c.Response.Close();
+            }
+
+            public void Dispose() { _http.Close(); }
+        }
+
+        readonly List<Server> _servers = new List<Server>();
+
+        Server Serve() { var s = new Server(); _servers.Add(s); return s; }
+
+        Server StartClock()
+        {
+            var server = Serve();
+            server.Files[""] = "home page";
+            TimeManager.TimeServerUrl = server.Url;
+            new GameObject("Time").AddComponent<TimeManager>();
+            Engine.Frame(3);
+            return server;
+        }
+
+        static T Set<T>(T target, string field, object value)
+        {
+            var t = target.GetType();
+            while (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) t = t.BaseType;
+            t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+            return target;
+        }
+
+        static T Add<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+
+        static void Restart() { Engine.Quit(); Engine.Reset(); }
+
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+
+        [Fact]
+        public void GameClockTakesTheServerDateAndKeepsTimeWithoutIt()
+        {
+            var server = StartClock();
+            var date = server.Date.ToLocalTime();
+            Assert.True(TimeManager.IsInited);
+            Assert.InRange((TimeManager.CurrentDateTime - date).TotalSeconds, 0, 1);
+            Assert.Equal(date, TimeManager.GetFirstLaunchTime());
+            Engine.RunFor(60);
+            Assert.InRange((TimeManager.CurrentDateTime - date).TotalSeconds, 60, 61);
+
+            // The next launch, offline: the clock goes on from the saved time; the first launch stays.
+            Restart();
+            server.Dispose();
+            TimeManager.IsInited = false;
+            TimeManager.setTime = 0f;
+            Add<TimeManager>("Time");
+            Engine.Frame(3);
+            Assert.False(TimeManager.IsInited);
+            Assert.InRange((TimeManager.CurrentDateTime - date).TotalSeconds, 0, 1);
+            Assert.Equal(date, TimeManager.GetFirstLaunchTime());
+        }
+
+        [Fact]
+        public void FirstLaunchSaleWaitsForTheClockThenCountsDownAndEnds()
+        {
+            var text = Add<Text>("Timer");
+            var sale = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
+            Engine.Frame(2);
+            Assert.True(sale.gameObject.activeSelf);
+            Assert.False(PlayerPrefs.HasKey(TimeManager.FIRST_LAUNCH_KEY));
+            StartClock();
+            Assert.StartsWith("23:59:5", text.text);
+
+            PlayerPrefs.SetString(TimeManager.FIRST_LAUNCH_KEY, TimeManager.CurrentDateTime.AddHours(-24).AddSeconds(2).ToString());
+            var ending = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
+            Engine.Frame();
+            Assert.True(ending.gameObject.activeSelf);
+            Engine.RunFor(3);
+            Assert.False(ending.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void RewardedAdPaysOnceEvenWithAdsBoughtOffAndNoAdsHidesAds()
+        {
+            try
+            {
+                ShopManager.Activate(new ShopBalance { ShopKey = "NO_ADS" });
+                var noAds = Add<NoAdsUIDisabler>("NoAdsButton");
+                Engine.Frame();
+                Assert.False(noAds.gameObject.activeSelf);
+
+                Restart();
+                Add<AdvertiseManager>("Ads");
+                Assert.True(AdvertiseManager.IsAdsDisabled);
+                Assert.Equal((int)AppodealAdType.RewardedVideo, Appodeal.InitializedAdTypes);
+                var caller = Set(Set(Add<AdvertiseCaller>("Watch"), "_avalible", new[] { AdvertiseTypes.REWARDED_VIDEO }), "_reward", RewardTypes.Soft);
+                caller.Call();
+                caller.Call();
+                Appodeal.RewardedVideoListener.onRewardedVideoFinished(1, "reward");
+                Assert.Equal(100, Wallet.GetCurrency("SOFT"));
+            }
+            finally { AdvertiseManager.IsAdsDisabled = false; }
+        }
+
+        [Fact]
+        public void PushesMoveTheDailyBonusAndAClaimGrantsItsDayOnce()
+        {
+            SceneManager.AddToBuild(Scenes.DAILY_BONUS);
+            StartClock();
+            Add<RemotePushListener>("Listener");
+            Add<PushController>("Push");
+            Engine.Frame(2);
+            Assert.True(Loaded(Scenes.DAILY_BONUS));   // never taken: day 1 is due
+
+            var ui = new GameObject("DailyBonus");
+            SceneManager.MoveGameObjectToScene(ui, SceneManager.GetSceneByName(Scenes.DAILY_BONUS));
+            GameObject take = new GameObject("Take"), close = new GameObject("Close");
+            var bonus = Set(Set(Set(ui.AddComponent<DailyBonusUIController>(), "_buttonTake", take), "_buttonClose", close), "_views", new DailyBonusContentView[0]);
+            bonus.enabled = false;
+            bonus.enabled = true;
+            Assert.True(take.activeSelf);
+            bonus.Btn_recieve();
+            Assert.Equal(10, Wallet.GetCurrency("SOFT"));   // DAILY_BONUS_1_TIME_CRYSTAL
+            Assert.Equal(1, DailyBonusData.WeekDay);
+            Assert.False(take.activeSelf);
+            Assert.True(close.activeSelf);
+            bonus.Btn_close();
+            Engine.Frame();
+            Assert.False(Loaded(Scenes.DAILY_BONUS));
+
+            GoogleCloudMessageService.Instance.lastMessage = "gcm.notification.body=Hi, you, clr=1, clr=1";   // a comma in the text, a key twice
+            Engine.RunFor(5);
+            Assert.True(DailyBonusData.IsAvailable);
+            Assert.True(Loaded(Scenes.DAILY_BONUS));
+            GoogleCloudMessageService.Instance.lastMessage = "day=1";
+            Engine.RunFor(5);
+            Assert.Equal(2, DailyBonusData.WeekDay);
+        }
+
+        [Fact]
+        public void RateUsShowsAfterItsDelayAndKeepsEachAnswer()
+        {
+            SceneManager.AddToBuild(Scenes.RATE_US);
+            StartClock();
+            Add<RateUsManager>("RateUs");
+            var listener = Add<RateUsUIListener>("RateUsButton");
+            var ui = Add<RateUsUIController>("RateUsWindow");
+            bool ShowAfter(float seconds) { Engine.FrameTime = 10f; Engine.RunFor(seconds); Engine.FrameTime = 1f / 60f; listener.Show(); Engine.Frame(); return Loaded(Scenes.RATE_US); }
+
+            Assert.False(ShowAfter(0));
+            Assert.True(ShowAfter(370));
+            ui.Btn_Later();
+            Assert.False(ShowAfter(0));
+            Assert.Equal((int)RateUsState.Later, PlayerPrefs.GetInt("RateUsWindowState"));
+            Assert.True(ShowAfter(370));
+            ui.Btn_Yes();
+            Assert.Contains("[AndroidNative] rating page: https://play.google.com/store/apps/details?id=" + Application.identifier, _log);
+            Assert.False(ShowAfter(370));
+            Assert.Equal((int)RateUsState.Yes, PlayerPrefs.GetInt("RateUsWindowState"));
+        }
+
+        [Fact]
+        public void CloudSavesASlotAndThePlayersName()
+        {
+            GooglePlayConnection.State = GPConnectionState.STATE_CONNECTED;   // a player signed in on the device
+            try
+            {
+                var cloud = Add<CloudServicesManager>("Cloud");
+                Add<SaveController>("Save");
+                SaveController.WriteKey("DayCycle", 0.25f, 99);
+                SaveController.Instance.SaveAll(99);
+                byte[] slot = null;
+                cloud.LoadData("SaveSlot99", r => slot = r.Snapshot.bytes);
+                Assert.Equal(File.ReadAllBytes(SaveController.LoadPath + "SaveSlot99"), slot);
+                Add<AdminPanelUIContoller>("Admin").CloudLoadData();   // a load with no callback
+
+                var name = Add<PlayerNameManager>("Name");
+                name.InputField = name.gameObject.AddComponent<InputField>();
+                name.InputField.text = "Robinson";
+                name.Check(name.InputField);
+                Restart();
+                Add<CloudServicesManager>("Cloud");
+                name = Add<PlayerNameManager>("Name");
+                name.InputField = name.gameObject.AddComponent<InputField>();
+                Engine.Frame();
+                Assert.Equal("Robinson", name.InputField.text);
+            }
+            finally { GooglePlayConnection.State = GPConnectionState.STATE_DISCONNECTED; }
+        }
+
+        [Fact]
+        public void BalanceDownloadsANewVersionOnceAndRetriesAFailedOne()
+        {
+            var server = Serve();
+            const string dir = "Android/com.example.game/Balance/4/";
+            server.Files[dir + "SaleConfig.txt"] = "{\"Configs\":[]}";
+            BalanceLoader.ServerUrl = server.Url.TrimEnd('/');
+            bool? connected = null;
+            Action<bool> done = c => connected = c;
+            BalanceLoader.OnBalanceLoaded += done;
+            void Run(int version, string file)
+            {
+                server.Files[dir + "BalanceConfig.txt"] = "{\"version\":" + version + ",\"BalanceFiles\":[\"" + file + "\"]}";
+                Restart();
+                var panel = Add<UpdateDataUIController>("UpdateData");
+                Set(Add<BalanceLoader>("Balance"), "_uiController", panel);
+                connected = null;
+                for (var wait = Stopwatch.StartNew(); connected == null && wait.ElapsedMilliseconds < 5000;) Engine.Frame();
+                Assert.True(connected);
+                Assert.False(panel.gameObject.activeSelf);
+            }
+            try
+            {
+                Run(2, "SaleConfig.txt");
+                Run(2, "SaleConfig.txt");
+                Assert.Single(server.Requests, r => r.EndsWith("SaleConfig.txt"));
+                Assert.Equal("{\"Configs\":[]}", File.ReadAllText(Path.Combine(DataPath, "SaleConfig.txt")));
+                Run(3, "Missing.txt");
+                Assert.Equal(2, PlayerPrefs.GetInt(BalanceLoader.DOWNLOADED_CONFIG_VERSION_KEY));
+            }
+            finally { BalanceLoader.OnBalanceLoaded -= done; BalanceLoader.ServerUrl = BalanceLoader.SERVER_PATH; }
+        }
+
+        [Fact]
+        public void RemoteConfigActivatesFetchedValuesAndCachesThem()
+        {
+            var server = Serve();
+            server.Files["config"] = "{\"sale_sku\":\"gold_pack\"}";
+            Firebase.RemoteConfig.FirebaseRemoteConfig.ServerUrl = server.Url + "config";
+            try
+            {
+                var config = Add<FirebaseRemoteConfig>("RemoteConfig");
+                Engine.Frame();
+                for (var wait = Stopwatch.StartNew(); !_log.Contains("[Remote Config] Remote data loaded and ready.") && wait.ElapsedMilliseconds < 5000;) Thread.Sleep(10);
+                Assert.Equal("gold_pack", FirebaseRemoteConfig.GetString("sale_sku"));
+                Assert.Contains(config.SettedPairs, p => p.key == "sale_sku" && p.value == "gold_pack");
+                var cached = GALMEZA.Patterns.Base.XmlSerial.ReadXml<PairArray>(DataPath + FirebaseRemoteConfig.SAVE_PATH);
+                Assert.Contains(cached.pairs, p => p.key == "sale_sku" && p.value == "gold_pack");
+            }
+            finally { Firebase.RemoteConfig.FirebaseRemoteConfig.ServerUrl = null; }
+        }
+
+        [Fact]
+        public void ShopGrantsEachTagShowsNotEnoughDialogsAndUnpaidBillingGrantsNothing()
+        {
+            Add<ShopManager>("Shop");
+            Add<AdvertiseManager>("Ads");
+            var level = Add<PlayerLevelManager>("Level");
+            Engine.Frame();   // Start connects billing: the stand-in is not connected and sells nothing
+            Assert.False(ShopManager.IsConected);
+            Assert.Equal(0, Wallet.GetCurrency("GOLD") + Wallet.GetCurrency("SOFT") + Wallet.GetCurrency("SLOT"));
+
+            void Buy(string key, int id = 0, int count = 0) => ShopManager.Activate(new ShopBalance { ShopKey = key, ItemId = id, ItemCount = count });
+            try
+            {
+                Buy("PACK_BUY_GOLD_500", count: 500);
+                Buy("TIME_CRYSTAL", count: 50);
+                Buy("INVENTORY_SLOT", count: 5);
+                Buy("ADD_ITEM", 14000002, 3);
+                Buy("ADS_CRYSTAL", count: 300);
+                Buy("ADS_CRYSTAL", count: 300);
+                Assert.Equal(new[] { 500, 50, 1 }, new[] { Wallet.GetCurrency("GOLD"), Wallet.GetCurrency("SOFT"), Wallet.GetCurrency("SLOT") });
+                Assert.Equal(3, DataBaseManager.GameDataBase.GetRecord<Game.DataBase.InventoryRecord>(r => r.Id == 14000002).Count);
+                Assert.Contains(_log, l => l.StartsWith("[Analytics] transaction: PACK_BUY_GOLD_500"));
+                Appodeal.RewardedVideoListener.onRewardedVideoLoaded();   // the ad asked for shows when it loads
+                Appodeal.RewardedVideoListener.onRewardedVideoFinished(1, "reward");
+                Assert.Equal(650, Wallet.GetCurrency("SOFT"));
+                Buy("PREM_ACC");
+                Assert.Equal(2f, level.ExperienceRate);
+                Assert.True(AdvertiseManager.IsAdsDisabled);
+            }
+            finally { AdvertiseManager.IsAdsDisabled = false; }
+
+            Add<Game.UI.GameUIManager>("GameUI");
+            var title = Add<Text>("Title");
+            var dialog = Set(Set(Set(Add<ErrorDialog>("ErrorDialog"), "_titleText", title), "_messageText", Add<Text>("Message")), "panel", new GameObject("Panel"));
+            foreach (var button in new[] { "ActionButton", "CloseButton" }) Set(dialog, button, Add<Button>(button).gameObject);
+            ShopManager.SetSoftError();
+            Assert.Equal("You have not enought crystalls!", title.text);
+            ShopManager.SetHardError();
+            Assert.Equal("You have not enought gold!", title.text);
+        }
+
+        [Fact]
+        public void SaleButtonsShowOnlyWhileTheSaleRuns()
+        {
+            StartClock();
+            string Utc(double seconds) => TimeManager.CurrentDateTime.ToUniversalTime().AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss");
+            File.WriteAllText(Path.Combine(DataPath, StoreSaleController.CONFIG_NAME),
+                "{\"Configs\":[{\"SKU\":\"gold_pack\",\"StartTime\":\"" + Utc(-60) + "\",\"EndTime\":\"" + Utc(90) + "\"}]}");
+            Add<StoreSaleController>("Sales");
+            var text = Add<Text>("Timer");
+            var unknown = Set(Add<ShowSaleButton>("SaleButton"), "_timer", text);   // a product the store does not sell
+            UM_InAppPurchaseManager.InAppProducts.Add(new UM_InAppProduct { id = "gold_pack" });
+            try
+            {
+                var button = Set(Add<ShowSaleButton>("SaleButton"), "_timer", text);
+                GlobalGameManager.IsNewGame = false;
+                var root = new GameObject("TimedRoot");
+                Set(Set(Add<TimedSaleButton>("TimedSale"), "_timer", text), "_buttonRoot", root);
+                Engine.Frame();
+                Assert.False(unknown.gameObject.activeSelf);
+                Assert.True(button.gameObject.activeSelf);
+                Assert.StartsWith("00:01:2", text.text);
+                Assert.True(root.activeSelf);
+                Engine.FrameTime = 1f;
+                Engine.RunFor(61);
+                Assert.False(root.activeSelf);   // the timed button shows for a minute
+                Assert.True(button.gameObject.activeSelf);
+                Engine.RunFor(30);
+                Assert.False(button.gameObject.activeSelf);
+            }
+            finally { UM_InAppPurchaseManager.InAppProducts.Clear(); }
         }
     }
 }

@@ -1,12 +1,26 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using GALMEZA.Game.GlobalMap;
+using GALMEZA.Game.Person;
+using GALMEZA.Game.SaveLoadModule;
+using GALMEZA.Reusable.SceneLoader;
+using Game.UI;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>I: weather, rain, water tiles, ambient zones; F: the nav follower.</summary>
+    /// <summary>I: day cycle, weather, rain, islands, scene and bundle loading, global map, boat, wrecks, water tiles,
+    /// ambient sound; F: the nav follower.</summary>
     public class WorldTests : GameTest
     {
         static void Set(object o, string field, object value) =>
@@ -28,14 +42,9 @@ namespace Game.Tests
             weather.WeaterEffects = new AbstractWeatherEffect[] { rain, clouds };
             weather.PercentsPair = new[] { new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.Clear, 0), new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.HeavyRain, 1) };
             weather.RandomizeSeconds = 1; weather.CurrentSeconds = 0;
-            Engine.Frame();   // RainParticles.Start finds its particle system
+            Day(weather);
 
-            for (int i = 0; i < 90; i++)   // as the day cycle drives its weather components
-            {
-                weather.UpdateComponent(0.5f);
-                weather.UpdateShaderProperties();
-                Engine.Frame();
-            }
+            Engine.RunFor(1.5f);   // the day cycle drives its weather components each frame
 
             Assert.Equal(SimpleWeather.WeatherType.HeavyRain, rain.WeatherType);
             Assert.Equal(50f, rain.GetComponent<ParticleSystem>().emission.rateOverTimeMultiplier);
@@ -44,6 +53,21 @@ namespace Game.Tests
 
             weather.PercentsPair = new SimpleWeather.WeatherPercents[0];
             Assert.Equal(SimpleWeather.WeatherType.Clear, weather.RandomizeWeather());
+        }
+
+        static DayCycleManager Day(params AbstractWeatherComponent[] components)
+        {
+            var go = new GameObject("DayCycle");
+            go.SetActive(false);
+            var day = go.AddComponent<DayCycleManager>();
+            Set(day, "_ambientGradient", new UnityEngine.Gradient());
+            day.m_FogCycleColor = new UnityEngine.Gradient();
+            day.m_SkyCycleColor = new UnityEngine.Gradient();
+            day.m_windPower = new AnimationCurve(new Keyframe(0, 1));
+            Set(day, "UpdateInEditor", true);   // set on the scene's day cycle
+            day.Components = components;
+            go.SetActive(true);
+            return day;
         }
 
         [Fact]
@@ -109,11 +133,479 @@ namespace Game.Tests
             Assert.Equal(4, Tiles("GroundTile").Length);
         }
 
+        // ---- I: the world's places and the loaders ----
+
+        /// <summary>A small web site on loopback: what the internet check and the game clock reach here.</summary>
+        sealed class LoopbackSite : IDisposable
+        {
+            readonly HttpListener _listener = new HttpListener();
+            public readonly string Url;
+            /// <summary>How far the site's clock (its Date header) is ahead of this machine's.</summary>
+            public TimeSpan Ahead;
+
+            public LoopbackSite()
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+                probe.Stop();
+                _listener.Prefixes.Add(Url);
+                _listener.Start();
+                Task.Run(() =>
+                {
+                    try { while (true) { var c = _listener.GetContext(); c.Response.StatusCode = 200; c.Response.Headers.Set("Date", (DateTime.UtcNow + Ahead).ToString("r")); c.Response.Close(); } }
+                    catch (Exception) { }
+                });
+                Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", Url);
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", null);
+                _listener.Close();
+            }
+        }
+
+        /// <summary>The bundle folder (the bundle server here), holding the bundles named with the scenes in them.</summary>
+        string Bundles(params (string bundle, string scene)[] bundles)
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(DataPath, "bundle-server")).FullName;
+            foreach (var b in bundles)
+                File.WriteAllText(Path.Combine(folder, b.bundle), b.scene + "\n");
+            Environment.SetEnvironmentVariable("GAME_BUNDLES_PATH", folder);
+            return folder;
+        }
+
+        public override void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_BUNDLES_PATH", null);
+            base.Dispose();
+        }
+
+        /// <summary>Runs frames until the condition holds (downloads finish on background tasks).</summary>
+        static void FramesUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
+            {
+                Engine.Frame();
+                Thread.Sleep(1);
+            }
+        }
+
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+
+        static SceneLoader Loader()
+        {
+            var go = new GameObject("SceneLoader");
+            go.SetActive(false);
+            var loader = go.AddComponent<SceneLoader>();
+            Set(loader, "Panel", new GameObject("LoadingPanel"));
+            loader.loadingProgress = new GameObject("Progress").AddComponent<Slider>();
+            go.AddComponent<BundlesLoader>();
+            go.SetActive(true);
+            return loader;
+        }
+
+        static GameObject Panel(SceneLoader loader) => (GameObject)loader.GetType().GetField("Panel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);
+
+        static PersonInput Player(Vector3 at)
+        {
+            var go = new GameObject("Player");
+            go.SetActive(false);
+            go.transform.position = at;
+            go.AddComponent<CharacterController>().center = Vector3.up;   // the feet at the pivot
+            Child("Eyes", go.transform).AddComponent<Camera>().transform.localPosition = new Vector3(0, 1.6f, 0);
+            go.AddComponent<PersonController>();
+            var input = go.AddComponent<PersonInput>();
+            go.SetActive(true);
+            return input;
+        }
+
+        static Button Dialog()
+        {
+            var go = new GameObject("ErrorDialog");
+            go.SetActive(false);
+            var dialog = go.AddComponent<ErrorDialog>();
+            Set(dialog, "_titleText", new GameObject("Title").AddComponent<Text>());
+            Set(dialog, "_messageText", new GameObject("Message").AddComponent<Text>());
+            Set(dialog, "panel", new GameObject("DialogPanel"));
+            var ok = new GameObject("Ok").AddComponent<Button>();
+            Set(dialog, "ActionButton", ok.gameObject);
+            Set(dialog, "CloseButton", new GameObject("Cancel").AddComponent<Button>().gameObject);
+            go.SetActive(true);
+            return ok;
+        }
+
         [Fact]
-        public void AmbientZoneIsTheSmallestAroundThePoint()
+        public void DayCycleAdvancesWithGameTimeAndIsSavedAndRestored()
+        {
+            var sky = new GameObject("Sky").AddComponent<TOD_Sky>();
+            var save = Saves();
+            var day = Day();
+            day.DayCycle.Percents = 0.25f;   // 675 of 2700 s
+
+            Engine.RunFor(10f);
+            Assert.InRange(day.DayCycle.CurrentValue, 684f, 687f);   // about a second of day a second
+            Assert.Equal(24f * day.DayCycle.Percents, sky.Cycle.Hour, 3);
+
+            save.SaveAll(SaveController.GlobalSaveId);
+            float saved = day.DayCycle.Percents;
+            Engine.Reset();   // restart
+            SaveController.GlobalSaveId = 99;
+            Assert.Equal(saved, Day().DayCycle.Percents, 4);
+        }
+
+        [Fact]
+        public void IslandsLoadNearThePlayerAndUnloadBehindHimPlainOrFromABundleHeAgrees()
+        {
+            using var site = new LoopbackSite();
+            Bundles(("rockisland", "RockIsland"));
+            SceneManager.AddToBuild("PalmIsland");
+            Loader();
+            var ok = Dialog();
+            var player = Player(new Vector3(600, 0, 600));   // on PalmIsland: root (5,0,5), 200 x 200
+            new GameObject("World").AddComponent<LocationManager_v2>();
+
+            PlayerStats.PlayerStart();
+            Assert.False(player._controller.Cc.enabled);   // held until the islands around him are in
+            FramesUntil(() => Loaded("PalmIsland") && player._controller.Cc.enabled);
+            Assert.True(Loaded("PalmIsland"));
+            Assert.False(Loaded("RockIsland"));
+            Assert.True(player._controller.Cc.enabled);
+
+            player.transform.position = new Vector3(1450, 0, 100);   // 450 south of RockIsland's centre: root (13,0,5), 300 x 100, in a bundle
+            FramesUntil(() => ErrorDialog.Instance.GetComponentsInChildren<Transform>(true).Any(t => t.name == "DialogPanel" && t.gameObject.activeSelf));
+            Assert.False(Loaded("PalmIsland"));   // left behind
+            Assert.False(Loaded("RockIsland"));   // not before he agrees to the download
+            ok.onClick.Invoke();
+            FramesUntil(() => Loaded("RockIsland"));
+            Assert.True(Loaded("RockIsland"));
+            Assert.True(File.Exists(Path.Combine(DataPath, "AssetBundles", "rockisland")));   // cached for the next time
+        }
+
+        [Fact]
+        public void SceneLoaderLoadsTheCompanionScenesOfTheMenuBehindItsPanel()
+        {
+            Bundles(("gamecore", "GlobalMap"));   // a scene not in the build comes from the core bundle
+            SceneManager.AddToBuild("MenuScene", SceneLoader.Name, "Weather");
+            SceneLoader loader = null;
+            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loadingScene = (scene, mode) =>
+            {
+                if (scene.name == SceneLoader.Name) loader = Loader();   // what the loading scene holds
+            };
+            SceneManager.sceneLoaded += loadingScene;
+            try
+            {
+                new GameObject("References").AddComponent<SceneLoaderReferencies>();
+                SceneManager.LoadScene("MenuScene", LoadSceneMode.Additive);
+
+                FramesUntil(() => loader != null && Panel(loader).activeSelf);
+                Assert.True(Panel(loader).activeSelf);
+                FramesUntil(() => Loaded("Weather") && Loaded("GlobalMap"));
+                Assert.True(Loaded("Weather") && Loaded("GlobalMap"));
+                Engine.Frame();
+                Assert.False(Panel(loader).activeSelf);
+                Assert.Empty(loader._scenesToLoad);
+            }
+            finally { SceneManager.sceneLoaded -= loadingScene; }
+        }
+
+        static GameObject Child(string name, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            if (parent) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        /// <summary>The game scene's save controller, with the cloud uploader and pool its saves use.</summary>
+        static SaveController Saves()
+        {
+            new GameObject("~CloudServicesManager").AddComponent<CloudServicesManager>();
+            if (!SmartPool.HasInstance) new GameObject("~SmartPool").AddComponent<SmartPool>();
+            return new GameObject("SaveController").AddComponent<SaveController>();
+        }
+
+        static GlobalMapController Map()
+        {
+            if (!SmartPool.HasInstance) new GameObject("~SmartPool").AddComponent<SmartPool>();
+            var root = new GameObject("GlobalMap");
+            root.SetActive(false);
+            var map = root.AddComponent<GlobalMapController>();
+            var cam = Child("MapCamera", root.transform);
+            cam.transform.rotation = Quaternion.Euler(90, 0, 0);   // looking down on the sea
+            map.camera = cam.AddComponent<Camera>();
+            map.CameraTransform = cam.transform;
+            map.PointerTransform = Child("BoatPointer").transform;
+            var panel = Child("InfoPanel").AddComponent<InfoPanelUIController>();
+            panel.NameText = Child("Name", panel.transform).AddComponent<Text>();
+            panel.PvpText = Child("Pvp", panel.transform).AddComponent<Text>();
+            panel.resourcesRoot = Child("Resources", panel.transform).transform;
+            panel.prefab = Template("ResourceSlot");
+            var slot = panel.prefab.AddComponent<SimpleUISlot>();
+            slot.SlotImage = Child("Icon", panel.prefab.transform).AddComponent<Image>();
+            Set(slot, "_button", panel.prefab.AddComponent<Button>());
+            panel._swimPanel = Child("Swim", panel.transform);
+            panel._tipPanel = Child("Tip", panel.transform);
+            map.infoPanel = panel;
+            root.SetActive(true);
+            return map;
+        }
+
+        static IslandInfo Island(string name, Vector3 at)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = at;
+            var info = go.AddComponent<IslandInfo>();
+            info.pointer = Child("Pointer", go.transform).AddComponent<PointerUIController>();
+            info.pointer.canvas = info.pointer.gameObject.AddComponent<Canvas>();
+            info.pointer.pointerImage = Child("Image", info.pointer.transform).AddComponent<Image>();
+            info.pointer.title = Child("Title", info.pointer.transform).AddComponent<Text>();
+            info.collider = Child("MapCollider", go.transform);
+            info.collider.layer = 28;
+            info.collider.transform.localPosition = info.size / 2f;
+            info.collider.AddComponent<BoxCollider>().size = new Vector3(info.size.x, 10, info.size.z);
+            go.SetActive(true);
+            return info;
+        }
+
+        static BoatController Boat(Vector3 at)
+        {
+            var go = new GameObject("Boat");
+            go.SetActive(false);
+            go.transform.position = at;
+            go.AddComponent<Rigidbody>();
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(2, 1, 4);
+            var boat = go.AddComponent<BoatController>();
+            Set(boat, "_boxCollider", box);
+            boat._agent = go.AddComponent<NavMeshAgent>();
+            boat._agent.stoppingDistance = 1;
+            go.SetActive(true);
+            return boat;
+        }
+
+        [Fact]
+        public void MapShowsATappedIslandAndAVoyageTakesItsTimeAndEnergyToIt()
+        {
+            var player = Player(new Vector3(0, 1, 0));   // standing on the boat
+            var stats = new GameObject("Stats").AddComponent<PlayerStats>();
+            var boat = Boat(Vector3.zero);
+            new GameObject("BoatManager").AddComponent<BoatManager>();
+            var map = Map();
+            var mapPanel = new GameObject("MapPanel").AddComponent<GlobalMapUIController>();
+            var island = Island("PalmIsland", new Vector3(1050, 0, 600));
+            var paths = new GameObject("Paths");
+            paths.SetActive(false);
+            var time = paths.AddComponent<PathTimeController>();
+            time._UiController = paths.AddComponent<PathUIController>();
+            var timer = Child("Timer", paths.transform).AddComponent<Text>();
+            Set(time._UiController, "_timer", timer);
+            var line = paths.AddComponent<PathVisualController>();
+            Set(line, "_renderer", paths.AddComponent<LineRenderer>());
+            Set(line, "_material", new Material(Shader.Find("Standard")));
+            var pathManager = paths.AddComponent<PathManager>();
+            pathManager._timeContoller = time;
+            pathManager._visualContoller = line;
+            paths.SetActive(true);
+            int opened = 0;
+            Action onOpen = () => opened++;
+            GlobalMapUIController.OnMapOpen += onOpen;
+            try
+            {
+                Engine.Frame(2);   // the map starts hidden; the boat takes its rider
+                Assert.False(map.camera.gameObject.activeSelf);
+                Assert.Same(boat, BoatManager.Instance.BoatController);
+
+                mapPanel.SetActive(true);
+                Assert.True(map.camera.gameObject.activeSelf);
+                Assert.Equal(1, opened);
+                Engine.RunFor(2f);   // the map camera glides over the islands
+                var centre = new Vector3(Screen.width / 2f, Screen.height / 2f);
+                CnControls.CnInputManager.SetButton("Map Screen Touch", true, centre);
+                Engine.Frame();
+                CnControls.CnInputManager.SetButton("Map Screen Touch", false, centre);
+                Engine.Frame();
+
+                Assert.True(map.infoPanel.gameObject.activeSelf);
+                Assert.Equal("Palm Island", map.infoPanel.NameText.text);
+                Assert.Equal("Disabled", map.infoPanel.PvpText.text);
+                Assert.Equal(2, map.infoPanel.resourcesRoot.childCount);   // wood and berries
+                Assert.True(map.infoPanel._swimPanel.activeSelf);   // a boat to sail with
+
+                float energy = stats.Energy.CurrentValue;
+                map.infoPanel.SwimButton(false);
+                Engine.Frame();
+                Assert.True(SaveController.HasKey("PATH_MANAGER", SaveController.GlobalSaveId));
+                Engine.RunFor(10f);
+                Assert.InRange(boat.transform.position.magnitude, 480f, 520f);   // 50 units a second under sail
+                Assert.InRange(energy - stats.Energy.CurrentValue, 8f, 9f);      // rowing costs 1/1.2 energy a second
+                Assert.StartsWith("00:00:1", timer.text);                        // some 16 s still to go
+
+                Engine.RunFor(20f);
+                Assert.Null(pathManager.Data);
+                Assert.False(SaveController.HasKey("PATH_MANAGER", SaveController.GlobalSaveId));
+                Assert.InRange(Vector3.Distance(boat.transform.position, island.transform.position + island.size / 2f), 15f, 25f);   // moored off its shore
+                Assert.InRange(Vector3.Distance(boat.transform.position, player.transform.position), 0f, 2f);   // with its rider
+            }
+            finally { GlobalMapUIController.OnMapOpen -= onOpen; }
+        }
+
+        [Fact]
+        public void BoardingTheBoatOpensTheMapAndATapPushesItOff()
+        {
+            SceneManager.AddToBuild("GlobalMap");
+            Loader();
+            Set(new GameObject("Tips").AddComponent<TipsController>(), "_tipText", new GameObject("Tip").AddComponent<Text>());
+            new GameObject("Input").AddComponent<UserControl>();
+            var player = Player(new Vector3(10, 0, 0));
+            var boat = Boat(Vector3.zero);
+            new GameObject("BoatManager").AddComponent<BoatManager>();
+            var ui = new GameObject("UI");
+            ui.SetActive(false);
+            var manager = ui.AddComponent<GameUIManager>();
+            var mapPanel = Child("MapPanel", ui.transform).AddComponent<GlobalMapUIController>();
+            manager.UIControllers = new GALMEZA.Game.UIController[] { mapPanel };
+            ui.SetActive(true);
+            SceneManager.sceneLoaded += GlobalMapScene;
+            void GlobalMapScene(Scene scene, LoadSceneMode mode) { if (scene.name == "GlobalMap") Map(); }
+            try
+            {
+                Engine.Frame(2);
+                Assert.Null(BoatManager.Instance.BoatController);   // nobody aboard
+
+                boat.Use();
+                FramesUntil(() => GlobalMapController.Instance && GlobalMapController.Instance.camera.gameObject.activeSelf);
+                Assert.True(mapPanel.gameObject.activeSelf);
+                Assert.True(GlobalMapController.Instance.camera.gameObject.activeSelf);
+                Assert.Same(boat, BoatManager.Instance.BoatController);   // aboard
+                Engine.Frame();
+                Assert.Same(boat.transform, player.transform.parent);   // riding along
+
+                player._controller._targetManager._targetRotation = new Vector3(0, 45, 0);   // looking north-east
+                Engine.Frame();
+                CnControls.CnInputManager.SetButton(UserControl.SCREEN_TOUCH, true, Vector3.zero);
+                Engine.RunFor(3f);
+                CnControls.CnInputManager.SetButton(UserControl.SCREEN_TOUCH, false, Vector3.zero);
+                Assert.InRange(Quaternion.Angle(boat.transform.rotation, Quaternion.Euler(0, 45, 0)), 0f, 30f);   // turning the way he pushes
+            }
+            finally { SceneManager.sceneLoaded -= GlobalMapScene; }
+        }
+
+        /// <summary>Starts the game clock from the loopback site's Date header.</summary>
+        static void Clock(LoopbackSite site)
+        {
+            TimeManager.IsInited = false;
+            TimeManager.TimeServerUrl = site.Url;
+            new GameObject("TimeManager").AddComponent<TimeManager>();
+            FramesUntil(() => TimeManager.IsInited);
+            Assert.True(TimeManager.IsInited);
+        }
+
+        [Fact]
+        public void AWreckEventStartsOnItsTimerAndItsWrecksComeBackAfterARestart()
+        {
+            using var site = new LoopbackSite();
+            Vector3[] Game()
+            {
+                Clock(site);
+                var save = Saves();
+                new GameObject("BoatManager").AddComponent<BoatManager>();
+                Map();
+                var crate = new GameObject("Crate");   // the wreck prefab
+                crate.transform.position = new Vector3(0, -1000, 0);
+                crate.AddComponent<BoxCollider>();
+                var go = new GameObject("Wrecks");
+                go.SetActive(false);
+                var manager = go.AddComponent<WreckManager>();
+                manager.AllEvents = new GameTimeEvent[] { go.AddComponent<FirstWreckEvent>() };
+                manager.Awalible = new[] { 1, 2 }.Select(i =>
+                {
+                    var g = Child("Generator" + i, go.transform);
+                    g.transform.position = new Vector3(500 * i, 0, 500);
+                    var gen = g.AddComponent<ShipWreckGenerator>();
+                    gen.saveModule = g.AddComponent<InstanceSave>();
+                    gen.saveModule.HandlerId = 700 + i;   // baked in the editor
+                    gen.info = Island("WreckSite" + i, g.transform.position);
+                    gen.data = new[] { new WreckData { obj = crate, chance = 1, count = 3 } };
+                    gen.radius = 50;
+                    gen.spawned = new System.Collections.Generic.List<GameObject>();
+                    return gen;
+                }).ToArray();
+                go.SetActive(true);
+
+                PlayerStats.PlayerStart();
+                Engine.Frame(2);
+                var active = manager.Awalible.Where(g => g.IsActive).ToArray();
+                Assert.Single(active);
+                Assert.Equal(3, active[0].spawned.Count);
+                Assert.True(active[0].info.pointer.title.enabled);   // the time left shows on the map
+                save.SaveAll(SaveController.GlobalSaveId);
+                return active[0].spawned.Select(w => w.transform.position).OrderBy(p => p.x).ToArray();
+            }
+
+            var layout = Game();
+            Engine.Quit();   // restart within the hour
+            Engine.Reset();
+            SaveController.GlobalSaveId = 99;
+            Assert.Equal(layout, Game());
+        }
+
+        [Fact]
+        public void ATreeTakesDamageDropsWoodAndGrowsBackAfterItsTime()
+        {
+            using var site = new LoopbackSite();
+            EnvironmentObject Tree()
+            {
+                Clock(site);
+                if (!SmartPool.HasInstance) new GameObject("~SmartPool").AddComponent<SmartPool>();
+                var go = new GameObject("PalmTree");
+                go.SetActive(false);
+                go.AddComponent<BoxCollider>();
+                var tree = go.AddComponent<EnvironmentObject>();
+                var respawn = go.AddComponent<RespawnModule>();
+                respawn.HandlerId = 4242;   // baked in the editor
+                go.SetActive(true);
+                Engine.Frame();
+                return tree;
+            }
+            int Wood() => DataBaseManager.GameDataBase.GetRecords<Game.DataBase.InventoryRecord>(r => r.Name == "Wood").Sum(r => r.Count);
+
+            var badge = new GameObject("Badge").AddComponent<GameButtonIndicator>();   // the inventory's badge counts new slots
+            Set(badge, "IndicatorBackground", new GameObject("BadgeBackground"));
+            Set(badge, "IndicatorField", badge.gameObject.AddComponent<Text>());
+            var tab = new GameObject("InventoryTab").AddComponent<InventoryTabUIController>();
+            tab.ButtonIndicator = badge;
+            var canvas = new GameObject("PlayerCanvas").AddComponent<PlayerCanvasUIController>();
+            canvas.UIControllers = new GALMEZA.Game.UIController[] { tab };
+            new GameObject("UI").AddComponent<GameUIManager>().UIControllers = new GALMEZA.Game.UIController[] { canvas };
+            new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
+            var tree = Tree();
+            var axe = new GameObject("Player").transform;
+            tree.GetDamage(30, -1, axe);
+            Assert.Equal(20f, tree.Health.CurrentValue);   // PalmTree: 50 health, wood every 25 damage
+            Assert.Equal(2, Wood());
+            tree.GetDamage(30, -1, axe);
+            Assert.False(tree.IsHitable);
+            Assert.False(tree.gameObject.activeSelf);   // felled
+            Assert.Equal(4, Wood());
+
+            Engine.Reset();   // back on the island at once: still felled
+            SaveController.GlobalSaveId = 99;
+            Assert.False(Tree().gameObject.activeSelf);
+            Engine.Reset();
+            SaveController.GlobalSaveId = 99;
+            site.Ahead = TimeSpan.FromSeconds(61);   // a minute later: grown back
+            var grown = Tree();
+            Assert.True(grown.gameObject.activeSelf);
+            Assert.Equal(50f, grown.Health.CurrentValue);
+        }
+
+        [Fact]
+        public void AmbientSoundCrossfadesToTheZoneThePlayerWalksInto()
         {
             new GameObject("SoundZoneManager").AddComponent<SoundZoneManager>();
-            SoundZone Zone(AmbientSoundState state, Vector3 at, Vector3 size)
+            void Zone(AmbientSoundState state, Vector3 at, Vector3 size)
             {
                 var go = new GameObject(state.ToString());
                 go.transform.position = at;
@@ -121,14 +613,50 @@ namespace Game.Tests
                 var zone = go.AddComponent<SoundZone>();
                 zone.state = state;
                 zone.InitializeBounds();   // baked in the editor
-                return zone;
             }
-            var island = Zone(AmbientSoundState.Jungle, Vector3.zero, new Vector3(200, 50, 200));
-            var beach = Zone(AmbientSoundState.Beach, new Vector3(90, 0, 0), new Vector3(20, 50, 200));
+            Zone(AmbientSoundState.Jungle, Vector3.zero, new Vector3(200, 50, 200));
+            Zone(AmbientSoundState.Beach, new Vector3(90, 0, 0), new Vector3(20, 50, 200));
+            SoundStateMachine Machine(string name)
+            {
+                var go = new GameObject(name);
+                go.SetActive(false);
+                var machine = go.AddComponent<SoundStateMachine>();
+                machine.ActiveAudioSource = go.AddComponent<AudioSource>();
+                machine.LastAudioSource = Child(name + "2", go.transform).AddComponent<AudioSource>();
+                Set(machine, "possibleStates", new[] { AmbientSoundState.Jungle, AmbientSoundState.Beach }.Select(s =>
+                {
+                    var sound = ScriptableObject.CreateInstance<GALMEZA.Reusable.Scriptable.FadingAudioEvent>();
+                    var clip = new AudioClip { name = name + s };
+                    sound.Clips = new[] { clip };
+                    return new PairStateSound { state = s, AudioEvent = sound };
+                }).ToArray());
+                go.SetActive(true);
+                return machine;
+            }
+            var go2 = new GameObject("Sound");
+            go2.SetActive(false);
+            var sounds = go2.AddComponent<GameSoundManager>();
+            var ambient = sounds.AmbientStateMachine = Machine("Ambient");
+            sounds.AdditiveStateMachine = Machine("Additive");
+            go2.SetActive(true);
+            var player = Player(new Vector3(0, 0, 10));
+            AudioSource Playing() => ambient.GetComponentsInChildren<AudioSource>().Single(s => s.isPlaying && s.volume > 0.5f);
 
-            Assert.Same(beach, SoundZoneManager.Instance.GetZone(new Vector3(95, 0, 10)));
-            Assert.Same(island, SoundZoneManager.Instance.GetZone(new Vector3(0, 0, 10)));
-            Assert.Null(SoundZoneManager.Instance.GetZone(new Vector3(500, 0, 0)));
+            Engine.Frame();
+            PlayerStats.PlayerUpdate();
+            Engine.RunFor(5f);
+            Assert.Equal("AmbientJungle", Playing().clip.name);
+
+            player.transform.position = new Vector3(95, 0, 10);   // onto the beach
+            PlayerStats.PlayerUpdate();
+            Engine.RunFor(5f);
+            Assert.Equal("AmbientBeach", Playing().clip.name);   // the jungle faded out on the other source
+            Assert.Equal(2, ambient.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying));
+
+            player.transform.position = new Vector3(500, 0, 10);   // out at sea, in no zone: the beach plays on
+            PlayerStats.PlayerUpdate();
+            Engine.RunFor(1f);
+            Assert.Equal("AmbientBeach", Playing().clip.name);
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 /*
  * Loads the store sales from SaleConfig.txt in the data folder, a file the balance download brings
- * (BalanceLoader lists it among its files): once on Awake and again after each balance load, and
- * hands them on through OnLoadedConfig.
+ * when the balance server lists it: once on Awake and again after each balance load, and hands
+ * them on through OnLoadedConfig.
  */
 using System;
 using System.IO;

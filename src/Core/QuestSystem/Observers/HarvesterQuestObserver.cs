@@ -1,17 +1,8 @@
-using Core.QuestSystem.Configuration;
-
 namespace Core.QuestSystem.Observers
 {
-    public class HarvesterQuestObserver : QuestAbstractObserver
+    /// <summary>A harvest comes as the items it gets (QuestTester pushes "GetItem" for it): counted as GetItem counts them.</summary>
+    public class HarvesterQuestObserver : GetItemQuestObserver
     {
-        public override void SetObservableQuest(QuestUnit quest, QuestCondition condition)
-        {
-            base.SetObservableQuest(quest, condition);
-        }
-
-        protected override void UpdateQuestState()
-        {
-        }
     }
 
 }

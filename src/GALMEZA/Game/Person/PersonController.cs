@@ -70,7 +70,7 @@ namespace GALMEZA.Game.Person
             }
 
             moving.FallSpeed = Cc.isGrounded ? 0 : moving.FallSpeed + Physics.gravity.y * Time.deltaTime;
-            Vector3 motion = Quaternion.Euler(0, _targetManager._targetRotation.y, 0) * local * moving.GetSpeed(state);
+            Vector3 motion = transform.rotation * local * moving.GetSpeed(state);
             motion.y = moving.FallSpeed;
             Cc.Move(motion * Time.deltaTime);
         }

@@ -1,6 +1,6 @@
 /*
  * Local push service for Android. CreatePush ignores fire times that are not after the current UTC
- * time, then moves the rest out of quiet hours through PushUtility.SetSilent.
+ * time, then moves the rest out of quiet hours through PushUtility.SetSilent and schedules it.
  */
 using System;
 
@@ -19,7 +19,8 @@ namespace GALMEZA.Services.Push.Behaviors
                 return;
             }
             PushUtility.SetSilent(ref fireTime);
-            int fireDelay = (int)(fireTime - DateTime.Now).TotalSeconds;
+            int fireDelay = (int)(fireTime - DateTime.UtcNow).TotalSeconds;
+            AndroidNotificationManager.Instance.ScheduleLocalNotification(title, message, fireDelay);
         }
 
         public void CancelAllNotifications()

@@ -129,8 +129,8 @@ namespace GALMEZA.Services.Push.Behaviors
 
                 if (includeKey)
                 {
-                    // A key repeated within one message makes Add throw.
-                    dict.Add(res.Key, res.Value);
+                    // A key repeated within one message keeps its last value.
+                    dict[res.Key] = res.Value;
                 }
             }
             var data = new RemoteData(string.Empty, title, body, dict);
@@ -139,14 +139,14 @@ namespace GALMEZA.Services.Push.Behaviors
 
         KeyValuePair<string, string> GetFromMessage(string pattern)
         {
-            // Each segment needs an '=' because splits[1] is read. With a=b=c the value is b, and
-            // values containing commas were already split apart by the caller.
+            // A segment without '=' gives an empty value. With a=b=c the value is b, and values
+            // containing commas were already split apart by the caller.
             var splits = pattern.Split('=');
             for (int i = 0; i < splits.Length; i++)
             {
                 splits[i] = splits[i].Trim();
             }
-            var pair = new KeyValuePair<string, string>(splits[0], splits[1]);
+            var pair = new KeyValuePair<string, string>(splits[0], splits.Length > 1 ? splits[1] : string.Empty);
 
             return pair;
         }

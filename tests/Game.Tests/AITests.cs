@@ -1,0 +1,225 @@
+using System.Linq;
+using Game.DataBase;
+using Game.UI;
+using GALMEZA.Game;
+using GALMEZA.Game.AI;
+using GALMEZA.Game.Farm.UI;
+using GALMEZA.Game.Person.AI;
+using GALMEZA.Game.SaveLoadModule;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>F: animals and NPCs on their state machines, taming, the AI snapshot.</summary>
+    public class AITests : GameTest
+    {
+        static readonly Vector3 Home = new Vector3(50, 0, 50);
+
+        /// <summary>An AI as its prefab holds it; the name picks the balance row (health, drop).</summary>
+        static SmartAI Creature<TBehaviour>(string name, Vector3 position) where TBehaviour : SmartAIBehaviourBase
+        {
+            var go = new GameObject(name);
+            go.transform.position = position;
+            go.AddComponent<CapsuleCollider>();
+            go.AddComponent<Animator>();
+            go.AddComponent<NavMeshAgent>();
+            go.AddComponent<TBehaviour>();
+            return go.AddComponent<SmartAI>();
+        }
+
+        static SmartAI Animal(string name, Vector3 position)
+        {
+            var ai = Creature<AnimalBehaviour>(name, position);
+            ai.gameObject.AddComponent<SmartAITame>();
+            return ai;
+        }
+
+        static T Set<T>(T target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+            return target;
+        }
+
+        /// <summary>The game scene's player with its pool, equipment, database manager and the UI root down to the farm panel.</summary>
+        static PlayerStats Player(Vector3 position)
+        {
+            var badge = new GameObject("Badge").AddComponent<GameButtonIndicator>();
+            Set(badge, "IndicatorBackground", new GameObject("BadgeBackground"));
+            Set(badge, "IndicatorField", badge.gameObject.AddComponent<UnityEngine.UI.Text>());
+            var tab = new GameObject("InventoryTab").AddComponent<InventoryTabUIController>();
+            tab.ButtonIndicator = badge;
+            tab.UIControllers = new UIController[] { new GameObject("Farm").AddComponent<FarmUIController>() };
+            var canvas = new GameObject("PlayerCanvas").AddComponent<PlayerCanvasUIController>();
+            canvas.UIControllers = new UIController[] { tab };
+            new GameObject("UI").AddComponent<GameUIManager>().UIControllers = new UIController[] { canvas };
+            new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
+            new GameObject("~SmartPool").AddComponent<SmartPool>();
+            new GameObject("~PlayerEquipManager").AddComponent<PlayerEquipManager>();
+            var go = new GameObject("Player");
+            go.transform.position = position;
+            go.AddComponent<PlayerAttack>();
+            return go.AddComponent<PlayerStats>();
+        }
+
+        static bool In(SmartAI ai, States state) => ai.GetComponent<SmartAIBehaviourBase>().CheckState(state);
+
+        [Fact]
+        public void AnimalIdlesThenPatrols()
+        {
+            var wolf = Animal("Wolf", Home);
+            Engine.RunFor(1f);
+            Assert.True(In(wolf, States.Idle));
+            Assert.True(wolf.NavAgent.isStopped);
+            Assert.Equal(Home, wolf.transform.position);
+            Assert.Equal(100f, wolf.Health.CurrentValue);   // from its balance row
+
+            Engine.RunFor(4.1f);
+            Assert.True(In(wolf, States.Patrol));
+            Engine.RunFor(3f);
+            Assert.True(Vector3.Distance(Home, wolf.transform.position) > 3f);
+        }
+
+        [Fact]
+        public void AnimalPursuesPlayerInReachAndBitesInRange()
+        {
+            var player = Player(Home + new Vector3(30, 0, 0));
+            var wolf = Animal("Wolf", Home);
+            Engine.RunFor(1f);
+            Assert.Null(wolf.TargetObject);   // beyond its reaction radius
+
+            player.transform.position = Home + new Vector3(10, 0, 0);
+            Engine.Frame(2);
+            Assert.Same(player, wolf.TargetObject);
+            Assert.True(In(wolf, States.Purscue));
+            float health = player.Health.CurrentValue;
+            Engine.RunFor(2f);
+            Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < wolf.Data.AttackDistance);
+
+            Engine.RunFor(3f);
+            Assert.True(player.Health.CurrentValue <= health - wolf.Data.DamageScores);   // bitten when an attack ends
+        }
+
+        [Fact]
+        public void HarmlessAnimalEscapesAndFollowerReturnsToItsLeader()
+        {
+            var player = Player(Home + new Vector3(5, 0, 0));
+            var deer = Animal("Deer", Home);
+            deer.Data.DamageScores = 0;
+            var leader = Animal("Deer", Home + new Vector3(-40, 0, 0));
+            var follower = Animal("Deer", Home + new Vector3(-40, 0, 30));
+            follower.Leader = leader.transform;
+            Engine.Frame(2);
+            Assert.True(In(deer, States.Escape));
+            Engine.RunFor(10f);
+
+            Assert.Null(deer.TargetObject);   // out of its reaction radius
+            Assert.True(player.Health.CurrentValue >= 400f);   // a harmless animal never bites
+            Assert.True(Vector3.Distance(follower.transform.position, leader.transform.position) < 20f);
+        }
+
+        [Fact]
+        public void AnimalDiesAtZeroHealthAndDropsItsLoot()
+        {
+            Player(Home + new Vector3(100, 0, 0));
+            var wolf = Animal("Wolf", Home);
+            Engine.Frame(2);
+
+            wolf.GetDamage(60);
+            Engine.Frame(2);
+            Assert.False(In(wolf, States.Die));
+            wolf.GetDamage(60);
+            Engine.Frame(2);
+            Assert.True(In(wolf, States.Die));
+            Assert.True(wolf.Animator.GetBool("IsDead"));
+            Assert.True(wolf.gameObject.activeSelf);   // the body stays to be looted
+            Assert.True(wolf.Drop.CanInteract);
+
+            wolf.Drop.Use();
+            Assert.Equal(2, DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == 16000001).Count);
+            Assert.False(wolf.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void NpcTakesARandomWeaponFromTheBalance()
+        {
+            var savage = Creature<CharacterBehaviour>("Savage", Home);
+            savage.gameObject.AddComponent<EquipVisualController>();
+            var equip = savage.gameObject.AddComponent<PresetedEquipManager>();
+            equip._VisualController = savage.GetComponent<EquipVisualController>();
+            equip._aiToSetup = savage;
+            Engine.Frame(2);
+
+            Assert.Contains(equip.allWeapons, w => w.Name == "Spear");
+            Assert.All(equip.allWeapons, w => Assert.Equal(ItemTypes.Weapon, DataBaseManager.IdToType(w.Id)));
+            Assert.Contains(equip.allWeapons, w => w.AttackRange == savage.Data.AttackDistance && (int)w.Damage == savage.Data.DamageScores
+                && (int)w.DefensePenetration == savage.Data.DefensePenetration);
+            Assert.True(In(savage, States.Idle));
+        }
+
+        [Fact]
+        public void WeakenedAnimalTamedWithFoodFollowsThePlayerAndEatsWhenHungry()
+        {
+            // The farm panel's event is static: a farm plot of an earlier test may still be subscribed, as after a restart it is not.
+            typeof(FarmUIController).GetField("OnItemMoved", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var player = Player(Home + new Vector3(5, 0, 0));
+            var farm = Object.FindObjectOfType<FarmUIController>();
+            Resources.Load<GameObject>("TameCanvas").AddComponent<SmartAITameUIController>();   // what the prefab holds
+            DataBaseManager.Instance.AddInventoryRecords(new System.Collections.Generic.List<InventoryRecord> { new InventoryRecord { Id = 16000001, Count = 3 } });
+
+            var wolf = Animal("Wolf", Home);
+            var tame = wolf.SmartAiTame;
+            Engine.Frame(2);
+            Assert.False(tame.CanInteract);
+            wolf.Health.CurrentValue = 5;
+            Engine.Frame(2);
+            Assert.True(In(wolf, States.Tame));
+            Assert.True(tame.TameEnabled);
+
+            int tamed = 0;
+            System.Action<SmartAITame> count = t => tamed++;
+            SmartAITame.OnTameThis += count;
+            tame.Use();
+            tame.Use();
+            farm.MoveItem(farm.Items.Single());
+            SmartAITame.OnTameThis -= count;
+            Assert.Equal(1, tamed);
+            Assert.True(tame.IsTamed);
+            Assert.Equal(100f, wolf.Health.CurrentValue);
+            Assert.Equal(2, farm.Items.Single().Count);
+
+            player.transform.position = Home + new Vector3(40, 0, 0);
+            Engine.RunFor(8f);
+            Assert.Null(wolf.TargetObject);
+            Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 16f);   // around its new leader
+
+            Assert.False(tame.FeedEnabled);
+            Engine.RunFor(130f);   // hunger falls as time passes
+            Assert.True(tame.FeedEnabled);
+            float hunger = tame.Hunger.CurrentValue;
+            tame.Use();
+            Assert.Equal(hunger + 20f, tame.Hunger.CurrentValue);
+        }
+
+        [Fact]
+        public void SnapshotSavesAndRestoresHealthAndPlace()
+        {
+            Player(Home + new Vector3(100, 0, 0));
+            var save = new GameObject("SaveController").AddComponent<SaveController>();
+            var wolf = Animal("Wolf", Home);
+            Engine.Frame(2);
+            wolf.Health.CurrentValue = 40;
+            wolf.InstanceSave.HandlerId = 7;
+            wolf.transform.position = Home + new Vector3(1, 0, 2);
+
+            save.SaveAll(SaveController.GlobalSaveId);
+            wolf.Health.CurrentValue = 90;
+            wolf.transform.position = Vector3.zero;
+            save.LoadAll();
+
+            Assert.Equal(40f, wolf.Health.CurrentValue);
+            Assert.Equal(Home + new Vector3(1, 0, 2), wolf.transform.position);
+        }
+    }
+}
