@@ -32,6 +32,10 @@ namespace Host
             }
 
             Debug.Log("[Host] leaving after " + Time.frameCount + " frames, " + Time.time.ToString("F1") + " s of game time");
+            if (PlayerStats.Instance)
+                Debug.Log(string.Format("[Host] player: health {0:F0}, food {1:F0}, water {2:F0}, energy {3:F0}; {4} kinds of items", PlayerStats.Instance.Health.CurrentValue,
+                    PlayerStats.Instance.Hunger.CurrentValue, PlayerStats.Instance.Thirst.CurrentValue, PlayerStats.Instance.Energy.CurrentValue,
+                    DataBaseManager.GameDataBase.GetCachedTableOrCreate<Game.DataBase.InventoryRecord>().Count));
             Engine.Pause(true);
             Engine.Quit();
             return 0;
