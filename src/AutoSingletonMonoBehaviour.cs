@@ -62,8 +62,13 @@ public class AutoSingletonMonoBehaviour<T> : MonoBehaviour where T : UnityEngine
 
     protected void OnDestroy()
     {
-        _isDestroyed = true;
         OnReleaseResource();
+    }
+
+    // Once the application quits, the objects still being destroyed get no new instance.
+    protected void OnApplicationQuit()
+    {
+        _isDestroyed = true;
     }
 
 

@@ -64,6 +64,7 @@ public class BuildController : Singleton<BuildController>
         _record = record;
         _rotation = Quaternion.identity;
         ActiveBuildObject = go.GetComponent<BuildObject>();
+        if (go.GetComponentInChildren<SleepingPlaceInteractable>(true) && AutoSingletonMonoBehaviour<HelperSystem.HelperController>.HasInstance) AutoSingletonMonoBehaviour<HelperSystem.HelperController>.Instance.EventListener.ReportEvent(HelperSystem.HelperEventType.BedPicked);
         Snap();
     }
 

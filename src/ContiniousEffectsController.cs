@@ -12,7 +12,15 @@ public class ContiniousEffectsController : ScriptableSingleton<ContiniousEffects
     public Action<SimpleEndlessEffect> OnRemoveEffect;
     public Action<SimpleEndlessEffect> OnCompleteEffect;
 
+    private EffectsTicker _ticker;
+
     public void AddEffect(SimpleEndlessEffect effect) {
+        if (_ticker == null) {
+            // A ScriptableObject gets no Update from the engine: a hidden object ticks this controller each frame.
+            _ticker = new GameObject("ContiniousEffectsTicker").AddComponent<EffectsTicker>();
+            _ticker.Controller = this;
+            DontDestroyOnLoad(_ticker.gameObject);
+        }
         if (!IsAlreadyAdded(effect, effect.GetInstanceID())) {
             _effects.Add(effect);
             RaiseOnAddEffect(effect);
@@ -61,6 +69,14 @@ public class ContiniousEffectsController : ScriptableSingleton<ContiniousEffects
         }
         RemoveCompletedEffects();
 
+    }
+
+    class EffectsTicker : MonoBehaviour {
+        public ContiniousEffectsController Controller;
+
+        void Update() {
+            Controller.Update();
+        }
     }
 
     void RaiseOnAddEffect(SimpleEndlessEffect effect) {

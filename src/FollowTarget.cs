@@ -28,7 +28,7 @@ public class FollowTarget : MonoBehaviour {
             return;
         }
 
-        Vector3 pos = transform.position;
+        Vector3 pos = transform.position - Offset;
         pos.x = Mathf.Lerp(pos.x, TargetTransform.position.x, PositionSyncSpeed.x);
         pos.y = Mathf.Lerp(pos.y, TargetTransform.position.y, PositionSyncSpeed.y);
         pos.z = Mathf.Lerp(pos.z, TargetTransform.position.z, PositionSyncSpeed.z);

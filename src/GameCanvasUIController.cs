@@ -18,4 +18,9 @@ public class GameCanvasUIController : UIController
     {
         SetActive(name == Name || name == ControllerNames.Gameplay);
     }
+
+    public override void OnActivate(bool state)
+    {
+        if (state && AutoSingletonMonoBehaviour<HelperSystem.HelperController>.HasInstance) AutoSingletonMonoBehaviour<HelperSystem.HelperController>.Instance.EventListener.ReportEvent(HelperSystem.HelperEventType.OpenHud);
+    }
 }

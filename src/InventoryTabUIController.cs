@@ -9,5 +9,6 @@ public class InventoryTabUIController : UIControllerParent
     public override void OnActivate(bool state)
     {
         if (state && ButtonIndicator) ButtonIndicator.Indicate(null);
+        if (state && AutoSingletonMonoBehaviour<HelperSystem.HelperController>.HasInstance) AutoSingletonMonoBehaviour<HelperSystem.HelperController>.Instance.EventListener.ReportEvent(HelperSystem.HelperEventType.OpenInventory);
     }
 }

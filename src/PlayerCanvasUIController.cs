@@ -14,4 +14,9 @@ public class PlayerCanvasUIController : UIControllerParent
     {
         SetActive(name == Name || name == ControllerNames.Inventory);
     }
+
+    public override void OnActivate(bool state)
+    {
+        if (state && AutoSingletonMonoBehaviour<HelperSystem.HelperController>.HasInstance) AutoSingletonMonoBehaviour<HelperSystem.HelperController>.Instance.EventListener.ReportEvent(HelperSystem.HelperEventType.OpenBackpack);
+    }
 }

@@ -32,6 +32,7 @@ public class QuestionManager : GALMEZA.Patterns.Singleton<QuestionManager> {
 	public void SetShowed ( QuestionStruct question ) {
 		// Insert-or-replace keeps a single cached row per question when it is marked again.
 		QuestionsUltimateData.InsertOrReplaceCache<QuestionStruct> ( question );
+		QuestionsUltimateData.Rewrite<QuestionStruct> ();
 	}
 	
 

@@ -74,7 +74,8 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : UnityEngine.Com
     protected void OnDestroy()
     {
         _isDestroyed = true;
-        _instance = null;
+        if (_instance == this)
+            _instance = null;
         OnReleaseResource();
     }
 

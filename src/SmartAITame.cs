@@ -160,6 +160,7 @@ public class SmartAITame : InteractableBase
 		else if (FeedEnabled)
 		{
 			GoogleAnalyticsService.SendEvent("Game", "AnimalFeed", "0", 0);
+			GameSignals.Player?.Fire(EventConstants.Player.FEED, Entity.SourceId.ToString());
 			Health.CurrentValue += 20f;
 			Hunger.CurrentValue += 20f;
 		}

@@ -315,7 +315,13 @@ namespace Cutscenes
         IEnumerator OpenTutorial()
         {
             AutoSingletonMonoBehaviour<HelperController>.Instance.EventListener.ReportEvent(HelperEventType.TutorialPhase3);
+            UserControl.onUse += UserControl_onUse;
             yield return  new WaitUntil(()=>ActionTutorialPhase3._isUseClicked);
+        }
+
+        private void OnDestroy()
+        {
+            UserControl.onUse -= UserControl_onUse;
         }
 
         private void UserControl_onUse()

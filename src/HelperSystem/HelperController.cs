@@ -346,7 +346,7 @@ namespace HelperSystem
                 new ConditionBasic(HelperMessageType.PlayerLevelUp, GAME_SCENE_NAME, HelperEventType.PlayerLevelUp),           
                 new ConditionPlayerUnderwater(GAME_SCENE_NAME),                  
                 new ConditionNoInterface(HelperMessageType.StatsLowFood, GAME_SCENE_NAME, HelperEventType.StatsLowFood),                                       
-                new ConditionNoInterface(HelperMessageType.StatsLowEnergy, GAME_SCENE_NAME, HelperEventType.StatsLowEnergy),                                  
+                new ConditionNoInterface(HelperMessageType.StatsLowWarm, GAME_SCENE_NAME, HelperEventType.StatsLowWarm),                                  
                 new ConditionNoInterface(HelperMessageType.StatsLowWater, GAME_SCENE_NAME, HelperEventType.StatsLowWater),
                 new ConditionBasic(HelperMessageType.InventoryOpenConstructions, GAME_SCENE_NAME, HelperEventType.InventoryOpenConstructions),       
                 new ConditionBasic(HelperMessageType.InventoryOpenEat, GAME_SCENE_NAME, HelperEventType.InventoryOpenEat),       

@@ -52,6 +52,7 @@ namespace HelperSystem
             CraftCheckUIController.OnCraftInfoSet += Instance_onCraftItemInfoSet;
             PlayerEquipManager.OnWeaponEquiped += OnEquipHandler;
             PlayerLevelManager.OnPlayerLevelUp += OnPlayerLevelUpHandler;
+            GALMEZA.Game.Interact.InteractionTrigger.OnIconAdded += PickupTrigger_OnIconAdded;
         }
 
         public void ReportEvent(HelperEventType eventType)

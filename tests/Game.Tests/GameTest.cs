@@ -27,6 +27,7 @@ namespace Game.Tests
             TimeManager.IsInited = false;
             TimeManager.setTime = 0f;
             Engine.FrameTime = 1f / 60f;
+            typeof(ErrorDialog).GetField("_enumerator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);   // a dialog scene load cut off by a former test
             foreach (var t in typeof(ShopManager).Assembly.GetTypes())   // an auto-singleton destroyed by a former test is created again
                 if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(AutoSingletonMonoBehaviour<>))
                     t.BaseType.GetField("_isDestroyed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);

@@ -1,12 +1,13 @@
 using System.Reflection;
 using GALMEZA.Reusable;
 using GALMEZA.Reusable.Scriptable;
+using GALMEZA.Reusable.Scriptable.Powerups;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Section K: the object pool, ranged values, audio events, particle clean-up, the free-space check and the free camera.</summary>
+    /// <summary>Section K: the object pool, power-ups, ranged values, audio events, particle clean-up, the free-space check and the free camera.</summary>
     public class MiscTests : GameTest
     {
         class CoroutineHost : MonoBehaviour { }
@@ -36,6 +37,81 @@ namespace Game.Tests
             Assert.True(sack.activeSelf);
             Engine.RunFor(0.2f);
             Assert.False(sack.activeSelf);
+        }
+
+        class Runner : MonoBehaviour, GALMEZA.Interfaces.Survival.ISpeed   // nothing in the game has a speed yet
+        {
+            public RangedFloatValue Speed { get; } = new RangedFloatValue(0, 20, 5);
+        }
+
+        [Fact]
+        public void PowerupsHealAndSpeedUpUntilTheirTimeEnds()
+        {
+            var tree = new GameObject("Tree").AddComponent<EnvironmentObject>();
+            tree.Health.CurrentValue = 40;
+            var heal = ScriptableObject.CreateInstance<HealupEffect>();
+            heal.HealValue = 25;
+            heal.ApplyTo(tree.gameObject);
+            Assert.Equal(65f, tree.Health.CurrentValue);
+
+            var runner = new GameObject("Runner").AddComponent<Runner>();
+            var speedup = ScriptableObject.CreateInstance<SpeedupContiniousEffect>();
+            speedup.SpeedFactor = 2;
+            typeof(SimpleContiniousEffect).GetField("_executionTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(speedup, 1f);
+            int completed = 0;
+            ContiniousEffectsController.Instance.OnCompleteEffect += e => completed++;
+            speedup.ApplyTo(runner.gameObject);
+            Engine.RunFor(0.5f);
+            Assert.Equal((10f, 0), (runner.Speed.CurrentValue, completed));
+            Engine.RunFor(0.6f);
+            Assert.Equal((5f, 1), (runner.Speed.CurrentValue, completed));
+            Assert.Empty(ContiniousEffectsController.Instance.GetEffects(speedup.GetInstanceID()));
+        }
+
+        [Fact]
+        public void SingletonsCreateOneInstanceAndDropDuplicates()
+        {
+            var pool = SmartPool.Instance;   // auto-created on first use
+            Assert.Equal("~SmartPool", pool.name);
+            var second = new GameObject("Second").AddComponent<SmartPool>();
+            Engine.Frame();
+            Assert.False(second);
+            Assert.Same(pool, SmartPool.Instance);
+            Object.Destroy(pool.gameObject);   // as a scene change does
+            Engine.Frame();
+            Assert.True(SmartPool.Instance);
+            Assert.NotSame(pool, SmartPool.Instance);
+
+            Assert.Null(GALMEZA.Game.GlobalMap.MapGameEvents.Instance);   // found, never created
+            var events = new GameObject("Events").AddComponent<GALMEZA.Game.GlobalMap.MapGameEvents>();
+            new GameObject("Copy").AddComponent<GALMEZA.Game.GlobalMap.MapGameEvents>();
+            Engine.Frame();
+            Assert.True(GALMEZA.Game.GlobalMap.MapGameEvents.HasInstance);
+            Assert.Same(events, GALMEZA.Game.GlobalMap.MapGameEvents.Instance);
+
+            var panel = GALMEZA.Patterns.Singleton<QuestionPanel>.Instance;
+            Assert.Equal("QuestionPanel", panel.name);
+            Assert.Same(panel, QuestionPanel.Instance);
+        }
+
+        public class Box { public string Name; public int Size; }
+
+        [Fact]
+        public void BaseReadsXmlAndVectors()
+        {
+            var path = System.IO.Path.Combine(DataPath, "box.xml");
+            GALMEZA.Patterns.Base.XmlSerial.WriteXml(path, new Box { Name = "Chest", Size = 3 });
+            Assert.Equal(("Chest", 3), (GALMEZA.Patterns.Base.XmlSerial.ReadXml<Box>(path).Name, GALMEZA.Patterns.Base.XmlSerial.ReadXml<Box>(path).Size));
+            Assert.Null(GALMEZA.Patterns.Base.XmlSerial.ReadXml<Box>(path + ".missing"));
+            var xml = GALMEZA.Patterns.Base.XmlSerial.GetXML(new Box { Name = "Sack", Size = 1 });
+            Assert.Equal("Sack", GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<Box>(xml).Name);
+            Assert.Null(GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<Box>(""));
+            Assert.Null(GALMEZA.Patterns.Base.XmlSerial.GetObjectFromXML<Box>("<Box>").Name);   // broken: an empty object
+
+            Assert.Equal(new Vector3(1, 2.5f, -3), GALMEZA.Patterns.Base.ToVector("(1, 2.5, -3)"));
+            Assert.Equal(new Vector3(4, 5, 6), GALMEZA.Patterns.Base.ToVector("4,5,6"));
+            Assert.Equal(Vector3.one, GALMEZA.Patterns.Base.ToVector("", Vector3.one));
+            Assert.Equal(new Vector3(1.5f, 0, -1), GALMEZA.Patterns.Base.Round(new Vector3(1.3f, 0.2f, -1.1f), 0.5f));
         }
 
         [Fact]

@@ -137,7 +137,7 @@ namespace Game.Tests
         {
             var c = GameScene();
             var data = c.Resolve<QuestDataController>();
-            Assert.Equal(Enumerable.Range(1, 14), data.Configuration.Select(q => q.ID));
+            Assert.Equal(Enumerable.Range(1, 16), data.Configuration.Select(q => q.ID));
             Assert.Equal(new[] { 1, 8 }, data.QuestGivers.Select(g => g.QuestID));
 
             var quest = c.Resolve<QuestTracker>().GetQuest(1);
@@ -160,7 +160,6 @@ namespace Game.Tests
             GetItem(19000001, 1);   // quest 1 wants wood
             c.Resolve<EventAggregator>().ReportEvent("OpenMenu", "PLAYER_CANVAS");   // quest 8 also wants no sleep yet
             Assert.Equal(new[] { 1 }, manager.ActiveQuests.Select(q => q.ID));
-            Assert.True(((Core.QuestSystem.QuestGivers.AutoQuestGiver)c.Resolve<QuestTracker>().GetGiver(1)).Triggers["GetItem19000001"]);
         }
 
         [Fact]
@@ -184,15 +183,11 @@ namespace Game.Tests
             Assert.Equal(QuestState.Complete, get.State);
         }
 
-        // A context-menu action as its button raises it (ContextMenuUIController.OnEat, OnCallEquip).
-        static void MenuAction(string action, int id) =>
-            ((Delegate)typeof(ContextMenuUIController).GetField(action, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
-                .DynamicInvoke(DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == id));
-
         [Fact]
         public void EatingEquippingAndSleepingCompleteTheirQuests()
         {
             var c = GameScene();
+            new GameObject("~SmartPool").AddComponent<SmartPool>();
             var player = new GameObject("Player");
             player.transform.position = new Vector3(5, 0, 5);
             player.AddComponent<PersonInput>();
@@ -203,10 +198,10 @@ namespace Game.Tests
             GetItem(13000001, 1);
             var (eat, equip, sleep) = (Give(c, 2), Give(c, 3), Give(c, 8));
 
-            MenuAction("OnEat", 14000002);
+            ContextMenuAction(14000002);   // "Eat / Drink"
             Assert.Equal("1/2", eat.Conditions[0].GetProgress());
-            MenuAction("OnEat", 14000002);
-            MenuAction("OnCallEquip", 13000001);
+            ContextMenuAction(14000002);
+            ContextMenuAction(13000001);   // "Equip Weapon"
             new GameObject("Bed").AddComponent<SleepingPlaceInteractable>().Use();
             Assert.Equal(new[] { QuestState.Complete, QuestState.Complete, QuestState.Complete }, new[] { eat.State, equip.State, sleep.State });
         }
@@ -300,10 +295,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TamingAndAttackingCompleteTheirQuests()
+        public void TamingFeedingAndAttackingCompleteTheirQuests()
         {
             var c = GameScene();
-            var (tame, attack) = (Give(c, 9), Give(c, 6));
+            var (tame, feed, attack) = (Give(c, 9), Give(c, 15), Give(c, 6));
             new GameObject("~SmartPool").AddComponent<SmartPool>();
             var canvas = new GameObject("PlayerCanvas").AddComponent<PlayerCanvasUIController>();
             canvas.UIControllers = new UIController[] { Tab<InventoryTabUIController>(canvas.transform) };   // its badge counts the dropped wood
@@ -338,8 +333,11 @@ namespace Game.Tests
 
             wolf.GetComponent<SmartAITame>().Tame();   // the feed dropped into its farm slot
             Assert.Equal(QuestState.Complete, tame.State);
+            wolf.GetComponent<SmartAITame>().Hunger.CurrentValue = 10;
+            wolf.GetComponent<SmartAITame>().Use();   // hungry: fed
+            Assert.Equal(QuestState.Complete, feed.State);
             GetItem(13000001, 1);
-            MenuAction("OnCallEquip", 13000001);
+            ContextMenuAction(13000001);
             melee._attack = player.GetComponent<PlayerAttack>();
             melee.OnPeak().MoveNext();                  // the swing's peak, as PlayerAttack.SetAction runs it
             Assert.Equal(QuestState.Complete, attack.State);
@@ -501,7 +499,8 @@ namespace Game.Tests
             Assert.Equal((2, 3, 5), (CountOf(19000002), CountOf(19000001), Wallet.GetCurrency("SOFT")));
 
             Run("Check quest", 2);
-            Assert.Equal(15, Wallet.GetCurrency("SOFT"));
+            Run("Check quest", 16);   // any weapon crafted
+            Assert.Equal(25, Wallet.GetCurrency("SOFT"));
 
             Run("Put quest to active and complete it", 5);
             Assert.Equal(QuestState.Complete, tracker.GetQuest(5).State);

@@ -19,13 +19,7 @@ namespace Game.Tests
         [Fact]
         public void QuizListsThemesThenQuestionsByCostAndRevealsAnswers()
         {
-            // Questions.db as the device holds it (the quiz opens it once, on first use of QuestionManager).
-            using (var db = new SQLite.SQLiteConnection(Path.Combine(DataPath, "Questions.db")))
-            {
-                db.Execute("create table Question(Theme varchar, Question varchar, Answer varchar, Cost integer, IsShowed integer)");
-                foreach (var (theme, cost) in new[] { ("Skyrim", 300), ("Skyrim", 100), ("TheLordOfTheRings", 100), ("Skyrim", 200) })
-                    db.Execute("insert into Question values (?, ?, ?, ?, 0)", theme, theme + " question " + cost, theme + " answer " + cost, cost);
-            }
+            // No Questions.db on the device yet: the quiz copies the shipped one from StreamingAssets on first use.
             var screens = new[] { new GameObject("Themes"), new GameObject("Questions"), new GameObject("Question") };
             var ui = Add<GameInterface>("GameInterface");
             ui.Screens = screens;
@@ -44,7 +38,7 @@ namespace Game.Tests
 
             Engine.Frame();
             Assert.Equal(new[] { true, false, false }, screens.Select(s => s.activeSelf));
-            Assert.Equal(new[] { "Skyrim", "The Lord Of The Rings" }, Labels(themesRoot));
+            Assert.Equal(new[] { "Harry Potter", "The Lord Of The Rings", "Skyrim" }, Labels(themesRoot));
 
             ButtonOf(themesRoot, "Skyrim").onClick.Invoke();
             Assert.Equal(new[] { false, true, false }, screens.Select(s => s.activeSelf));
@@ -53,9 +47,11 @@ namespace Game.Tests
 
             ButtonOf(questionsRoot, "200").onClick.Invoke();
             Assert.Equal(new[] { false, false, true }, screens.Select(s => s.activeSelf));
-            Assert.Equal("Skyrim question 200", panel.questionText.text);
+            Assert.Equal("Which city holds the Jarl's palace Dragonsreach?", panel.questionText.text);
             panel.ShowAnswer();
-            Assert.Equal("Skyrim answer 200", panel.questionText.text);
+            Assert.Equal("Whiterun", panel.questionText.text);
+            using (var db = new SQLite.SQLiteConnection(Path.Combine(DataPath, "Questions.db")))   // kept for the next launch
+                Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from Question where IsShowed and Answer = 'Whiterun'"));
 
             // Back on the theme: the revealed question stays listed but can't be clicked again.
             ButtonOf(themesRoot, "Skyrim").onClick.Invoke();

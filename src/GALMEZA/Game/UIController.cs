@@ -55,7 +55,7 @@ namespace GALMEZA.Game
                 {
                     if (item is UIControllerParent)
                     {
-                        controller = (item as UIControllerParent).GetController<T>();
+                        controller = (item as UIControllerParent).GetControllerRecursive<T>();
                         if (controller != null) break;
                     }
                 }

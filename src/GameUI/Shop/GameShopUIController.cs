@@ -26,6 +26,11 @@ namespace GameUI.Shop
             ScrollToHeader(CoinsContentView);
         }
 
+        public override void OnActivate(bool state)
+        {
+            if (state && AutoSingletonMonoBehaviour<HelperSystem.HelperController>.HasInstance) AutoSingletonMonoBehaviour<HelperSystem.HelperController>.Instance.EventListener.ReportEvent(HelperSystem.HelperEventType.OpenStore);
+        }
+
         public void ScrollToHeader(RectTransform header)
         {
             if (!header || !_content) return;

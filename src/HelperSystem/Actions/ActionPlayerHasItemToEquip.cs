@@ -39,7 +39,7 @@ namespace HelperSystem.Actions
             var _inventoryController = GameUIManager.Instance.GetControllerRecursive<InventoryUIController>();
             if (_inventoryController == null) return;
 
-            _inventorySlot = _inventoryController.GetSlot(x => itemsToEquipID.Contains(DataBaseManager.IdToTypeId((x.OnClickData as InventoryRecord).Id)));
+            _inventorySlot = _inventoryController.GetSlot(x => itemsToEquipID.Contains((x.OnClickData as InventoryRecord).Id));
 
             control.HighlightBG.position = _inventorySlot.transform.position;
             control.GestureRoot.position = _inventorySlot.transform.position;

@@ -14,7 +14,7 @@ namespace HelperSystem.Actions
         public ActionTutorialPhase4(Action<HelperMessageType> callback)
         {
             OnCompleteAction = callback;
-            _messageType = HelperMessageType.TutorialPhase3;
+            _messageType = HelperMessageType.TutorialPhase4;
         }
 
         public override void Execute()

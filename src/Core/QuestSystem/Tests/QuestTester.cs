@@ -123,7 +123,7 @@ namespace Core.QuestSystem.Tests
                     if (condition.AdditionalData.ContainsKey("Category"))
                     {
                         var cat = (Game.DataBase.ItemTypes)System.Enum.Parse(typeof(Game.DataBase.ItemTypes), condition.AdditionalData["Category"]);
-                        var list = DataBaseManager.GameDataBase.GetRecords<UltimateData, UltimateData>(x => UltimateDataService.ToItemType(x.Id) == (int)cat);
+                        var list = DataBaseManager.BalanceDataBase.GetRecords<UltimateData, UltimateData>(x => UltimateDataService.ToItemType(x.Id) == (int)cat);
                         _craftSignal.Fire("CompleteCraft", list.PeekRandom().Id.ToString(), condition.AdditionalData["Count"]);
                     }
                     else

@@ -5,10 +5,11 @@ namespace GALMEZA.Reusable.Scriptable.Powerups {
 
         [SerializeField]
         private float _timer;
-        public virtual bool IsComplete {
+        public override bool IsComplete {
             get { return _timer <= 0; }
         }
 
+        [SerializeField]
         private float _executionTime;
         public float ExecutionTime {
             get { return _executionTime; }
@@ -20,11 +21,11 @@ namespace GALMEZA.Reusable.Scriptable.Powerups {
             ContiniousEffectsController.Instance.AddEffect(this);
         }
 
-        public virtual void Execute() {
+        public override void Execute() {
             _timer -= Time.deltaTime;
         }
 
-        public virtual void Exit() {
+        public override void Exit() {
             Debug.Log("Effect Exit: " + this);
             
         }
