@@ -1,4 +1,4 @@
-// Library stand-in: Stan's Assets (Android Native, Ultimate Mobile, Google Analytics): never signed in, billing not connected and unpaid, notifications kept in a list, analytics hits logged.
+// Library stand-in: Stan's Assets (Android Native, Ultimate Mobile, Google Analytics): not signed in unless a test sets the connection state (saved games are then files in the data folder), billing not connected and unpaid, notifications kept in a list, analytics hits logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
