@@ -19,7 +19,7 @@ namespace Game.Tests
         static void Menu(Component target, string item)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
-                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (m.GetCustomAttribute<ContextMenu>()?.menuItem == item) { m.Invoke(target, null); return; }
             throw new MissingMethodException(item);
         }
@@ -207,6 +207,38 @@ namespace Game.Tests
             Assert.Contains("1 Stopwatch", _log);
             Menu(db, "DropDataService");
             Assert.Null(typeof(DataBaseManager).GetField("_balanceDataBase", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+
+            var savage = Add<GALMEZA.Game.AI.SmartAI>("Savage");
+            var visual = savage.gameObject.AddComponent<EquipVisualController>();
+            var equip = savage.gameObject.AddComponent<PresetedEquipManager>();
+            Menu(equip, "Init");
+            Assert.Equal((visual, savage), (equip._VisualController, equip._aiToSetup));
+            Assert.Equal(new[] { "StoneAxe", "Spear", "Bucket", "FishingRod", "Bow" }, equip.allWeapons.Select(w => w.Name));
+
+            var balance = DataBaseManager.BalanceDataBase;
+            Menu(db, "Close Connection");
+            Assert.Null(typeof(UltimateDataService).GetField("_connection", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(balance));
+            Menu(db, "Create Connection");
+            var pivots = balance.GetCachedTableOrCreate<Game.DataBase.CraftPivot>();   // read through the new connection
+            Assert.Equal(5, pivots.Count);
+            pivots.Add(new Game.DataBase.CraftPivot { RecepieId = 6, ResultId = 19000001 });
+            pivots.Add(new Game.DataBase.CraftPivot { RecepieId = 7, ResultId = 99000001 });   // no such item
+            Menu(db, "Check Craft Results");
+            var file = new SQLite4Unity3d.SQLiteConnection(balance.dbPath, SQLite4Unity3d.SQLiteOpenFlags.ReadOnly);
+            Assert.Equal(new[] { 6 }, file.Table<Game.DataBase.CraftPivot>().Where(p => p.RecepieId > 5).Select(p => p.RecepieId));
+            file.Close();
+
+            int before = _log.Length;
+            Menu(db, "List Lost Sprites");
+            Assert.Equal("\n", _log.Substring(before));   // each icon has its placeholder: an empty list
+
+            Menu(db, "IncertOrReplaceInventoryRecord");
+            Assert.Equal(19, balance.GetRecord<Game.DataBase.InventoryRecord>(r => r.Id == 13000001).Count);
+            Menu(db, "AddInventoryRecord");
+            Menu(db, "AddInventoryRecordLimitedContext");
+            Menu(db, "Write");
+            DataBaseManager.DropGamaDataCache();   // read back from the file
+            Assert.Equal(38, DataBaseManager.GameDataBase.GetRecord<Game.DataBase.InventoryRecord>(r => r.Id == 13000001).Count);
         }
     }
 }
