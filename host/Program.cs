@@ -22,6 +22,7 @@ namespace Host
                 Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(AppContext.BaseDirectory, "data"));
             Directory.CreateDirectory(Application.persistentDataPath);
             Debug.Log("[Host] data folder: " + Application.persistentDataPath);
+            TimeManager.TimeServerUrl = Environment.GetEnvironmentVariable("GAME_TIME_SERVER_URL") ?? "http://127.0.0.1:8085/";   // stubs/TimeServer
 
             GameScenes.Load();
             if (frames <= 0) frames = Mathf.CeilToInt(seconds / Engine.FrameTime);

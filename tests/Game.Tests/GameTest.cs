@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +40,38 @@ namespace Game.Tests
         {
             Engine.Reset();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>A small web site on loopback: what the internet check and the game clock reach here.</summary>
+    public sealed class LoopbackSite : IDisposable
+    {
+        readonly HttpListener _listener = new HttpListener();
+        public readonly string Url;
+        /// <summary>How far the site's clock (its Date header) is ahead of this machine's.</summary>
+        public TimeSpan Ahead;
+
+        public LoopbackSite()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            _listener.Prefixes.Add(Url);
+            _listener.Start();
+            Task.Run(() =>
+            {
+                try { while (true) { var c = _listener.GetContext(); c.Response.StatusCode = 200; c.Response.Headers.Set("Date", (DateTime.UtcNow + Ahead).ToString("r")); c.Response.Close(); } }
+                catch (Exception) { }
+            });
+            Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", Url);
+            TimeManager.TimeServerUrl = Url;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", null);
+            _listener.Close();
         }
     }
 }

@@ -50,8 +50,11 @@ namespace Game.Tests
             HelperSystem.Actions.ActionTutorialPhase4._isUseClicked = false;
         }
 
+        readonly LoopbackSite _clock = new LoopbackSite();   // the game clock's server
+
         public override void Dispose()
         {
+            _clock.Dispose();
             Input(0, 0);
             base.Dispose();
         }

@@ -12,8 +12,10 @@ namespace Game.Tests
         [Fact]
         public void NewGameLoadsTheCutsceneAndASavedGameSpawnsThePlayer()
         {
+            using var clock = new LoopbackSite();
             Host.GameScenes.Load();
             Engine.Frame(10);
+            Assert.True(TimeManager.IsInited);
             Assert.True(SceneManager.GetSceneByName("NewGameCutscene").isLoaded);
             Assert.Null(Object.FindObjectOfType<PlayerStats>());
             Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);

@@ -1,11 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using GALMEZA.Game.GlobalMap;
 using GALMEZA.Game.Person;
 using GALMEZA.Game.SaveLoadModule;
@@ -134,37 +131,6 @@ namespace Game.Tests
         }
 
         // ---- I: the world's places and the loaders ----
-
-        /// <summary>A small web site on loopback: what the internet check and the game clock reach here.</summary>
-        sealed class LoopbackSite : IDisposable
-        {
-            readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-            /// <summary>How far the site's clock (its Date header) is ahead of this machine's.</summary>
-            public TimeSpan Ahead;
-
-            public LoopbackSite()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                Task.Run(() =>
-                {
-                    try { while (true) { var c = _listener.GetContext(); c.Response.StatusCode = 200; c.Response.Headers.Set("Date", (DateTime.UtcNow + Ahead).ToString("r")); c.Response.Close(); } }
-                    catch (Exception) { }
-                });
-                Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", Url);
-            }
-
-            public void Dispose()
-            {
-                Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", null);
-                _listener.Close();
-            }
-        }
 
         /// <summary>The bundle folder (the bundle server here), holding the bundles named with the scenes in them.</summary>
         string Bundles(params (string bundle, string scene)[] bundles)
@@ -496,7 +462,6 @@ namespace Game.Tests
         static void Clock(LoopbackSite site)
         {
             TimeManager.IsInited = false;
-            TimeManager.TimeServerUrl = site.Url;
             new GameObject("TimeManager").AddComponent<TimeManager>();
             FramesUntil(() => TimeManager.IsInited);
             Assert.True(TimeManager.IsInited);
