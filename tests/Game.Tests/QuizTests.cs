@@ -51,7 +51,7 @@ namespace Game.Tests
             panel.ShowAnswer();
             Assert.Equal("Whiterun", panel.questionText.text);
             using (var db = new SQLite.SQLiteConnection(Path.Combine(DataPath, "Questions.db")))   // kept for the next launch
-                Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from Question where IsShowed and Answer = 'Whiterun'"));
+                Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from Question where IsShowed and Answer = ?", "Whiterun"));
 
             // Back on the theme: the revealed question stays listed but can't be clicked again.
             ButtonOf(themesRoot, "Skyrim").onClick.Invoke();

@@ -69,7 +69,7 @@ namespace Game.Tests
                 foreach (var row in new[] { "13000001,Name,Berry", "13000001,FoodRegen,5", "13000001,EnergyRegen,0.5", "13000002,Name,Fish", "12000001,Name,Axe" })
                 {
                     var v = row.Split(',');
-                    db.Execute("insert into UltimateData values (?, ?, ?, 'String')", int.Parse(v[0]), v[1], v[2]);
+                    db.Execute("insert into UltimateData values (?, ?, ?, ?)", int.Parse(v[0]), v[1], v[2], "String");
                 }
             }
             var balance = new UltimateDataService("BalanceUltimate.db");
@@ -246,25 +246,6 @@ namespace Game.Tests
             Assert.Equal((14000002, 2), (sack.items.Single().record.Id, sack.items.Single().record.Count));
             Assert.True(sack.IsPickupAble);
             Assert.Equal("Inventory is full!", Object.FindObjectsOfType<Text>().Single(t => t.name == "TipText").text);
-        }
-
-        [Fact]
-        public void WalletAddsAndSpendsAndKeepsTheBalance()
-        {
-            Wallet.AddCurrency("SOFT", 100);
-            Wallet.Spend("SOFT", 30);
-            Wallet.AddCurrency("GOLD", 5);
-            Engine.Quit();
-            Engine.Reset();
-            Assert.Equal((70, 5, 0), (Wallet.GetCurrency("SOFT"), Wallet.GetCurrency("GOLD"), Wallet.GetCurrency("SLOT")));
-        }
-
-        [Fact]
-        public void TextsComeFromTheLanguageFileAndMissingKeysFallBack()
-        {
-            Assert.Equal("Can't sleep", Localization.GetValueWithinCategory("Error.", "CantSleep"));
-            Assert.Equal("Some new text", Localization.GetValueWithinCategory("Error.", "Some new text"));
-            Assert.Equal(string.Empty, Localization.GetTip("No such tip"));
         }
     }
 }

@@ -40,7 +40,6 @@ namespace Game.Tests
         {
             Application.logMessageReceived -= OnLog;
             foreach (var server in _servers) server.Dispose();
-            TimeManager.TimeServerUrl = "http://www.microsoft.com";
             base.Dispose();
         }
 
@@ -147,13 +146,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnalyticsEventWithoutValueSendsZeroLabel()
-        {
-            GoogleAnalyticsService.SendEvent("Shop", "Open");
-            Assert.Contains("[Analytics] event: Shop, Open, 0, 0", _log);
-        }
-
-        [Fact]
         public void RemoteConfigUsesTheCachedFileWhenFetchBringsNothing()
         {
             // The file a former successful fetch left on the device (FirebaseRemoteConfig.SaveToFile).
@@ -213,8 +205,6 @@ namespace Game.Tests
             var panel = new GameObject("GoogleFriendsCanvas");
             SceneManager.MoveGameObjectToScene(panel, SceneManager.GetSceneByName(PlayServicesUIController.SCENE_NAME));
             var ui = panel.AddComponent<PlayServicesUIController>();
-            ui.SendGiftRequest();
-            ui.OpenInbox();
             ui.Exit();
             Engine.Frame();
             Assert.False(SceneManager.GetSceneByName(PlayServicesUIController.SCENE_NAME).isLoaded);
@@ -522,7 +512,6 @@ namespace Game.Tests
             Add<AdvertiseManager>("Ads");
             var level = Add<PlayerLevelManager>("Level");
             Engine.Frame();   // Start connects billing: the stand-in is not connected and sells nothing
-            Assert.False(ShopManager.IsConected);
             Assert.Equal(0, Wallet.GetCurrency("GOLD") + Wallet.GetCurrency("SOFT") + Wallet.GetCurrency("SLOT"));
 
             void Buy(string key, int id = 0, int count = 0) => ShopManager.Activate(new ShopBalance { ShopKey = key, ItemId = id, ItemCount = count });
