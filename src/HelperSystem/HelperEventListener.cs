@@ -11,15 +11,15 @@ namespace HelperSystem
     public class HelperEventListener
     {
         private const int ID_BED = 34;
-        private const int ID_WORK_TABLE = 96;
+        private const int ID_WORK_TABLE = 15000003;
         private const int ID_COOKING_FIRE = 97;
         private const int ID_STONE_CUTTER = 98;
         private const int ID_SMITHY = 99;
 
-        private const int ID_BOW0 = 2;
+        private const int ID_BOW0 = 13000005;
         private const int ID_BOW1 = 107;
-        private const int ID_FISHING_ROD = 86;
-        private const int ID_BUCKET = 28;
+        private const int ID_FISHING_ROD = 13000004;
+        private const int ID_BUCKET = 13000003;
 
 
         private const int CATEGORY_ALL = 0;
@@ -35,7 +35,7 @@ namespace HelperSystem
         private List<HelperEventType> _recievedEvents = new List<HelperEventType>();
 
         readonly List<int> ID_WALLS = new List<int>()
-         {40,85,94};
+         {15000001};
         readonly List<int> ID_ROOFS = new List<int>()
          { 42, 75, 81, 122, 123 };
 
