@@ -149,6 +149,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARewardOfAnUnknownTypeIsSkippedAndTheOthersApplied()
+        {
+            var c = GameScene();
+            var quest = c.Resolve<QuestBuilder>().GetQuest(JsonConvert.DeserializeObject<Core.QuestSystem.Configuration.QuestConfig>(
+                "{'ID': 99, 'Rewards': [{'RewardType': 'Skin', '_value': 1}, {'RewardType': 'Item', '_value': {'Id': 19000001, 'Count': 2}}], 'Conditions': [{'QuestAction': 'Sleep'}]}"));
+            c.Resolve<QuestGameManager>().AddQuest(quest);
+            c.Resolve<PlayerSignal>().Fire(EventConstants.Player.SLEEP, string.Empty);
+            c.Resolve<QuestGameManager>().ApplyReward(quest);
+            Assert.Equal((QuestState.RewardApplied, 2), (quest.State, CountOf(19000001)));
+        }
+
+        [Fact]
         public void GiverGivesItsQuestOnceItsTriggersHold()
         {
             var c = GameScene();

@@ -44,7 +44,7 @@ namespace Core.QuestSystem
                 return;
             foreach (var reward in quest.Rewards)
             {
-                reward.ApplyReward();
+                reward?.ApplyReward();
             }
             quest.SetState(QuestState.RewardApplied);
         }
