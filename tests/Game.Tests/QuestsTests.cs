@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.Same(quest, c.Resolve<QuestTracker>().GetQuest(1));
             Assert.Equal(new[] { typeof(ItemReward), typeof(QuestReward) }, quest.Rewards.Select(r => r.GetType()));
             Assert.Equal("QUEST_CRAFT_TITLE", quest.GetTitle());
-            Assert.Equal(typeof(RewardItem), data.Configuration[0].Rewards[0].GetType());   // the loaded config keeps its data
+            Assert.Same(quest.Rewards, data.Configuration[0].Rewards);   // the loaded config holds the parsed rewards
             Assert.Null(c.Resolve<QuestTracker>().GetQuest(99));
         }
 

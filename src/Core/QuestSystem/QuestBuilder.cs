@@ -25,8 +25,10 @@ namespace Core.QuestSystem
                 var reward = _rewardParser.GetReward(rewardItem.RewardType, rewardItem.GetValue());
                 parsedRewards.Add(reward);
             }
+            // Overwrites the rewards list on the passed config itself, so the caller's config
+            // object holds the parsed rewards afterwards.
+            config.Rewards = new List<RewardItem>(parsedRewards);
             var quest = new QuestUnit(config);
-            quest.Rewards = new List<RewardItem>(parsedRewards);
             return quest;
         }
     }
