@@ -139,6 +139,10 @@ namespace Game.Tests
             var data = c.Resolve<QuestDataController>();
             Assert.Equal(Enumerable.Range(1, 16), data.Configuration.Select(q => q.ID));
             Assert.Equal(new[] { 1, 8 }, data.QuestGivers.Select(g => g.QuestID));
+            var given = data.QuestGivers.Select(g => g.QuestID).ToList();   // and each quest the rewards of a given one give
+            for (int i = 0; i < given.Count; i++)
+                given.AddRange(c.Resolve<QuestTracker>().GetQuest(given[i]).Rewards.OfType<QuestReward>().Select(r => (int)r.GetValue()).Except(given).ToList());
+            Assert.Equal(Enumerable.Range(1, 16), given.OrderBy(id => id));
 
             var quest = c.Resolve<QuestTracker>().GetQuest(1);
             Assert.Same(quest, c.Resolve<QuestTracker>().GetQuest(1));
@@ -335,7 +339,7 @@ namespace Game.Tests
             wolf.AddComponent<Animator>();
             wolf.AddComponent<UnityEngine.AI.NavMeshAgent>();
             wolf.AddComponent<GALMEZA.Game.AI.AnimalBehaviour>();
-            wolf.AddComponent<GALMEZA.Game.AI.SmartAI>().SourceId = 300000002;
+            wolf.AddComponent<GALMEZA.Game.AI.SmartAI>().SourceId = 400000001;   // its balance row's id
             wolf.AddComponent<SmartAITame>();
             var tree = new GameObject("Tree");
             tree.transform.position = new Vector3(0, 1.6f, 1.5f);
@@ -505,21 +509,21 @@ namespace Game.Tests
             c.Resolve<EventAggregator>().ReportEvent("OpenMenu", "PLAYER_CANVAS");
             Assert.Empty(manager.ActiveQuests);
 
-            Run("Check giver success", 1);   // quest 1, then 3 and 6 that its rewards give
+            Run("Check giver success", 1);   // quest 1, then those its rewards give, up to 12: a level the tester can't report
             Assert.Empty(manager.ActiveQuests);
-            Assert.True(new[] { 1, 3, 6 }.All(tracker.IsComplete));
-            Assert.Equal((2, 3, 5), (CountOf(19000002), CountOf(19000001), Wallet.GetCurrency("SOFT")));
+            Assert.True(new[] { 1, 3, 6, 4, 2, 14, 5, 11, 7, 16 }.All(tracker.IsComplete));   // 16: any weapon crafted
+            Assert.Equal(QuestState.InProgress, tracker.GetQuest(12).State);
+            Assert.Equal((4, 3, 55), (CountOf(19000002), CountOf(19000001), Wallet.GetCurrency("SOFT")));
 
-            Run("Check quest", 2);
-            Run("Check quest", 16);   // any weapon crafted
-            Assert.Equal(25, Wallet.GetCurrency("SOFT"));
+            Run("Check quest", 9);   // tame, then the feeding it gives
+            Assert.Equal((75, 4), (Wallet.GetCurrency("SOFT"), CountOf(14000002)));
 
-            Run("Put quest to active and complete it", 5);
-            Assert.Equal(QuestState.Complete, tracker.GetQuest(5).State);
+            Run("Put quest to active and complete it", 8);
+            Assert.Equal(QuestState.Complete, tracker.GetQuest(8).State);
 
-            Give(c, 11);
+            Give(c, 10);
             Run("Complete active quests", 0);
-            Assert.Equal(QuestState.Complete, tracker.GetQuest(11).State);
+            Assert.Equal(QuestState.Complete, tracker.GetQuest(10).State);
         }
     }
 }
