@@ -295,6 +295,27 @@ namespace Game.Tests
             Assert.Equal(-2f, wall.transform.position.y);
         }
 
+        [Fact]
+        public void PlacedPiecesAndARockBreakUnderBlowsAndTheRockDropsStone()
+        {
+            Scene();
+            Constructions();
+            foreach (var path in new[] { "Wooden/WoodenFoundation", "Wooden/WoodenWall" })
+                Resources.Load<GameObject>("BuildPrimitives/" + path).AddComponent<EnvironmentObject>();   // as the prefabs hold it
+            Give(WoodenFoundation, 1);
+            Give(WoodenWall, 1);
+            var pieces = new[] { Build(WoodenFoundation, Vector3.zero), Build(WoodenWall, new Vector3(2, 2, 0)) }.Select(p => p.GetComponent<EnvironmentObject>());
+            var rock = new GameObject("Rock");
+            rock.AddComponent<BoxCollider>();
+            var targets = pieces.Append(rock.AddComponent<EnvironmentObject>()).ToArray();
+            Engine.Frame();
+            var player = new GameObject("Player").transform;
+            foreach (var target in targets)
+                for (int i = 0; i < 100 && target.IsHitable; i++) target.GetDamage(10, 1, player);   // stone axe blows
+            Assert.All(targets, eo => Assert.False(eo.gameObject.activeSelf));
+            Assert.Equal(6, CountOf(Stone));   // 2 a 50 damage
+        }
+
         /// <summary>A scene object with its saved id baked in, a collider and the world countdown canvas prefab.</summary>
         static T Interactable<T>(string name) where T : Component
         {

@@ -153,9 +153,9 @@ namespace Game.Tests
         public void ContextMenusSetUpTheirObjects()
         {
             new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
-            var axe = Add<GameItems.DropBase>("StoneAxe (3)");
-            Menu(axe, "WeaponFromName");
-            Assert.Equal((13000001, 100, true, 3f), (axe.items[0].record.Id, axe.items[0].record.Durability, axe.IsPickupAble, axe.PickupTime));
+            var bow = Add<GameItems.DropBase>("Bow (3)");   // "Bow" names one item alone, not the arrow's attack type
+            Menu(bow, "WeaponFromName");
+            Assert.Equal((13000005, 50, true, 3f), (bow.items[0].record.Id, bow.items[0].record.Durability, bow.IsPickupAble, bow.PickupTime));
             var meat = Add<GameItems.DropBase>("Meat");
             Menu(meat, "ObjectFromName");
             Assert.Equal((16000001, 0), (meat.items[0].record.Id, meat.items[0].record.Durability));
