@@ -24,7 +24,6 @@ namespace HelperSystem
         StatsLowHealth,
         StatsLowWarm,
         StatsLowWater,
-        StatsLowEnergy,
         WorkbenchEatPlaced,
         WorkbenchSmithyPlaced,
         WorkbenchStonePlaced,

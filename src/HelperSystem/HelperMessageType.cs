@@ -20,7 +20,6 @@ namespace HelperSystem
         PlayerLevelUp,
         PlayerUnderwater,
         StatsLowFood,
-        StatsLowEnergy,
         StatsLowWarm,
         StatsLowWater,
         InventoryOpenConstructions,

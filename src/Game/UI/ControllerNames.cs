@@ -11,7 +11,6 @@ namespace Game.UI
         BuildController,
         GlobalMapController,
         GameOverUIController,
-        PlayerControllerUI,
         PlayerControllsUIController,
         SettingsUIController
     }
