@@ -87,8 +87,8 @@ public class FishingAttack : AttackWeapon
     public void ProcessThrow(Transform catchedTransform)
     {
         Processed = true;
-        Debug.Log("ProcessThrow" + catchedTransform.gameObject.name);
-        if (catchedTransform.CompareTag("Water"))
+        Debug.Log("ProcessThrow" + (catchedTransform ? catchedTransform.gameObject.name : "nothing"));
+        if (catchedTransform && catchedTransform.CompareTag("Water"))
         {
             WaterFound = catchedTransform.GetComponent<GameItems.DropBase>();
             return;

@@ -103,7 +103,7 @@ public class PlayerAttack : AutoSingletonMonoBehaviour<PlayerAttack>
 			if (ReferenceEquals(target, null))
 				target = h.collider.GetComponent<T>();
 
-			if (target == null)
+			if (target == null || (result != null && h.distance >= hit.distance))
 				continue;
 
 			hit = h;
