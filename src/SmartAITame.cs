@@ -3,6 +3,7 @@ using GALMEZA.Game;
 using GALMEZA.Game.AI;
 using GALMEZA.Game.Farm.UI;
 using GALMEZA.Game.Interact;
+using GALMEZA.Game.SaveLoadModule;
 using GALMEZA.Patterns;
 using GALMEZA.Reusable;
 using UnityEngine;
@@ -118,6 +119,14 @@ public class SmartAITame : InteractableBase
 		Entity.SmartAiTame.Init(Entity, 100f, 100f);
 		Health.CurrentValue = Health.MaxValue;
 		GoogleAnalyticsService.SendEvent("Game", "AnimalTamed", "0", 0);
+		ShowTameCanvas();
+		GameSignals.Player?.Fire(EventConstants.Player.TAME, Entity.SourceId.ToString());
+		SmartAITame.OnTameThis?.Invoke(this);
+		CurrentTame = null;
+	}
+
+	private void ShowTameCanvas()
+	{
 		if (_tameUIController == null)
 		{
 			_TameCanvasGameObject = SmartPool.Instance.Spawn(Resources.Load<GameObject>("TameCanvas"));
@@ -128,9 +137,6 @@ public class SmartAITame : InteractableBase
 			_TameCanvasGameObject.transform.localScale = Vector3.one;
 			_tameUIController = _TameCanvasGameObject.GetComponent<SmartAITameUIController>();
 		}
-		GameSignals.Player?.Fire(EventConstants.Player.TAME, Entity.SourceId.ToString());
-		SmartAITame.OnTameThis?.Invoke(this);
-		CurrentTame = null;
 	}
 
 	public void OpenInventory()
@@ -202,10 +208,38 @@ public class SmartAITame : InteractableBase
 	private void OnEnable()
 	{
 		Base.SetLayerRecursive(base.gameObject, 29);
+		SaveController.OnSave += Save;
+		SaveController.OnLoad += Load;
 	}
 
 	private void OnDisable()
 	{
+		SaveController.OnSave -= Save;
+		SaveController.OnLoad -= Load;
+	}
+
+	private void Save(int saveId)
+	{
+		if (!IsTamed)
+		{
+			return;
+		}
+		TamedAnimalState row = new TamedAnimalState(this);
+		var table = DataBaseManager.GameDataBase.GetCachedTableOrCreate<TamedAnimalState>();
+		table.RemoveAll(x => x.HandlerId == row.HandlerId);
+		table.Add(row);
+		DataBaseManager.GameDataBase.Write(new[] { row });
+	}
+
+	private void Load(int saveId)
+	{
+		TamedAnimalState row = DataBaseManager.GameDataBase.GetRecord<TamedAnimalState>(x => x.HandlerId == Entity.InstanceSave.HandlerId);
+		if (row != null)
+		{
+			Entity.Leader = PlayerAttack.Instance.transform;
+			ShowTameCanvas();
+			row.SetSnapshot(this);
+		}
 	}
 
 	private void Update()

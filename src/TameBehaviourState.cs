@@ -1,7 +1,6 @@
 /*
  * Once health falls below 10 percent, stops the creature, calls its tame handler, moves its
- * collider to layer 29 and plays the death animation. Leaving clears the death flag and restores
- * layer 0.
+ * collider to layer 29 and plays the death animation. Leaving clears the death flag.
  */
 using GALMEZA.Game.AI;
 using UnityEngine;
@@ -32,6 +31,5 @@ public class TameBehaviourState : SmartAIBehaviourState
     public override void Exit()
     {
         Entity.Animator.SetBool("IsDead", false);
-        Entity.RigidCollider.gameObject.layer = 0;
     }
 }

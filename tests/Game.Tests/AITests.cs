@@ -193,6 +193,7 @@ namespace Game.Tests
             Engine.RunFor(8f);
             Assert.Null(wolf.TargetObject);
             Assert.True(Vector3.Distance(wolf.transform.position, player.transform.position) < 16f);   // around its new leader
+            Assert.Equal(29, wolf.RigidCollider.gameObject.layer);   // still where Use looks
 
             Assert.False(tame.FeedEnabled);
             Engine.RunFor(130f);   // hunger falls as time passes
@@ -203,23 +204,36 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SnapshotSavesAndRestoresHealthAndPlace()
+        public void SnapshotSavesAndRestoresHealthPlaceAndTamingAfterARestart()
         {
-            Player(Home + new Vector3(100, 0, 0));
-            var save = new GameObject("SaveController").AddComponent<SaveController>();
-            var wolf = Animal("Wolf", Home);
-            Engine.Frame(2);
+            SaveController save = null;
+            SmartAI Game()
+            {
+                Player(Home + new Vector3(100, 0, 0));
+                save = new GameObject("SaveController").AddComponent<SaveController>();
+                var ai = Animal("Wolf", Home);
+                Engine.Frame(2);
+                ai.InstanceSave.HandlerId = 7;
+                return ai;
+            }
+            var wolf = Game();
+            wolf.SmartAiTame.Tame();
+            wolf.SmartAiTame.Hunger.CurrentValue = 30;
             wolf.Health.CurrentValue = 40;
-            wolf.InstanceSave.HandlerId = 7;
             wolf.transform.position = Home + new Vector3(1, 0, 2);
-
             save.SaveAll(SaveController.GlobalSaveId);
-            wolf.Health.CurrentValue = 90;
-            wolf.transform.position = Vector3.zero;
+
+            Engine.Quit();   // the game starts again
+            Engine.Reset();
+            DataBaseManager.DropGamaDataCache();
+            SaveController.GlobalSaveId = 99;
+            wolf = Game();
             save.LoadAll();
 
             Assert.Equal(40f, wolf.Health.CurrentValue);
             Assert.Equal(Home + new Vector3(1, 0, 2), wolf.transform.position);
+            Assert.True(wolf.SmartAiTame.IsTamed);   // it follows the player and no longer bites
+            Assert.Equal(30f, wolf.SmartAiTame.Hunger.CurrentValue);
         }
     }
 }
