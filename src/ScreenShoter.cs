@@ -86,7 +86,7 @@ public class ScreenShoter : MonoBehaviour
 		foreach( GameObject o in ObjectsToCapture )
 		{
 			// This hides every other listed object, so only go appears in the shot.
-			o.SetActive( o == go ? true : false );
+			if( o ) o.SetActive( o == go ? true : false );
 		}
 	}
 

@@ -2,8 +2,8 @@
  * Keeps a square grid of water tiles, each paired with a ground tile, centred on a followed
  * transform. It moves pooled objects rather than creating new ones. Init sizes the grid. Each
  * frame, Update works out every cell's snapped position, and only for cells whose position changed
- * does it spawn missing objects once from SmartPool and move them. Cells keep their objects, so
- * the tile count stays at (raduis / scale) squared.
+ * (or that have no tile yet) does it spawn missing objects once from SmartPool and move them.
+ * Cells keep their objects, so the tile count stays at (raduis / scale) squared.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -71,7 +71,7 @@ public class WaterManager : MonoBehaviour
 
                     // Skipping unchanged cells means tiles move only when the snapped target
                     // position steps to a new value.
-                    if (positionToSpawn[i][j].vector != newPos)
+                    if (positionToSpawn[i][j].vector != newPos || positionToSpawn[i][j].go == null)
                     {
                         positionToSpawn[i][j].vector = newPos;
                         if (positionToSpawn[i][j].go == null)

@@ -55,7 +55,7 @@ public class WreckManager : MonoBehaviour
             GlobalMapController.Instance.SetFocus(gen.transform.position);
 
             Debug.LogError("SetActive true" + Key);
-            if (!gen.Load()) gen.SetActive(true);
+            if (!gen.IsActive && !gen.Load()) gen.SetActive(true);
             
             Active.Add(Key, gen);
         }

@@ -128,7 +128,7 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(DataPath, "Screen0.PNG")));
             var boat = new GameObject("Boat");
             var raft = new GameObject("Raft");
-            shooter.ObjectsToCapture = new[] { boat, raft };
+            shooter.ObjectsToCapture = new[] { boat, null, raft };
             Menu(shooter, "Start Capture");
             Engine.Frame(5);
             Assert.True(File.Exists(Path.Combine(DataPath, "Boat.PNG")) && File.Exists(Path.Combine(DataPath, "Raft.PNG")));

@@ -111,8 +111,7 @@ namespace Game.Tests
         public void WaterTilesFollowThePlayerFromThePool()
         {
             new GameObject("~SmartPool").AddComponent<SmartPool>();
-            var player = new GameObject("Player");
-            player.transform.position = new Vector3(240, 0, 40);
+            var player = new GameObject("Player");   // at the origin
             var sea = new GameObject("Sea");
             sea.SetActive(false);
             var water = sea.AddComponent<WaterManager>();
@@ -124,7 +123,7 @@ namespace Game.Tests
             Vector3[] Tiles(string name) => sea.GetComponentsInChildren<Transform>().Where(t => t.name == name).Select(t => t.position).OrderBy(p => p.x).ThenBy(p => p.z).ToArray();
 
             Engine.Frame(2);
-            Assert.Equal(new[] { new Vector3(100, 0, -100), new Vector3(100, 0, 0), new Vector3(200, 0, -100), new Vector3(200, 0, 0) }, Tiles("WaterTile"));
+            Assert.Equal(new[] { new Vector3(-100, 0, -100), new Vector3(-100, 0, 0), new Vector3(0, 0, -100), new Vector3(0, 0, 0) }, Tiles("WaterTile"));
             Assert.Equal(Tiles("WaterTile").Select(p => p + water.spawnGroundOffset), Tiles("GroundTile"));
 
             player.transform.position = new Vector3(460, 0, 40);
@@ -432,6 +431,12 @@ namespace Game.Tests
                 Assert.Equal("Disabled", map.infoPanel.PvpText.text);
                 Assert.Equal(2, map.infoPanel.resourcesRoot.childCount);   // wood and berries
                 Assert.True(map.infoPanel._swimPanel.activeSelf);   // a boat to sail with
+                var reef = Island("Reef", island.transform.position + Vector3.up * 20);   // over it, with no data: no panel
+                reef.IslandDatas = new IslandInfo.IslandData[0];
+                map.CastRange(centre);
+                Assert.False(map.infoPanel.gameObject.activeSelf);
+                reef.gameObject.SetActive(false);
+                map.CastRange(centre);
 
                 float energy = stats.Energy.CurrentValue;
                 map.infoPanel.SwimButton(false);
@@ -518,7 +523,7 @@ namespace Game.Tests
                 var go = new GameObject("Wrecks");
                 go.SetActive(false);
                 var manager = go.AddComponent<WreckManager>();
-                manager.AllEvents = new GameTimeEvent[] { go.AddComponent<FirstWreckEvent>() };
+                manager.AllEvents = new GameTimeEvent[] { go.AddComponent<FirstWreckEvent>(), go.AddComponent<RegularWreckEvent>() };   // both start now, on one site
                 manager.Awalible = new[] { 1, 2 }.Select(i =>
                 {
                     var g = Child("Generator" + i, go.transform);

@@ -21,7 +21,7 @@ namespace GALMEZA.Game.GlobalMap
         public void SetInfo(IslandInfo info)
         {
             _info = info;
-            gameObject.SetActive(info);
+            gameObject.SetActive(info && info.IslandDatas.Length > 0);
 
             if (info == null || info.IslandDatas.Length == 0)
                 return;
