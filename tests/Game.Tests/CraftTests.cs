@@ -92,6 +92,7 @@ namespace Game.Tests
             manager.RecepiesUiController = new GameObject("Recipes").AddComponent<CraftRecepiesUIController>();
             managerGo.SetActive(true);
             var save = new GameObject("SaveController").AddComponent<SaveController>();
+            save.isDestroyOnSave = false;   // as GameScene sets it
             Engine.Frame();
             return save;
         }

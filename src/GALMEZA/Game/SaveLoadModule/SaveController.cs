@@ -19,7 +19,7 @@ namespace GALMEZA.Game.SaveLoadModule {
         static BinSaveToFile _savedKeys;
         private static int _globalSaveId = 99; //Global DEFAULT saveId slot
 
-        public bool isDestroyOnSave = false;
+        public bool isDestroyOnSave = true;
 
         public Dictionary<int, BuildObject> objects = new Dictionary<int, BuildObject>();
         public String[] tirs = {"Cane", "Wooden", "Stone"};
