@@ -1,6 +1,6 @@
-// The player's finger while the opening tutorial runs: it swipes the touch pad, pushes the stick forward, then taps Use (the
-// HUD's button, also CnControls' button "Use"), the input each phase of the new-game cutscene waits for. Once the tutorial is
-// done it lets go and touches nothing.
+// The player's finger while the opening tutorial runs: it swipes the touch pad, pushes the stick while the stick shows, and
+// taps the HUD's Use button while it shows (its onClick, PlayerControllsUIController.Use), the input each phase of the
+// new-game cutscene waits for. Once the tutorial is done it lets go and touches nothing.
 using CnControls;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,16 +23,12 @@ namespace Host
             }
             if (s_start < 0f) s_start = Time.time;
             float t = Time.time - s_start;
+            var controls = Object.FindObjectOfType<Game.UI.PlayerControllsUIController>();
             Input.SetTouchCount(t > 2f && t < 40f ? 1 : 0);
             CnInputManager.SetAxis("Screen Touch X", t > 2f && t < 14f ? 1f : 0f);
-            CnInputManager.SetAxis("Vertical", t >= 14f && t < 40f ? 1f : 0f);
-            CnInputManager.SetButton("Use", false);
-            if (t >= 40f && Time.frameCount % 60 == 0)
-            {
-                CnInputManager.SetButton("Use", true);
-                var controls = Object.FindObjectOfType<Game.UI.PlayerControllsUIController>();
-                if (controls != null && controls.UseButton.activeInHierarchy) controls.UseButton.GetComponent<Button>().onClick.Invoke();
-            }
+            CnInputManager.SetAxis("Vertical", controls != null && controls.Joystick.gameObject.activeInHierarchy ? 1f : 0f);
+            if (controls != null && controls.UseButton.activeInHierarchy && Time.frameCount % 180 == 0)
+                controls.UseButton.GetComponent<Button>().onClick.Invoke();
         }
     }
 }

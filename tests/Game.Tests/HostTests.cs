@@ -1,7 +1,11 @@
+using CnControls;
 using GALMEZA.Game.Person;
 using GALMEZA.Game.SaveLoadModule;
+using Game.DataBase;
+using Game.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -24,6 +28,51 @@ namespace Game.Tests
             Assert.False(SceneManager.GetSceneByName("NewGameCutscene").isLoaded);
             Assert.Equal("Player(Clone)", PersonInput.Instance.name);
             Assert.Same(PersonInput.Instance.gameObject, PlayerStats.Instance.gameObject);
+        }
+
+        /// <summary>GameScene's panels as the player reaches them: a slot chosen in the inventory grid opens the context menu, whose
+        /// button equips the axe; a tap swings it to its peak on a tree; the game-over panel's button respawns; the HUD opens the quests.</summary>
+        [Fact]
+        public void ThePanelsButtonsReachTheGame()
+        {
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+            Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
+            Engine.Reset();
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+
+            DataBaseManager.Instance.AddInventoryRecordNoLimit(new InventoryRecord(13000001, 1) { Name = "StoneAxe" });
+            GameUIManager.Instance.SetActiveController(ControllerNames.Inventory);
+            Object.FindObjectOfType<InventoryUIController>().GetSlot(s => ((InventoryRecord)s.OnClickData).Id == 13000001).GetComponent<Button>().onClick.Invoke();
+            var menu = Object.FindObjectOfType<ContextMenuUIController>();
+            Assert.Equal(13000001, ContextMenuUIController.ActiveInventoryRecord.Id);
+            menu.GetComponentInChildren<SimpleUISlot>().GetComponent<Button>().onClick.Invoke();   // "Equip Weapon"
+            Assert.Equal(13000001, PlayerAttack.Instance.EquipedWeapon.Id);
+
+            GameUIManager.Instance.SetActiveController(ControllerNames.Gameplay);
+            var tree = new GameObject("Tree");
+            tree.transform.position = new Vector3(0, 1.5f, 1.5f);
+            tree.AddComponent<BoxCollider>().size = new Vector3(1, 3, 1);
+            var wood = tree.AddComponent<EnvironmentObject>();
+            wood.SourceId = 300000001;
+            Engine.Frame(2);
+            CnInputManager.SetButton(UserControl.SCREEN_TOUCH, true);
+            Engine.Frame();
+            CnInputManager.SetButton(UserControl.SCREEN_TOUCH, false);
+            Engine.Frame(30);
+            Assert.True(wood.Health.Percents < 1);   // the swing's peak (AttackWeapon.OnPeak) hit it
+
+            PlayerStats.Instance.Health.CurrentValue = 0;
+            var gameOver = GameUIManager.Instance.GetController<GameOverUIConroller>();
+            Assert.True(gameOver.gameObject.activeSelf);
+            Wallet.AddCurrency("SOFT", 100);
+            gameOver.transform.Find("Respawn").GetComponent<Button>().onClick.Invoke();
+            Assert.False(gameOver.gameObject.activeSelf);
+            Assert.True(PlayerStats.Instance.Health.CurrentValue > 0);
+
+            Object.FindObjectOfType<GameUI.Quest.QuestButton>().GetComponent<Button>().onClick.Invoke();
+            Assert.NotNull(Object.FindObjectOfType<GameUI.Quest.QuestUIController>());
         }
     }
 }
