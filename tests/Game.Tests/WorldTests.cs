@@ -263,7 +263,7 @@ namespace Game.Tests
             SceneManager.AddToBuild("PalmIsland");
             Loader();
             var ok = Dialog();
-            var player = Player(new Vector3(600, 0, 600));   // on PalmIsland: root (5,0,5), 200 x 200
+            var player = Player(new Vector3(100, 0, 100));   // on PalmIsland: root (0,0,0), 200 x 200
             new GameObject("World").AddComponent<LocationManager_v2>();
 
             PlayerStats.PlayerStart();
