@@ -23,7 +23,7 @@ namespace Cutscenes
 
         void OnPlayerStartHandler()
         {
-            if (GlobalGameManager.IsNewGame)
+            if (GlobalGameManager.IsNewGame && !NewGameCutscene.IsDone)
             {
                 SceneManager.LoadScene("NewGameCutscene", LoadSceneMode.Additive);
             }

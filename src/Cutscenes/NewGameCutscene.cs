@@ -108,7 +108,6 @@ namespace Cutscenes
 
         public void RevertCharacter()
         {
-            GlobalGameManager.IsNewGame = false;
             Animator.SetLayerWeight(1, 1);
             PersonInput.Instance.ForceState = PersonInput.PersonMoveState.None;
             PersonController.aimIk.UseWeight = true;

@@ -83,8 +83,11 @@ namespace Game.Tests
         public void NewGameCutsceneTeachesEachPhaseWithItsHintThenSpawnsThePlayer()
         {
             PlayTutorial();
+            GALMEZA.Patterns.Singleton<DataBaseManager>.Instance.AddInventoryRecords(new System.Collections.Generic.List<InventoryRecord> { new InventoryRecord(19000001, 2) });   // loot, as the real player starts
+            float experience = PlayerLevelManager.Instance.Experience;
             Engine.Frame(5);
             Assert.Equal("Player(Clone)", PersonInput.Instance.name);
+            Assert.Equal((true, experience), (experience > 0, PlayerLevelManager.Instance.Experience));   // a new game: no slot is loaded over it
             Assert.True(UnityEngine.Object.FindObjectOfType<NewGameCutscene>().character == null);
             Assert.True(PlayerPrefs.HasKey(NewGameCutscene.TUTORIAL_KEY));
             RunUntil(() => Hint() == Text(HelperMessageType.TutorialPhase4));

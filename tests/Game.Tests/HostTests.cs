@@ -25,5 +25,16 @@ namespace Game.Tests
             Assert.Equal("Player(Clone)", PersonInput.Instance.name);
             Assert.Same(PersonInput.Instance.gameObject, PlayerStats.Instance.gameObject);
         }
+
+        [Fact]
+        public void ANewGameAfterTheTutorialWasPlayedSpawnsThePlayerWithoutTheCutscene()
+        {
+            Cutscenes.NewGameCutscene.IsDone = true;   // played on another slot
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+            Assert.True(GlobalGameManager.IsNewGame);
+            Assert.False(SceneManager.GetSceneByName("NewGameCutscene").isLoaded);
+            Assert.Single(Object.FindObjectsOfType<PersonInput>());
+        }
     }
 }
