@@ -39,11 +39,6 @@ namespace Game.Tests
             Assert.False(sack.activeSelf);
         }
 
-        class Runner : MonoBehaviour, GALMEZA.Interfaces.Survival.ISpeed   // nothing in the game has a speed yet
-        {
-            public RangedFloatValue Speed { get; } = new RangedFloatValue(0, 20, 5);
-        }
-
         [Fact]
         public void PowerupsHealAndSpeedUpUntilTheirTimeEnds()
         {
@@ -54,7 +49,7 @@ namespace Game.Tests
             heal.ApplyTo(tree.gameObject);
             Assert.Equal(65f, tree.Health.CurrentValue);
 
-            var runner = new GameObject("Runner").AddComponent<Runner>();
+            var runner = new GameObject("Player").AddComponent<GALMEZA.Game.Person.PersonController>();
             var speedup = ScriptableObject.CreateInstance<SpeedupContiniousEffect>();
             speedup.SpeedFactor = 2;
             typeof(SimpleContiniousEffect).GetField("_executionTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(speedup, 1f);
@@ -62,9 +57,13 @@ namespace Game.Tests
             ContiniousEffectsController.Instance.OnCompleteEffect += e => completed++;
             speedup.ApplyTo(runner.gameObject);
             Engine.RunFor(0.5f);
-            Assert.Equal((10f, 0), (runner.Speed.CurrentValue, completed));
+            speedup.ApplyTo(runner.gameObject);   // taken again while it runs: its time starts over
+            runner.Move(new Vector2(0, 1), GALMEZA.Game.Person.PersonInput.PersonMoveState.None);
+            Assert.Equal(2 * 3 * Time.deltaTime, runner.transform.position.z, 4);   // twice the walk speed
             Engine.RunFor(0.6f);
-            Assert.Equal((5f, 1), (runner.Speed.CurrentValue, completed));
+            Assert.Equal((2f, 0), (runner.Speed.CurrentValue, completed));
+            Engine.RunFor(0.5f);
+            Assert.Equal((1f, 1), (runner.Speed.CurrentValue, completed));
             Assert.Empty(ContiniousEffectsController.Instance.GetEffects(speedup.GetInstanceID()));
         }
 

@@ -3,14 +3,15 @@
  * it moves the CharacterController body (walk, run, crouch, crawl, swim, fly) and keeps where the
  * player looks. Its sub-modules are the ones its callers name: moving, flying, _swiming,
  * _targetManager (the look target), _firstPersonCamera and aimIk. No IK is solved here: the IK
- * switches and weights are kept for the animator.
+ * switches and weights are kept for the animator. Its Speed (ISpeed) is the factor of the move
+ * speeds, 1 unless a power-up raises it.
  */
 using System;
 using UnityEngine;
 
 namespace GALMEZA.Game.Person
 {
-    public class PersonController : MonoBehaviour
+    public class PersonController : MonoBehaviour, GALMEZA.Interfaces.Survival.ISpeed
     {
         public bool DoLookIk = true;
         public bool DoHandsIk = true;
@@ -23,6 +24,9 @@ namespace GALMEZA.Game.Person
         public Swiming _swiming = new Swiming();
         public TargetManager _targetManager = new TargetManager();
         public FirstPersonCamera _firstPersonCamera = new FirstPersonCamera();
+        [SerializeField] GALMEZA.Reusable.RangedFloatValue _speed = new GALMEZA.Reusable.RangedFloatValue(0, 10, 1);
+
+        public GALMEZA.Reusable.RangedFloatValue Speed { get { return _speed; } }
 
         void Awake()
         {
@@ -64,13 +68,13 @@ namespace GALMEZA.Game.Person
             if (flying.Enabled || _swiming.Enabled)
             {
                 moving.FallSpeed = 0;
-                float speed = flying.Enabled ? flying.Speed : moving.GetSpeed(state);
+                float speed = flying.Enabled ? flying.Speed : moving.GetSpeed(state) * _speed.CurrentValue;
                 Cc.Move(Quaternion.Euler(_targetManager._targetRotation.x, _targetManager._targetRotation.y, 0) * local * speed * Time.deltaTime);
                 return;
             }
 
             moving.FallSpeed = Cc.isGrounded ? 0 : moving.FallSpeed + Physics.gravity.y * Time.deltaTime;
-            Vector3 motion = transform.rotation * local * moving.GetSpeed(state);
+            Vector3 motion = transform.rotation * local * moving.GetSpeed(state) * _speed.CurrentValue;
             motion.y = moving.FallSpeed;
             Cc.Move(motion * Time.deltaTime);
         }

@@ -9,7 +9,7 @@ namespace GALMEZA.Reusable.Scriptable.Powerups {
 
         public override void ApplyTo(GameObject go) {
             var speed = go.GetComponent<GALMEZA.Interfaces.Survival.ISpeed>();
-            if(speed!=null) { _target = speed; _speedBefore = speed.Speed.CurrentValue; speed.Speed.CurrentValue*=SpeedFactor; }
+            if(speed!=null && _target == null) { _target = speed; _speedBefore = speed.Speed.CurrentValue; speed.Speed.CurrentValue*=SpeedFactor; }
             base.ApplyTo(go);
         }
 
