@@ -151,7 +151,7 @@ namespace UnityEngine
             if (v == null || v is string || v is Delegate) return true;
             Type t = v.GetType();
             if (v is Object o) { if (map.TryGetValue(o, out var m)) r = m; return true; }
-            if (t.IsValueType) return true;
+            if (t.IsValueType) { if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly) CopyFields(v, v, map, depth + 1); return true; }   // a boxed copy: its class fields copied too
             if (depth > 7) return false;
             if (v is Array arr)
             {
