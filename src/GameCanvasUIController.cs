@@ -1,5 +1,6 @@
 // Missing type: the gameplay canvas, holding the HUD and the player's controls (joystick, touch pad, attack
-// and use buttons). It is the panel shown for GAME_CANVAS and for Gameplay.
+// and use buttons). It is the panel shown for GAME_CANVAS, for Gameplay and while placing a building (BuildController:
+// its build panel's Rotate, Accept and Cancel).
 using GALMEZA.Game;
 using Game.UI;
 using UnityEngine;
@@ -16,7 +17,7 @@ public class GameCanvasUIController : UIController
 
     public override void SetActive(ControllerNames name)
     {
-        SetActive(name == Name || name == ControllerNames.Gameplay);
+        SetActive(name == Name || name == ControllerNames.Gameplay || name == ControllerNames.BuildController);
     }
 
     public override void OnActivate(bool state)
