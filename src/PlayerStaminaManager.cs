@@ -37,7 +37,7 @@ public class PlayerStaminaManager : MonoBehaviour
 		}
 		else
 		{
-			if(_timer + _refillTime < Time.time)
+			if(_timer + _refillTime < Time.time && _stamina.CurrentValue < _stamina.MaxValue)
 			{
 				_stamina.CurrentValue += Time.deltaTime * refillFactor;
 				

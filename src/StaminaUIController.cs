@@ -17,16 +17,11 @@ public class StaminaUIController : MonoBehaviour {
 
     public void OnEnable()
     {
-        PlayerStats.OnPlayerStart += PlayerStart;
-        PlayerStats.OnPlayerUpdate+= PlayerUpdate;
-    }
-    public void PlayerStart()
-    {
         PlayerStaminaManager.OnStaminaPercentsChange += UpdatePercents;
+        PlayerStats.OnPlayerUpdate+= PlayerUpdate;
     }
     public void OnDisable()
     {
-        PlayerStats.OnPlayerStart -= PlayerStart;
         PlayerStats.OnPlayerUpdate -= PlayerUpdate;
         PlayerStaminaManager.OnStaminaPercentsChange -= UpdatePercents;
     }
