@@ -103,7 +103,7 @@ public class OpenPackUIController : SingletonMonoBehaviour<OpenPackUIController>
 		if (_slide != null) {
 			return;
 		}
-		if (ActiveRecord.Count <= 0) {
+		if (ActiveRecord.Count <= 0 || ActiveBalances.pairs.pairs.Length == 0) {
 			return;
 		}
 		_slide = Slide();
