@@ -1,5 +1,6 @@
 // Missing type: the player's settings (sound, look sensitivity, graphics quality, shader LOD). It keeps them
-// in PlayerPrefs across runs and applies them to the engine when loaded and on each change.
+// in PlayerPrefs across runs and applies them to the engine and the player's PersonInput when loaded and on each
+// change (a player spawned later takes the sensitivity when it wakes).
 using System;
 using UnityEngine;
 
@@ -80,5 +81,6 @@ public class SettingsController : AutoSingletonMonoBehaviour<SettingsController>
         AudioListener.volume = _settings.Sound ? 1f : 0f;
         QualitySettings.SetQualityLevel(_settings.GraphicsQuality);
         Shader.globalMaximumLOD = _settings.ShaderLOD;
+        if (GALMEZA.Game.Person.PersonInput.Instance) GALMEZA.Game.Person.PersonInput.Instance.LookSensitivity = _settings.Sensitivity;
     }
 }

@@ -29,6 +29,8 @@ namespace GALMEZA.Game.Person
         {
             if (!_controller)
                 _controller = GetComponent<PersonController>();
+            if (AutoSingletonMonoBehaviour<SettingsController>.HasInstance)
+                LookSensitivity = AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.Sensitivity;
         }
 
         void OnEnable()
