@@ -37,10 +37,12 @@ public class CraftPanelUIController : MonoBehaviour
 
     void OnEnable()
     {
-        // the tab opened by the player (not at a workbench): the hand recipes, and a hand craft kept from the last session
+        // the tab opened by the player (not at a workbench): the hand recipes and the hand craft (one kept from the last
+        // session too); a workbench's craft runs on at its bench (SetActiveWorkbench sets the bench after this)
         var manager = Singleton<CraftManager>.Instance;
-        if (manager.ActiveWorkbenchData == null)
-            manager.ActiveWorkbench = null;
+        if (manager.ActiveWorkbench)
+            manager.StartCraftCoroutine(manager._craftingData);
+        manager.ActiveWorkbench = null;
     }
 
     public void SetState(CraftStates state)
@@ -73,8 +75,10 @@ public class CraftPanelUIController : MonoBehaviour
     public void SpawnResults(CraftPivot[] pivots)
     {
         Results = pivots;
+        var manager = Singleton<CraftManager>.Instance;
+        int multiplier = manager.ActiveWorkbenchData == null ? manager.CurrentMultiplier : manager.ActiveWorkbenchData.Multiplier;
         if (_resultsText)
-            _resultsText.text = pivots == null ? string.Empty : string.Join("\n", pivots.Select(x => DataBaseManager.IdToName(x.ResultId) + " x" + x.ResultCount));
+            _resultsText.text = pivots == null ? string.Empty : string.Join("\n", pivots.Select(x => DataBaseManager.IdToName(x.ResultId) + " x" + x.ResultCount * multiplier));
     }
 
     public void Craft()

@@ -202,16 +202,26 @@ namespace Game.Tests
             Panel.Craft();
             Assert.Equal(10, CountOf(Wood));
             Choose(3);
+            Singleton<CraftManager>.Instance.ChangeMultiplier(1);   // x2
             Panel.Craft();
-            Assert.Equal(6, CountOf(Wood));
+            Assert.Equal(2, CountOf(Wood));
+            GameUIManager.Instance.SetActiveController<PlayerCanvasUIController>().SetActiveController<InventoryTabUIController>();
+            OpenCraftTab();                                      // the bag's craft tab, away from the bench
+            Assert.Equal(new[] { 1, 2 }, Recipes.Recipes.Select(r => r[0].RecepieId));
+            Singleton<CraftManager>.Instance.ChangeMultiplier(-1);
+            Give(Stone, 1);
+            Choose(1);
+            Panel.Craft();                                       // a hand craft beside the bench's
+            Assert.Equal((0, 0), (CountOf(Wood), CountOf(Stone)));
 
-            Restart(save, () => WorkTable());
+            Text results = null;
+            Restart(save, () => { WorkTable(); Set(Object.FindObjectOfType<CraftManager>().PanelUiController, "_resultsText", results = new GameObject("Results").AddComponent<Text>()); });
             Object.FindObjectOfType<GameWorkbench>().Use();
             Engine.Frame();
-            Assert.Equal(CraftPanelUIController.CraftStates.Progress, Panel.State);
-            Engine.RunFor(61);
+            Assert.Equal((CraftPanelUIController.CraftStates.Progress, "WoodenWall x2"), (Panel.State, results.text));
+            Engine.RunFor(121);
             Panel.Take();
-            Assert.Equal(1, CountOf(WoodenWall));
+            Assert.Equal(2, CountOf(WoodenWall));
         }
 
         /// <summary>Construction prefabs as the editor makes them: a foundation with a wall dot one cell aside and up, and a wall.</summary>
