@@ -14,18 +14,16 @@ public class ShopSaleUIController : MonoBehaviour
     [SerializeField]
     Text _timerText;
 
+    void Start()
+    {
+        _firstLaunch = TimeManager.IsInited ? TimeManager.GetFirstLaunchTime() : TimeManager.CurrentDateTime.AddHours(-24);   // an unknown clock: no sale, and no first launch stored from it
+        _saleTime = _firstLaunch.AddHours(24);
+    }
+
     TimeSpan ts;
 
     void Update()
     {
-        // The sale runs on the game clock, so it starts counting once the clock is known.
-        if (!TimeManager.IsInited)
-            return;
-        if (_saleTime == default(DateTime))
-        {
-            _firstLaunch = TimeManager.GetFirstLaunchTime();
-            _saleTime = _firstLaunch.AddHours(24);
-        }
         ts = _saleTime - TimeManager.CurrentDateTime;
         if (ts.TotalSeconds <= 0)
         {

@@ -336,14 +336,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FirstLaunchSaleWaitsForTheClockThenCountsDownAndEnds()
+        public void FirstLaunchSaleCountsDownOnTheClockAndEndsWithoutIt()
         {
             var text = Add<Text>("Timer");
-            var sale = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
+            var sale = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);   // no clock yet
             Engine.Frame(2);
-            Assert.True(sale.gameObject.activeSelf);
+            Assert.False(sale.gameObject.activeSelf);
             Assert.False(PlayerPrefs.HasKey(TimeManager.FIRST_LAUNCH_KEY));
             StartClock();
+            Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
+            Engine.Frame();
             Assert.StartsWith("23:59:5", text.text);
 
             PlayerPrefs.SetString(TimeManager.FIRST_LAUNCH_KEY, TimeManager.CurrentDateTime.AddHours(-24).AddSeconds(2).ToString());
