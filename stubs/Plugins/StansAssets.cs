@@ -1,7 +1,10 @@
-// Library stand-in: Stan's Assets (Android Native, Ultimate Mobile, Google Analytics): not signed in unless a test sets the connection state (saved games are then files in the data folder), billing not connected and unpaid, notifications kept in a list, analytics hits logged.
+// Library stand-in: Stan's Assets (Android Native, Ultimate Mobile, Google Analytics): not signed in unless a test sets the connection state (then a player without an avatar, and saved games are files in the data folder), billing not connected and unpaid, notifications kept in a list, analytics hits logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+
+// The sign-in state and the billing products are set by the tests' code alone (internal setters), never by a host.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
 
 namespace SA.Common.Pattern
 {
@@ -80,10 +83,10 @@ public class GP_GCM_RegistrationResult : GooglePlayResult
     public GP_GCM_RegistrationResult(bool succeeded, string message, string deviceId = null) : base(succeeded, message) { RegistrationDeviceId = deviceId; }
 }
 
-/// <summary>Google Play sign-in: no account on this machine, so the player stays disconnected (a host or test may set State, as a player signed in on the device).</summary>
+/// <summary>Google Play sign-in: no account on this machine, so the player stays disconnected (only a test sets State, as a player signed in on the device).</summary>
 public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnection>
 {
-    public static GPConnectionState State { get; set; } = GPConnectionState.STATE_DISCONNECTED;
+    public static GPConnectionState State { get; internal set; } = GPConnectionState.STATE_DISCONNECTED;
     public bool IsConnected { get { return State == GPConnectionState.STATE_CONNECTED; } }
 
     public void Connect() { Debug.Log("[GooglePlay] sign-in unavailable: not connected"); }
@@ -96,8 +99,10 @@ public class GooglePlayerTemplate
 
 public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 {
-    /// <summary>Null while no player is signed in.</summary>
-    public GooglePlayerTemplate player;
+    readonly GooglePlayerTemplate _player = new GooglePlayerTemplate();
+
+    /// <summary>The signed-in player (no avatar icon here); null while no player is signed in.</summary>
+    public GooglePlayerTemplate player { get { return GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED ? _player : null; } }
 
     /// <summary>The device's Google accounts: none here.</summary>
     public List<string> DeviceAccounts { get; } = new List<string>();
@@ -261,8 +266,8 @@ public static class UM_InAppPurchaseManager
 {
     public static UM_BillingClient Client { get; } = new UM_BillingClient();
 
-    /// <summary>The products of the plugin's settings: none here unless a host or test adds them.</summary>
-    public static List<UM_InAppProduct> InAppProducts { get; } = new List<UM_InAppProduct>();
+    /// <summary>The products of the plugin's settings: none here unless a test adds them.</summary>
+    internal static List<UM_InAppProduct> InAppProducts { get; } = new List<UM_InAppProduct>();
 
     public static UM_InAppProduct GetProductById(string id) { return InAppProducts.Find(p => p.id == id); }
 }

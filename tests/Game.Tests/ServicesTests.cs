@@ -193,7 +193,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AvatarPanelHiddenWhileSignedOut()
+        public void AvatarPanelHiddenWithNoAvatarSignedInOrOut()
         {
             var indicator = new GameObject("GP").AddComponent<GPConnectionIndicator>();
             indicator.icon = new GameObject("Icon").AddComponent<Image>();
@@ -202,6 +202,11 @@ namespace Game.Tests
             Engine.Frame();
             Assert.Null(indicator.icon.sprite);
             Assert.False(indicator.iconPanel.activeSelf);
+            GooglePlayConnection.State = GPConnectionState.STATE_CONNECTED;   // signed in: a player, here with no avatar
+            try { Engine.Frame(); }
+            finally { GooglePlayConnection.State = GPConnectionState.STATE_DISCONNECTED; }
+            Assert.False(indicator.iconPanel.activeSelf);
+            Assert.DoesNotContain(_log, l => l.Contains("NullReferenceException"));
         }
 
         [Fact]
