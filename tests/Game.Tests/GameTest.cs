@@ -24,6 +24,7 @@ namespace Game.Tests
             typeof(DataBaseManager).GetField("_balanceDataBase", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             DataBaseManager.InventoryBonusSlots = 0;
             GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId = 99;
+            GlobalGameManager.IsNewGame = false;   // a new game stays new to its end
             TimeManager.IsInited = false;
             TimeManager.setTime = 0f;
             Engine.FrameTime = 1f / 60f;
