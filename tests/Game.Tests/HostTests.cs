@@ -101,5 +101,16 @@ namespace Game.Tests
             Assert.True(Object.FindObjectOfType<GlobalMapUIController>().gameObject.activeSelf);
             Assert.True(GlobalMapController.Instance.camera.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void ANewGameAfterTheTutorialWasPlayedSpawnsThePlayerWithoutTheCutscene()
+        {
+            Cutscenes.NewGameCutscene.IsDone = true;   // played on another slot
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+            Assert.True(GlobalGameManager.IsNewGame);
+            Assert.False(SceneManager.GetSceneByName("NewGameCutscene").isLoaded);
+            Assert.Single(Object.FindObjectsOfType<PersonInput>());
+        }
     }
 }

@@ -185,7 +185,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AvatarPanelHiddenWhileSignedOut()
+        public void AvatarPanelHiddenWithNoAvatarSignedInOrOut()
         {
             var indicator = new GameObject("GP").AddComponent<GPConnectionIndicator>();
             indicator.icon = new GameObject("Icon").AddComponent<Image>();
@@ -194,6 +194,11 @@ namespace Game.Tests
             Engine.Frame();
             Assert.Null(indicator.icon.sprite);
             Assert.False(indicator.iconPanel.activeSelf);
+            GooglePlayConnection.State = GPConnectionState.STATE_CONNECTED;   // signed in: a player, here with no avatar
+            try { Engine.Frame(); }
+            finally { GooglePlayConnection.State = GPConnectionState.STATE_DISCONNECTED; }
+            Assert.False(indicator.iconPanel.activeSelf);
+            Assert.DoesNotContain(_log, l => l.Contains("NullReferenceException"));
         }
 
         [Fact]
@@ -326,14 +331,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FirstLaunchSaleWaitsForTheClockThenCountsDownAndEnds()
+        public void FirstLaunchSaleCountsDownOnTheClockAndEndsWithoutIt()
         {
             var text = Add<Text>("Timer");
-            var sale = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
+            var sale = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);   // no clock yet
             Engine.Frame(2);
-            Assert.True(sale.gameObject.activeSelf);
+            Assert.False(sale.gameObject.activeSelf);
             Assert.False(PlayerPrefs.HasKey(TimeManager.FIRST_LAUNCH_KEY));
             StartClock();
+            Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
+            Engine.Frame();
             Assert.StartsWith("23:59:5", text.text);
 
             PlayerPrefs.SetString(TimeManager.FIRST_LAUNCH_KEY, TimeManager.CurrentDateTime.AddHours(-24).AddSeconds(2).ToString());
