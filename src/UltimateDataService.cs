@@ -104,7 +104,7 @@ public class UltimateDataService
             list = new List<T>();
 
             CreateTables.Add(typeof(T));
-            _chachedTables.Add(typeof(T), new List<T>());
+            _chachedTables.Add(typeof(T), list);
         }
 
         return list;

@@ -86,6 +86,7 @@ namespace Game.Tests
         {
             // No game DB yet: the first open copies the (absent) packaged one and starts empty.
             var game = new UltimateDataService("1AndroidGameUltimate.db");
+            Assert.Same(game.GetCachedTableOrCreate<InventoryRecord>(), game.GetCachedTableOrCreate<InventoryRecord>());   // a new table: the cache keeps the list it hands out
             System.Func<InventoryRecord, InventoryRecord, bool> sameId = (a, b) => a.Id == b.Id;
             System.Func<InventoryRecord, InventoryRecord, InventoryRecord> merge = (a, b) => a + b;
             game.AddRecords(new[] { new InventoryRecord(13000001, 2) { Name = "Berry" }, new InventoryRecord(12000001, 1) }, sameId, merge);
