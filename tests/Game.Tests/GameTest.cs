@@ -29,6 +29,8 @@ namespace Game.Tests
             GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId = 99;
             GlobalGameManager.IsNewGame = false;   // a new game stays new to its end
             TimeManager.IsInited = false;
+            TimeManager.TimeServerUrl = "http://127.0.0.1:9/";   // no clock and no internet unless the test starts its LoopbackSite
+            Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", TimeManager.TimeServerUrl);
             TimeManager.setTime = 0f;
             Engine.FrameTime = 1f / 60f;
             typeof(ErrorDialog).GetField("_enumerator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);   // a dialog scene load cut off by a former test
@@ -71,7 +73,6 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", null);
             _listener.Close();
         }
     }

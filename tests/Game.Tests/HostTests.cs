@@ -35,17 +35,24 @@ namespace Game.Tests
             Assert.Same(PersonInput.Instance.gameObject, PlayerStats.Instance.gameObject);
         }
 
-        /// <summary>GameScene's panels as the player reaches them: a slot chosen in the inventory grid opens the context menu, whose
-        /// button equips the axe; a tap swings it to its peak on a tree; the game-over panel's button respawns; the HUD opens the quests.</summary>
+        /// <summary>What the player reaches in a continued game: the island near the spawn with its world objects where Use finds them;
+        /// a slot chosen in the inventory grid opens the context menu, whose button equips the axe; a tap swings it to its peak on a
+        /// tree; the game-over panel's button respawns; the HUD opens the quests; boarding the boat opens the map.</summary>
         [Fact]
-        public void ThePanelsButtonsReachTheGame()
+        public void TheScenesHoldWhatThePlayerReaches()
         {
             Host.GameScenes.Load();
             Engine.Frame(10);
             Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
             Engine.Reset();
-            Host.GameScenes.Load();
-            Engine.Frame(10);
+            Host.GameScenes.Load();   // a saved game: the player spawns at once, and LocationManager_v2 streams the island in
+            Engine.Frame(30);
+            var island = SceneManager.GetSceneByName("PalmIsland");
+            Assert.True(island.isLoaded);
+            var things = island.GetRootGameObjects()[0].GetComponentsInChildren<InteractableBase>().Where(x => !x.CompareTag("Water")).ToArray();
+            Assert.Equal(11, things.Length);
+            Assert.All(things, x => Assert.Equal(29, x.gameObject.layer));   // where InteractionTrigger looks
+            Assert.All(things, x => Assert.InRange(Vector3.Distance(x.transform.position, PersonInput.Instance.transform.position), 0f, 40f));
 
             DataBaseManager.Instance.AddInventoryRecordNoLimit(new InventoryRecord(13000001, 1) { Name = "StoneAxe" });
             GameUIManager.Instance.SetActiveController(ControllerNames.Inventory);
@@ -78,23 +85,6 @@ namespace Game.Tests
 
             Object.FindObjectOfType<GameUI.Quest.QuestButton>().GetComponent<Button>().onClick.Invoke();
             Assert.NotNull(Object.FindObjectOfType<GameUI.Quest.QuestUIController>());
-        }
-
-        [Fact]
-        public void TheIslandNearTheSpawnLoadsWithItsWorldObjectsAndBoardingTheBoatOpensTheMap()
-        {
-            Host.GameScenes.Load();
-            Engine.Frame(10);
-            Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
-            Engine.Reset();
-            Host.GameScenes.Load();   // a saved game: the player spawns at once, and LocationManager_v2 streams the island in
-            Engine.Frame(30);
-            var island = SceneManager.GetSceneByName("PalmIsland");
-            Assert.True(island.isLoaded);
-            var things = island.GetRootGameObjects()[0].GetComponentsInChildren<InteractableBase>().Where(x => !x.CompareTag("Water")).ToArray();
-            Assert.Equal(11, things.Length);
-            Assert.All(things, x => Assert.Equal(29, x.gameObject.layer));   // where InteractionTrigger looks
-            Assert.All(things, x => Assert.InRange(Vector3.Distance(x.transform.position, PersonInput.Instance.transform.position), 0f, 40f));
 
             things.OfType<BoatController>().Single().Use();
             Engine.Frame(10);
