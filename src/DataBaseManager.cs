@@ -273,7 +273,7 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
             {
                 recodToAdd.Count = DataBaseManager.SLOT_STACK_LIMIT;
             }
-            GameDataBase.InsertOrReplaceCache(recodToAdd);
+            GameDataBase.InsertOrReplaceCache(recodToAdd.Copy());
         }
         else
         {

@@ -17,11 +17,16 @@ public class StaminaUIController : MonoBehaviour {
 
     public void OnEnable()
     {
-        PlayerStaminaManager.OnStaminaPercentsChange += UpdatePercents;
+        PlayerStart();
         PlayerStats.OnPlayerUpdate+= PlayerUpdate;
+    }
+    public void PlayerStart()
+    {
+        PlayerStaminaManager.OnStaminaPercentsChange += UpdatePercents;
     }
     public void OnDisable()
     {
+        PlayerStats.OnPlayerStart -= PlayerStart;
         PlayerStats.OnPlayerUpdate -= PlayerUpdate;
         PlayerStaminaManager.OnStaminaPercentsChange -= UpdatePercents;
     }

@@ -69,7 +69,7 @@ public class WaterManager : MonoBehaviour
                     Vector3 newPos = Vector3.Scale(FollowTransform.position.Round(scale), Vector3.forward + Vector3.right) +
                                      new Vector3(scale * i, 0, scale * j) - new Vector3(raduis / 2, 0, raduis / 2);
 
-                    // Skipping unchanged cells means tiles move only when the snapped target
+                    // Skipping unchanged cells that hold a tile means tiles move only when the snapped target
                     // position steps to a new value.
                     if (positionToSpawn[i][j].vector != newPos || positionToSpawn[i][j].go == null)
                     {

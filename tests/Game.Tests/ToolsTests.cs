@@ -224,11 +224,12 @@ namespace Game.Tests
 
             Menu(db, "IncertOrReplaceInventoryRecord");
             Assert.Equal(19, balance.GetRecord<Game.DataBase.InventoryRecord>(r => r.Id == 13000001).Count);
+            Menu(db, "AddInventoryRecordLimitedContext");   // not yet in the bag: the record put in holds the 19, not the drop
             Menu(db, "AddInventoryRecord");
             Menu(db, "AddInventoryRecordLimitedContext");
             Menu(db, "Write");
             DataBaseManager.DropGamaDataCache();   // read back from the file
-            Assert.Equal(38, DataBaseManager.GameDataBase.GetRecord<Game.DataBase.InventoryRecord>(r => r.Id == 13000001).Count);
+            Assert.Equal(57, DataBaseManager.GameDataBase.GetRecord<Game.DataBase.InventoryRecord>(r => r.Id == 13000001).Count);
         }
     }
 }
