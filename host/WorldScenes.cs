@@ -1,5 +1,5 @@
-// The world's scenes the host stands in for: Weather and GlobalMap (the companions GameScene's load brings), the island
-// scene LocationManager_v2 streams in around the player, GameScene's sea, sound zones and map panel, and the prefabs
+// The world's scenes the host stands in for: Weather and GlobalMap (the companions the menu scene's load brings), the island
+// scene LocationManager_v2 streams in around the player, GameScene's sea, sound zones, boat and map panel, and the prefabs
 // jobs load by Resources path. Each is built in code as its scene or prefab file would hold it, with blank placeholders for art.
 using System.Linq;
 using GALMEZA.Game.AI;
@@ -21,7 +21,7 @@ namespace Host
     {
         const float SegmentScale = 100f;   // LocationManager_v2.segmentScale: a SeamlessWorld row's Root is in segments
 
-        // ---- GameScene: the sea around the player and the ambient sound zones ----
+        // ---- GameScene: the sea around the player, the ambient sound zones and the boat ----
         static void BuildWorld(System.Func<string, GameObject> root)
         {
             ResourcePrefabs();
@@ -44,6 +44,19 @@ namespace Host
             Zone(world.transform, AmbientSoundState.Ocean, new Vector3(0, 0, 0), new Vector3(4000, 400, 4000));
             Zone(world.transform, AmbientSoundState.Beach, new Vector3(100, 0, 100), new Vector3(220, 50, 220));
             Zone(world.transform, AmbientSoundState.Jungle, new Vector3(100, 0, 100), new Vector3(160, 50, 160));
+
+            // the boat (layer 29, where Use finds it): in GameScene, so it and its rider outlast the islands streamed out on a voyage
+            var boat = Make("Boat", world.transform);
+            boat.transform.position = new Vector3(-9, 0, 4);
+            boat.layer = 29;
+            var hull = Add<BoxCollider>(boat);
+            hull.size = new Vector3(2, 1, 4);
+            hull.center = Vector3.up / 2;
+            Add<Rigidbody>(boat);
+            var boatController = Add<BoatController>(boat);
+            Set(boatController, "_boxCollider", hull);
+            boatController._agent = Add<NavMeshAgent>(boat);
+            boatController._agent.stoppingDistance = 2;   // the prefab's: a voyage ends within it (PathTimeController)
         }
 
         static SoundStateMachine SoundMachine(GameObject go)
@@ -120,6 +133,8 @@ namespace Host
         }
 
         // ---- Weather ----
+        static AbstractWeatherComponent[] s_weather;   // what GameScene's DayCycleManager updates
+
         static void BuildWeather(Scene scene)
         {
             var root = Make("Weather", null);
@@ -128,7 +143,18 @@ namespace Host
             weather.Reset();   // the inspector's even weights
             var rain = Make("Rain", root.transform);
             Add<MoveRain>(rain).LocalOffset = new Vector3(0, 5, 5);
-            weather.WeaterEffects = new AbstractWeatherEffect[] { Add<RainParticles>(rain) };
+            var clouds = Add<SimpleClouds>(Make("Clouds", root.transform));
+            Set(clouds, "m_CloudsGradient", new UnityEngine.Gradient());
+            clouds.Parameters = new SimpleClouds.CloudParameters();
+            var fog = Make("Fog", root.transform);
+            Add<AudioSource>(fog);
+            var underwater = Add<SimpleFog>(fog);
+            underwater.UnderwaterColor = new Color(0.1f, 0.3f, 0.35f);
+            underwater.m_UnderwaterGradient = new UnityEngine.Gradient();
+            underwater.UnderwaterFogReciver = Make("UnderwaterFog", fog.transform);
+            underwater.UnderwaterFogReciver.SetActive(false);
+            weather.WeaterEffects = new AbstractWeatherEffect[] { Add<RainParticles>(rain), clouds, underwater };
+            Add<TOD_Sky>(Make("Sky", root.transform));   // its hour set by DayCycleManager, its fog mode by SimpleFog
             var sun = Add<SimpleSun>(Make("Sun", root.transform));
             Set(sun, "_lightGradient", new UnityEngine.Gradient());
             sun.SunTransform = Make("SunDot", sun.transform).transform;
@@ -138,7 +164,7 @@ namespace Host
             sun.m_SunPhaseZ = new AnimationCurve();
             SceneManager.MoveGameObjectToScene(root, scene);
             root.SetActive(true);
-            DayCycleManager.Instance.Components = new AbstractWeatherComponent[] { weather, sun };
+            s_weather = new AbstractWeatherComponent[] { weather, sun };
         }
 
         // ---- GlobalMap ----
@@ -309,12 +335,6 @@ namespace Host
             water.tag = "Water";
             water.GetComponent<BoxCollider>().isTrigger = true;
             var fish = Add<DropBase>(water);
-
-            var boat = Thing("Boat", new Vector3(-9, 0, 4), new Vector3(2, 1, 4));
-            Add<Rigidbody>(boat);
-            var boatController = Interactable(Add<BoatController>(boat));
-            Set(boatController, "_boxCollider", boat.GetComponent<BoxCollider>());
-            boatController._agent = Add<NavMeshAgent>(boat);
 
             SmartAI Creature<TBehaviour>(string name, Vector3 position) where TBehaviour : SmartAIBehaviourBase
             {

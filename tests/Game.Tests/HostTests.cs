@@ -41,6 +41,7 @@ namespace Game.Tests
         [Fact]
         public void TheScenesHoldWhatThePlayerReaches()
         {
+            using var clock = new LoopbackSite();   // the wreck events' clock
             Host.GameScenes.Load();
             Engine.Frame(10);
             Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
@@ -50,7 +51,7 @@ namespace Game.Tests
             var island = SceneManager.GetSceneByName("PalmIsland");
             Assert.True(island.isLoaded);
             var things = island.GetRootGameObjects()[0].GetComponentsInChildren<InteractableBase>().Where(x => !x.CompareTag("Water")).ToArray();
-            Assert.Equal(11, things.Length);
+            Assert.Equal(10, things.Length);
             Assert.All(things, x => Assert.Equal(29, x.gameObject.layer));   // where InteractionTrigger looks
             Assert.All(things, x => Assert.InRange(Vector3.Distance(x.transform.position, PersonInput.Instance.transform.position), 0f, 40f));
 
@@ -86,8 +87,19 @@ namespace Game.Tests
             Object.FindObjectOfType<GameUI.Quest.QuestButton>().GetComponent<Button>().onClick.Invoke();
             Assert.NotNull(Object.FindObjectOfType<GameUI.Quest.QuestUIController>());
 
-            things.OfType<BoatController>().Single().Use();
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text + trace); };
+            bool opened = false;
+            System.Action open = () => opened = true;
+            Application.logMessageReceived += log;
+            GlobalMapUIController.OnMapOpen += open;
+            Assert.NotEmpty(Object.FindObjectOfType<WreckManager>().Active);   // started as the player started
+            Object.FindObjectOfType<BoatController>().Use();   // GameScene's boat
             Engine.Frame(10);
+            Application.logMessageReceived -= log;
+            GlobalMapUIController.OnMapOpen -= open;
+            Assert.Empty(exceptions);
+            Assert.True(opened);
             Assert.True(Object.FindObjectOfType<GlobalMapUIController>().gameObject.activeSelf);
             Assert.True(GlobalMapController.Instance.camera.gameObject.activeSelf);
         }
