@@ -422,6 +422,31 @@ namespace Game.Tests
             finally { GlobalMapUIController.OnMapOpen -= onOpen; }
         }
 
+        /// <summary>The host's boat: boarded, RockIsland tapped on the map and sailed to; the voyage ends there with its rider aboard.</summary>
+        [Fact]
+        public void TheHostsBoatSailsToRockIslandWithItsRider()
+        {
+            Cutscenes.NewGameCutscene.IsDone = true;   // the player spawns at once
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+            var boat = UnityEngine.Object.FindObjectOfType<BoatController>();
+            boat.Use();
+            Engine.Frame(10);
+            var map = GlobalMapController.Instance;
+            var rock = map.GetComponentsInChildren<IslandInfo>().Single(x => x.name == "RockIsland");
+            var tap = map.camera.WorldToScreenPoint(rock.transform.position + rock.size / 2f);
+            CnControls.CnInputManager.SetButton("Map Screen Touch", true, tap);
+            Engine.Frame();
+            CnControls.CnInputManager.SetButton("Map Screen Touch", false, tap);
+            Engine.Frame();
+            map.infoPanel._swimButton.GetComponent<Button>().onClick.Invoke();   // Sail
+            Engine.RunFor(40f);
+            Assert.Null(PathManager.Instance.Data);   // the voyage ended
+            Assert.InRange(boat.transform.position.x, 1300f, 1600f);
+            Assert.Same(boat.transform, PersonInput.Instance.transform.parent);
+            Assert.True(PlayerStats.Instance.Health.CurrentValue > 0);
+        }
+
         [Fact]
         public void BoardingTheBoatOpensTheMapAndATapPushesItOff()
         {
