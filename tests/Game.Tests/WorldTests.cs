@@ -422,6 +422,20 @@ namespace Game.Tests
             finally { GlobalMapUIController.OnMapOpen -= onOpen; }
         }
 
+        /// <summary>The host's Weather scene under GameScene's day cycle: the sky's hour follows the day, and a rolled weather reaches the clouds and fog.</summary>
+        [Fact]
+        public void TheHostsDayCycleDrivesTheWeatherScenesSkyCloudsAndFog()
+        {
+            Host.GameScenes.Load();
+            var weather = UnityEngine.Object.FindObjectOfType<SimpleWeather>();
+            weather.PercentsPair = new[] { new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.HeavyRain, 1) };
+            weather.CurrentSeconds = weather.RandomizeSeconds;   // rolls on the next frame
+            Engine.RunFor(2f);
+            Assert.Equal(24f * DayCycleManager.Instance.DayCycle.Percents, TOD_Sky.Instance.Cycle.Hour, 3);
+            Assert.All(new AbstractWeatherEffect[] { UnityEngine.Object.FindObjectOfType<SimpleClouds>(), UnityEngine.Object.FindObjectOfType<SimpleFog>() },
+                e => Assert.Equal(SimpleWeather.WeatherType.HeavyRain, e.WeatherType));
+        }
+
         /// <summary>The host's boat: boarded, RockIsland tapped on the map and sailed to; the voyage ends there with its rider aboard.</summary>
         [Fact]
         public void TheHostsBoatSailsToRockIslandWithItsRider()
