@@ -422,6 +422,45 @@ namespace Game.Tests
             finally { GlobalMapUIController.OnMapOpen -= onOpen; }
         }
 
+        /// <summary>The host's Weather scene under GameScene's day cycle: the sky's hour follows the day, and a rolled weather reaches the clouds and fog.</summary>
+        [Fact]
+        public void TheHostsDayCycleDrivesTheWeatherScenesSkyCloudsAndFog()
+        {
+            Host.GameScenes.Load();
+            var weather = UnityEngine.Object.FindObjectOfType<SimpleWeather>();
+            weather.PercentsPair = new[] { new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.HeavyRain, 1) };
+            weather.CurrentSeconds = weather.RandomizeSeconds;   // rolls on the next frame
+            Engine.RunFor(2f);
+            Assert.Equal(24f * DayCycleManager.Instance.DayCycle.Percents, TOD_Sky.Instance.Cycle.Hour, 3);
+            Assert.All(new AbstractWeatherEffect[] { UnityEngine.Object.FindObjectOfType<SimpleClouds>(), UnityEngine.Object.FindObjectOfType<SimpleFog>() },
+                e => Assert.Equal(SimpleWeather.WeatherType.HeavyRain, e.WeatherType));
+        }
+
+        /// <summary>The host's boat: boarded, RockIsland tapped on the map and sailed to; the voyage ends there with its rider aboard.</summary>
+        [Fact]
+        public void TheHostsBoatSailsToRockIslandWithItsRider()
+        {
+            Cutscenes.NewGameCutscene.IsDone = true;   // the player spawns at once
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+            var boat = UnityEngine.Object.FindObjectOfType<BoatController>();
+            boat.Use();
+            Engine.Frame(10);
+            var map = GlobalMapController.Instance;
+            var rock = map.GetComponentsInChildren<IslandInfo>().Single(x => x.name == "RockIsland");
+            var tap = map.camera.WorldToScreenPoint(rock.transform.position + rock.size / 2f);
+            CnControls.CnInputManager.SetButton("Map Screen Touch", true, tap);
+            Engine.Frame();
+            CnControls.CnInputManager.SetButton("Map Screen Touch", false, tap);
+            Engine.Frame();
+            map.infoPanel._swimButton.GetComponent<Button>().onClick.Invoke();   // Sail
+            Engine.RunFor(40f);
+            Assert.Null(PathManager.Instance.Data);   // the voyage ended
+            Assert.InRange(boat.transform.position.x, 1300f, 1600f);
+            Assert.Same(boat.transform, PersonInput.Instance.transform.parent);
+            Assert.True(PlayerStats.Instance.Health.CurrentValue > 0);
+        }
+
         [Fact]
         public void BoardingTheBoatOpensTheMapAndATapPushesItOff()
         {
