@@ -91,9 +91,15 @@ namespace Host
             Add<DropBase>(sack);
             sack.layer = 29;
 
+            var arrow = Resources.Load<GameObject>("Items/Arrow");
+            Set(Add<ArrowScript>(arrow), "trailRenderer", Add<TrailRenderer>(arrow));
+
             var carcass = ScriptableObject.CreateInstance<CarcassData>();
             carcass.Dots = new[] { new CarcassDot { Name = "Wall", BuildType = BuildType.Wall, MatrixLocalDelta = new Vector3(1, 1, 0), WorldLocalDelta = new Vector3(2, 2, 0), WorldLocalRotation = Quaternion.identity } };
-            Piece<BuildData>("WoodenFoundation", BuildType.Foundation, new Vector3(4, 0.5f, 4)).CarcassAsset = carcass;
+            var foundation = Piece<BuildData>("WoodenFoundation", BuildType.Foundation, new Vector3(4, 0.5f, 4));
+            foundation.CarcassAsset = carcass;
+            foundation.VisualDotPrefab = Make("VisualDot", foundation.transform);   // the marker over each free dot
+            foundation.VisualDotPrefab.SetActive(false);
             Piece<BuildObject>("WoodenWall", BuildType.Wall, new Vector3(4, 4, 0.3f));
             var table = Piece<BuildObject>("WorkTable", BuildType.Null, new Vector3(2, 1, 1));
             var bench = Add<GameWorkbench>(table.gameObject);
@@ -262,11 +268,17 @@ namespace Host
             }
             T Interactable<T>(T item) where T : Component { item.gameObject.layer = 29; return item; }
 
-            foreach (var source in new[] { ("Tree", new Vector3(7, 0, 10)), ("Rock", new Vector3(10, 0, 5)) })
+            foreach (var source in new[] { ("Tree", new Vector3(7, 0, 10), 300000001, DamageType.Tree), ("Rock", new Vector3(10, 0, 5), 300000007, DamageType.Rock) })
             {
                 var go = Thing(source.Item1, source.Item2, new Vector3(1, 4, 1));
                 Saved<RespawnModule>(go);
-                Add<EnvironmentObject>(go);
+                var env = Add<EnvironmentObject>(go);
+                env.SourceId = source.Item3;   // its balance row
+                var effector = Add<BaseEffector>(go);
+                effector.ObjectType = source.Item4;
+                var chips = Add<ParticleSystem>(Make(source.Item1 + "Chips", prefabs.transform)).gameObject;
+                if (source.Item4 == DamageType.Tree) { effector.treeParticle = chips; env.DisplayName = "Tree"; } else effector.stoneParticle = chips;
+                Set(env, "_effector", effector);
             }
 
             var loot = Interactable(Add<DropBase>(Thing("Bush", new Vector3(3, 0, 6), new Vector3(1, 1.5f, 1))));
@@ -316,7 +328,7 @@ namespace Host
             Set(boatController, "_boxCollider", boat.GetComponent<BoxCollider>());
             boatController._agent = Add<NavMeshAgent>(boat);
 
-            SmartAI Creature<TBehaviour>(string name, Vector3 position) where TBehaviour : SmartAIBehaviourBase
+            SmartAI Creature<TBehaviour>(string name, Vector3 position, int sourceId) where TBehaviour : SmartAIBehaviourBase
             {
                 var go = Make(name, root.transform);
                 go.transform.position = position;
@@ -325,12 +337,16 @@ namespace Host
                 Add<NavMeshAgent>(go);
                 Saved<InstanceSave>(go);
                 Add<TBehaviour>(go);
-                return Add<SmartAI>(go);
+                var ai = Add<SmartAI>(go);
+                ai.SourceId = sourceId;   // its balance row
+                ai.Group = Make(name + "Group", root.transform).transform;   // what it patrols around
+                ai.Group.position = position;
+                return ai;
             }
-            var deer = Creature<AnimalBehaviour>("Deer", new Vector3(25, 0, 25));
+            var deer = Creature<AnimalBehaviour>("Deer", new Vector3(25, 0, 25), 400000002);
             deer.Data.DamageScores = 0;   // a deer flees
             Interactable(Add<SmartAITame>(deer.gameObject));
-            var savage = Creature<CharacterBehaviour>("Savage", new Vector3(50, 0, 50));
+            var savage = Creature<CharacterBehaviour>("Savage", new Vector3(50, 0, 50), 400000003);
             var equip = Add<PresetedEquipManager>(savage.gameObject);
             equip._VisualController = Add<EquipVisualController>(savage.gameObject);
             equip._aiToSetup = savage;

@@ -81,6 +81,18 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(Home, wolf.transform.position) > 3f);
         }
 
+        /// <summary>The island's deer and savage on the host: 20 seconds on, each still patrols within its group's radius of its place.</summary>
+        [Fact]
+        public void TheIslandsCreaturesPatrolAroundTheirGroups()
+        {
+            var island = HostContinuedGame().GetRootGameObjects()[0].transform;
+            var creatures = new[] { "Deer", "Savage" }.Select(name => island.Find(name).GetComponent<SmartAI>()).ToArray();
+            var places = creatures.Select(ai => ai.transform.position).ToArray();
+            Engine.RunFor(20f);
+            for (int i = 0; i < creatures.Length; i++)
+                Assert.InRange(Vector3.Distance(creatures[i].transform.position, places[i]), 0f, creatures[i].Data.GroupPatrolRadius);
+        }
+
         [Fact]
         public void AnimalPursuesPlayerInReachAndBitesInRange()
         {

@@ -306,6 +306,28 @@ namespace Game.Tests
             Assert.Equal(-2f, wall.transform.position.y);
         }
 
+        /// <summary>Building on the host: a foundation, then a wall, each built from its bag slot's context menu and placed with the build
+        /// panel's Accept; the wall snaps onto the foundation's wall dot (the foundation marks the dot while the wall is held).</summary>
+        [Fact]
+        public void OnTheHostAWallSnapsOntoAPlacedFoundation()
+        {
+            HostContinuedGame();
+            BuildObject Place(int id)
+            {
+                Give(id, 1);
+                GameUIManager.Instance.SetActiveController(ControllerNames.Inventory);
+                Object.FindObjectOfType<InventoryUIController>().GetSlot(s => ((InventoryRecord)s.OnClickData).Id == id).GetComponent<Button>().onClick.Invoke();
+                Object.FindObjectOfType<ContextMenuUIController>().GetComponentInChildren<SimpleUISlot>().GetComponent<Button>().onClick.Invoke();   // "Build"
+                var piece = Singleton<BuildController>.Instance.ActiveBuildObject;
+                Engine.Frame();
+                Object.FindObjectOfType<BuildingUIController>().transform.Find("Accept").GetComponent<Button>().onClick.Invoke();
+                return piece;
+            }
+            var foundation = Place(WoodenFoundation);
+            var wall = Place(WoodenWall);
+            Assert.Same(wall, MatrixManager.Instance.FindMatrixById(foundation.MatrixId).Elements.GetElement(new Vector3(1, 1, 0)));
+        }
+
         [Fact]
         public void PlacedPiecesAndARockBreakUnderBlowsAndTheRockDropsStone()
         {

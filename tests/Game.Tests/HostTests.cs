@@ -63,11 +63,8 @@ namespace Game.Tests
             Assert.Equal(13000001, PlayerAttack.Instance.EquipedWeapon.Id);
 
             GameUIManager.Instance.SetActiveController(ControllerNames.Gameplay);
-            var tree = new GameObject("Tree");
-            tree.transform.position = new Vector3(0, 1.5f, 1.5f);
-            tree.AddComponent<BoxCollider>().size = new Vector3(1, 3, 1);
-            var wood = tree.AddComponent<EnvironmentObject>();
-            wood.SourceId = 300000001;
+            var wood = island.GetRootGameObjects()[0].transform.Find("Tree").GetComponent<EnvironmentObject>();
+            PersonInput.Instance.transform.position = wood.transform.position + new Vector3(0, 1, -1.5f);   // before it, facing it
             Engine.Frame(2);
             CnInputManager.SetButton(UserControl.SCREEN_TOUCH, true);
             Engine.Frame();

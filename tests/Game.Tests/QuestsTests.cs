@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using CnControls;
 using Core.QuestSystem;
 using Core.QuestSystem.Data;
 using Core.QuestSystem.Rewards;
@@ -357,6 +358,30 @@ namespace Game.Tests
             melee._attack = player.GetComponent<PlayerAttack>();
             melee.OnPeak().MoveNext();                  // the swing's peak, as PlayerAttack.SetAction runs it
             Assert.Equal(QuestState.Complete, attack.State);
+        }
+
+        /// <summary>Quest 6 of the chain (hit a tree with the axe), on the host: a swing at the island's tree completes it, and its Claim in
+        /// the quest window gives quest 4.</summary>
+        [Fact]
+        public void HittingTheIslandsTreeCompletesItsQuestAndTheChainGoesOn()
+        {
+            var tree = HostContinuedGame().GetRootGameObjects()[0].transform.Find("Tree");
+            var c = UnityEngine.Object.FindObjectOfType<QuestInstaller>().GetComponent<SceneContext>().Container;
+            var quest = Give(c, 6);   // quest 3's reward
+            GetItem(13000001, 1);
+            PlayerEquipManager.Instance.Equip(DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == 13000001));
+            PersonInput.Instance.transform.position = tree.position + new Vector3(0, 1, -1.5f);   // before it, facing it
+            Engine.Frame(2);
+            CnInputManager.SetButton(UserControl.SCREEN_TOUCH, true);
+            Engine.Frame();
+            CnInputManager.SetButton(UserControl.SCREEN_TOUCH, false);
+            Engine.Frame(30);
+            Assert.Equal(QuestState.Complete, quest.State);
+
+            UnityEngine.Object.FindObjectOfType<QuestButton>().GetComponent<Button>().onClick.Invoke();
+            UnityEngine.Object.FindObjectsOfType<QuestUIView>().Single(v => v.TrackedQuest == quest).GetComponent<Button>().onClick.Invoke();
+            UnityEngine.Object.FindObjectOfType<QuestUIInfo>().transform.Find("Claim").GetComponent<Button>().onClick.Invoke();
+            Assert.Contains(c.Resolve<QuestGameManager>().ActiveQuests, q => q.ID == 4);
         }
 
         [Fact]
