@@ -83,6 +83,7 @@ namespace Host
             var tame = Resources.Load<GameObject>("TameCanvas");
             if (tame.GetComponent<SmartAITameUIController>()) return;
             Add<Canvas>(tame);
+            Add<LookAt>(tame).FollowPlayer = true;   // the world canvas keeps facing the player
             var bars = Add<SmartAITameUIController>(tame);
             foreach (var bar in new[] { "_healthBar", "_hungerBar" }) Set(bars, bar, Add<Image>(Make(bar.Substring(1), tame.transform)));
 

@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.UI components that hold their values and invoke their listeners (nothing is drawn), UnityEvent, and the layout/mesh types src's UI effects build on.
+// Engine stand-in: UnityEngine.UI components that hold their values and invoke their listeners (nothing is drawn), UnityEvent, the layout groups (laid out once a frame) and the mesh types src's UI effects build on.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -149,6 +149,26 @@ namespace UnityEngine.UI
         public abstract void CalculateLayoutInputVertical();
         public abstract void SetLayoutHorizontal();
         public abstract void SetLayoutVertical();
+        // the canvas rebuilds its layouts after LateUpdate, before it draws: here once a frame
+        void LateUpdate() { CalculateLayoutInputHorizontal(); SetLayoutHorizontal(); CalculateLayoutInputVertical(); SetLayoutVertical(); }
+    }
+
+    /// <summary>Places the active RectTransform children in a row from its left edge, each by its width, spacing apart.</summary>
+    public class HorizontalLayoutGroup : LayoutGroup
+    {
+        public float spacing;
+        public override void CalculateLayoutInputVertical() { }
+        public override void SetLayoutVertical() { }
+        public override void SetLayoutHorizontal()
+        {
+            float x = ((RectTransform)transform).rect.x;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                if (!(transform.GetChild(i) is RectTransform child) || !child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(x + child.pivot.x * child.rect.width, child.localPosition.y, child.localPosition.z);
+                x += child.rect.width + spacing;
+            }
+        }
     }
 
     public struct UIVertex

@@ -36,7 +36,8 @@ namespace Game.Tests
         }
 
         /// <summary>What the player reaches in a continued game: the island near the spawn with its world objects where Use finds them;
-        /// a slot chosen in the inventory grid opens the context menu, whose button equips the axe; a tap swings it to its peak on a
+        /// the HUD's bag and the canvas's tabs and craft buttons craft an axe; a slot chosen in the inventory grid opens the context menu,
+        /// whose button equips the axe or opens a pack, spun and taken with the pack panel's buttons; a tap swings it to its peak on a
         /// tree; the game-over panel's button respawns; the HUD opens the quests; boarding the boat opens the map.</summary>
         [Fact]
         public void TheScenesHoldWhatThePlayerReaches()
@@ -54,13 +55,31 @@ namespace Game.Tests
             Assert.All(things, x => Assert.Equal(29, x.gameObject.layer));   // where InteractionTrigger looks
             Assert.All(things, x => Assert.InRange(Vector3.Distance(x.transform.position, PersonInput.Instance.transform.position), 0f, 40f));
 
-            DataBaseManager.Instance.AddInventoryRecordNoLimit(new InventoryRecord(13000001, 1) { Name = "StoneAxe" });
-            GameUIManager.Instance.SetActiveController(ControllerNames.Inventory);
-            Object.FindObjectOfType<InventoryUIController>().GetSlot(s => ((InventoryRecord)s.OnClickData).Id == 13000001).GetComponent<Button>().onClick.Invoke();
+            foreach (var (id, count) in new[] { (19000001, 2), (19000002, 1), (17000001, 1) })   // wood and stone for an axe, a pack
+                DataBaseManager.Instance.AddInventoryRecordNoLimit(new InventoryRecord(id, count) { Name = DataBaseManager.IdToName(id) });
+            void Press(string path) => GameUIManager.Instance.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+            void Choose(int id) => Object.FindObjectOfType<InventoryUIController>().GetSlot(s => ((InventoryRecord)s.OnClickData).Id == id).GetComponent<Button>().onClick.Invoke();
+            Press("GameCanvas/Hud/Bag");
+            Press("PlayerCanvas/Tabs/CraftTab");
+            Object.FindObjectOfType<CraftRecepiesUIController>().GetComponentInChildren<Button>().onClick.Invoke();   // the stone axe
+            Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/Craft");
+            Wallet.AddCurrency("SOFT", 100);
+            Press("PlayerCanvas/CraftTab/CraftPanel/progressPanel/SpeedUp");
+            Engine.Frame();
+            Press("PlayerCanvas/CraftTab/CraftPanel/takePanel/Take");
+            Press("PlayerCanvas/Tabs/InventoryTab");
+            Choose(13000001);
             var menu = Object.FindObjectOfType<ContextMenuUIController>();
             Assert.Equal(13000001, ContextMenuUIController.ActiveInventoryRecord.Id);
             menu.GetComponentInChildren<SimpleUISlot>().GetComponent<Button>().onClick.Invoke();   // "Equip Weapon"
             Assert.Equal(13000001, PlayerAttack.Instance.EquipedWeapon.Id);
+            Choose(17000001);
+            menu.GetComponentInChildren<SimpleUISlot>().GetComponent<Button>().onClick.Invoke();   // "Open"
+            Press("OpenPack/Panel/Open");
+            Engine.RunFor(10);
+            Press("OpenPack/Panel/Take");
+            Assert.NotNull(DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == 14000002));   // the pack's berries
+            Press("PlayerCanvas/Close");
 
             GameUIManager.Instance.SetActiveController(ControllerNames.Gameplay);
             var tree = new GameObject("Tree");
