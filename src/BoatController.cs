@@ -103,7 +103,6 @@ public class BoatController : InteractableBase
 
     private void DetectColliders()
     {
-        if( !SingletonMonoBehaviour<PersonInput>.Instance ) return;   // nobody yet: a new game's first frame, before its cutscene
         float magnitude = ((SingletonMonoBehaviour<PersonInput>.Instance.transform.position) - (transform.position + transform.up * _boxCollider.size.y)).magnitude;
         if( magnitude < 2 )
         {
