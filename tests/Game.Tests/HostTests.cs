@@ -120,6 +120,45 @@ namespace Game.Tests
             Assert.True(GlobalMapController.Instance.camera.gameObject.activeSelf);
         }
 
+        /// <summary>In a continued game: the HUD's AutoAttack toggle sets PlayerAttack's, a falling stat flashes its bar, the settings
+        /// open with hints as saved and keep the hint events not yet shown, the craft panel's buttons change the multiplier,
+        /// and the error dialog's store button opens the shop.</summary>
+        [Fact]
+        public void TheHudsTogglesAndTheSettingsDoWhatTheyShow()
+        {
+            HostContinuedGame();
+            var ui = GameUIManager.Instance.transform;
+            void Press(string path) => ui.Find(path).GetComponent<Button>().onClick.Invoke();
+            var autoAttack = ui.Find("GameCanvas/UserControlls/AutoAttack").GetComponent<Toggle>();
+            autoAttack.isOn = true;
+            Assert.True(PlayerAttack.AutoAttack);
+            autoAttack.isOn = false;
+            Assert.False(PlayerAttack.AutoAttack);
+
+            PlayerStats.Instance.Health.CurrentValue -= 100;
+            PlayerStats.Instance.UpdateUI();
+            Assert.InRange(ui.Find("GameCanvas/Hud/Stats/healthImage").GetComponent<Image>().color.g, 0f, 0.1f);   // flashing red
+
+            var helper = AutoSingletonMonoBehaviour<HelperSystem.HelperController>.Instance;
+            helper.EventListener.ReportEvent(HelperSystem.HelperEventType.Crouch);
+            Press("GameCanvas/Hud/SettingsButton");
+            Assert.True(ui.Find("Settings/Hints").GetComponent<Toggle>().isOn && helper.IsHelperEnabled);
+            Assert.True(helper.EventListener.IsRecieved(HelperSystem.HelperEventType.Crouch));
+
+            Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/MultiplierUp");
+            Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/MultiplierUp");
+            Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/MultiplierDown");
+            Assert.Equal(2, CraftManager.Instance.CurrentMultiplier);
+
+            ErrorDialog.CreateInstance(GameUIManager.Instance);   // its scene loads
+            Engine.Frame(2);
+            ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.NotEnoughtMoney);
+            var dialog = ErrorDialog.Instance.transform.Find("Panel");
+            dialog.Find("StoreButton").GetComponent<Button>().onClick.Invoke();
+            Assert.False(dialog.gameObject.activeSelf);
+            Assert.True(Object.FindObjectOfType<GameUI.Shop.GameShopUIController>().gameObject.activeInHierarchy);
+        }
+
         [Fact]
         public void ANewGameAfterTheTutorialWasPlayedSpawnsThePlayerWithoutTheCutscene()
         {
