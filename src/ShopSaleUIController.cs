@@ -16,7 +16,7 @@ public class ShopSaleUIController : MonoBehaviour
 
     void Start()
     {
-        _firstLaunch = TimeManager.IsInited ? TimeManager.GetFirstLaunchTime() : TimeManager.CurrentDateTime.AddHours(-24);   // an unknown clock: no sale, and no first launch stored from it
+        _firstLaunch = TimeManager.GetFirstLaunchTime();
         _saleTime = _firstLaunch.AddHours(24);
     }
 

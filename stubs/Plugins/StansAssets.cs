@@ -267,7 +267,7 @@ public static class UM_InAppPurchaseManager
     public static UM_BillingClient Client { get; } = new UM_BillingClient();
 
     /// <summary>The products of the plugin's settings: none here unless a test adds them.</summary>
-    internal static List<UM_InAppProduct> InAppProducts { get; } = new List<UM_InAppProduct>();
+    public static List<UM_InAppProduct> InAppProducts { get; } = new List<UM_InAppProduct>();
 
     public static UM_InAppProduct GetProductById(string id) { return InAppProducts.Find(p => p.id == id); }
 }

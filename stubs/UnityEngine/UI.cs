@@ -135,6 +135,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        public class SubmitEvent : UnityEvent<string> { }
+        public SubmitEvent onEndEdit = new SubmitEvent();
         [SerializeField] string m_Text = "";
         public string text { get => m_Text; set => m_Text = value ?? ""; }
     }

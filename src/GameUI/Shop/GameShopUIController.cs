@@ -1,5 +1,7 @@
 // Missing type: the shop tab of the player canvas. Its content is one scrolled list of sections (the crystal
-// offers, the gold offers of the store...), each under a header; opening a shop scrolls to its section.
+// offers, the gold offers of the store...), each under a header; opening a shop scrolls to its section, and the gold shop shows a
+// tile for each product of the store.
+using System.Collections.Generic;
 using GALMEZA.Game;
 using UnityEngine;
 
@@ -15,6 +17,10 @@ namespace GameUI.Shop
         // The scrolled content that holds the sections.
         [SerializeField]
         private RectTransform _content;
+        // The tile of a store product: one for each product of the store, under the gold header.
+        [SerializeField]
+        private BaseBillingItem _productPrefab;
+        private readonly List<BaseBillingItem> _products = new List<BaseBillingItem>();
 
         public void CreateSlots(int section)
         {
@@ -23,6 +29,16 @@ namespace GameUI.Shop
 
         public void CreateShopSlots()
         {
+            foreach (var tile in _products) Destroy(tile.gameObject);
+            _products.Clear();
+            if (_productPrefab)
+                foreach (var product in UM_InAppPurchaseManager.InAppProducts)
+                {
+                    var tile = Instantiate(_productPrefab);
+                    tile.transform.SetParent(CoinsContentView, false);
+                    tile.InitProduct(product);
+                    _products.Add(tile);
+                }
             ScrollToHeader(CoinsContentView);
         }
 
