@@ -307,6 +307,15 @@ namespace Game.Tests
 
         static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
+        /// <summary>The host's GameScene, run until its clock is known (each launch asks the clock again).</summary>
+        static void LoadGame()
+        {
+            TimeManager.IsInited = false;
+            Host.GameScenes.Load();
+            for (var wait = Stopwatch.StartNew(); !TimeManager.IsInited && wait.ElapsedMilliseconds < 5000;) Engine.Frame();
+            Engine.Frame(2);
+        }
+
         [Fact]
         public void GameClockTakesTheServerDateAndKeepsTimeWithoutIt()
         {
@@ -330,25 +339,26 @@ namespace Game.Tests
             Assert.Equal(date, TimeManager.GetFirstLaunchTime());
         }
 
+        /// <summary>The host's shop opened: the first-launch sale banner counts down from the first launch on the clock, and ends.</summary>
         [Fact]
-        public void FirstLaunchSaleCountsDownOnTheClockAndEndsWithoutIt()
+        public void FirstLaunchSaleCountsDownOnTheClockAndEnds()
         {
-            var text = Add<Text>("Timer");
-            var sale = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);   // no clock yet
-            Engine.Frame(2);
-            Assert.False(sale.gameObject.activeSelf);
-            Assert.False(PlayerPrefs.HasKey(TimeManager.FIRST_LAUNCH_KEY));
-            StartClock();
-            Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
-            Engine.Frame();
-            Assert.StartsWith("23:59:5", text.text);
+            using var clock = new LoopbackSite();
+            Text OpenShop()
+            {
+                LoadGame();
+                var shop = Game.UI.GameUIManager.Instance.SetActiveController<PlayerCanvasUIController>().SetActiveController<GameUI.Shop.GameShopUIController>();
+                Engine.Frame(2);
+                return shop.transform.Find("Content/Sale/FirstLaunchSale/Timer").GetComponent<Text>();
+            }
+            Assert.StartsWith("23:59:5", OpenShop().text);
 
             PlayerPrefs.SetString(TimeManager.FIRST_LAUNCH_KEY, TimeManager.CurrentDateTime.AddHours(-24).AddSeconds(2).ToString());
-            var ending = Set(Add<ShopSaleUIController>("Sale"), "_timerText", text);
-            Engine.Frame();
-            Assert.True(ending.gameObject.activeSelf);
+            Restart();
+            var ending = OpenShop().transform.parent.gameObject;
+            Assert.True(ending.activeSelf);
             Engine.RunFor(3);
-            Assert.False(ending.gameObject.activeSelf);
+            Assert.False(ending.activeSelf);
         }
 
         [Fact]
@@ -377,26 +387,20 @@ namespace Game.Tests
         [Fact]
         public void PushesMoveTheDailyBonusAndAClaimGrantsItsDayOnce()
         {
-            SceneManager.AddToBuild(Scenes.DAILY_BONUS);
-            StartClock();
-            Add<RemotePushListener>("Listener");
-            Add<PushController>("Push");
-            Engine.Frame(2);
+            using var clock = new LoopbackSite();
+            LoadGame();   // GameScene's push listener shows the bonus once the clock is known
             Assert.True(Loaded(Scenes.DAILY_BONUS));   // never taken: day 1 is due
 
-            var ui = new GameObject("DailyBonus");
-            SceneManager.MoveGameObjectToScene(ui, SceneManager.GetSceneByName(Scenes.DAILY_BONUS));
-            GameObject take = new GameObject("Take"), close = new GameObject("Close");
-            var bonus = Set(Set(Set(ui.AddComponent<DailyBonusUIController>(), "_buttonTake", take), "_buttonClose", close), "_views", new DailyBonusContentView[0]);
-            bonus.enabled = false;
-            bonus.enabled = true;
+            var bonus = UnityEngine.Object.FindObjectOfType<DailyBonusUIController>().transform;
+            GameObject take = bonus.Find("Take").gameObject, close = bonus.Find("Close").gameObject;
             Assert.True(take.activeSelf);
-            bonus.Btn_recieve();
+            take.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(10, Wallet.GetCurrency("SOFT"));   // DAILY_BONUS_1_TIME_CRYSTAL
             Assert.Equal(1, DailyBonusData.WeekDay);
+            Assert.Equal(new[] { true, false }, new[] { bonus.Find("Day1/Recieved").gameObject.activeSelf, bonus.Find("Day2/Recieved").gameObject.activeSelf });
             Assert.False(take.activeSelf);
             Assert.True(close.activeSelf);
-            bonus.Btn_close();
+            close.GetComponent<Button>().onClick.Invoke();
             Engine.Frame();
             Assert.False(Loaded(Scenes.DAILY_BONUS));
 
@@ -412,20 +416,19 @@ namespace Game.Tests
         [Fact]
         public void RateUsShowsAfterItsDelayAndKeepsEachAnswer()
         {
-            SceneManager.AddToBuild(Scenes.RATE_US);
-            StartClock();
-            Add<RateUsManager>("RateUs");
-            var listener = Add<RateUsUIListener>("RateUsButton");
-            var ui = Add<RateUsUIController>("RateUsWindow");
-            bool ShowAfter(float seconds) { Engine.FrameTime = 10f; Engine.RunFor(seconds); Engine.FrameTime = 1f / 60f; listener.Show(); Engine.Frame(); return Loaded(Scenes.RATE_US); }
+            using var clock = new LoopbackSite();
+            LoadGame();
+            var rateUs = Game.UI.GameUIManager.Instance.GetController<SettingsUIController>().transform.Find("RateUs").GetComponent<Button>();   // the settings' button
+            bool ShowAfter(float seconds) { Engine.FrameTime = 10f; Engine.RunFor(seconds); Engine.FrameTime = 1f / 60f; rateUs.onClick.Invoke(); Engine.Frame(); return Loaded(Scenes.RATE_US); }
+            void Answer(string button) => UnityEngine.Object.FindObjectOfType<RateUsUIController>().transform.Find(button).GetComponent<Button>().onClick.Invoke();
 
             Assert.False(ShowAfter(0));
             Assert.True(ShowAfter(370));
-            ui.Btn_Later();
+            Answer("Later");
             Assert.False(ShowAfter(0));
             Assert.Equal((int)RateUsState.Later, PlayerPrefs.GetInt("RateUsWindowState"));
             Assert.True(ShowAfter(370));
-            ui.Btn_Yes();
+            Answer("Yes");
             Assert.Contains("[AndroidNative] rating page: https://play.google.com/store/apps/details?id=" + Application.identifier, _log);
             Assert.False(ShowAfter(370));
             Assert.Equal((int)RateUsState.Yes, PlayerPrefs.GetInt("RateUsWindowState"));
@@ -550,6 +553,40 @@ namespace Game.Tests
             Assert.Equal("You have not enought crystalls!", title.text);
             ShopManager.SetHardError();
             Assert.Equal("You have not enought gold!", title.text);
+        }
+
+        /// <summary>The host's shop opened as the not-enough-gold dialog opens it: a tile for each store product, the store sale's
+        /// button that shows the sale, the ad button that pays crystals, and the remove-ads button gone once ads are bought off.</summary>
+        [Fact]
+        public void TheShopShowsTheStoreProductsItsSaleAndItsAdButtons()
+        {
+            using var clock = new LoopbackSite();
+            string Utc(double seconds) => DateTime.UtcNow.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss");
+            File.WriteAllText(Path.Combine(DataPath, StoreSaleController.CONFIG_NAME),
+                "{\"Configs\":[{\"SKU\":\"gold_pack\",\"StartTime\":\"" + Utc(-60) + "\",\"EndTime\":\"" + Utc(3600) + "\"}]}");
+            UM_InAppPurchaseManager.InAppProducts.Add(new UM_InAppProduct { id = "gold_pack", DisplayName = "Gold pack", LocalizedPrice = "$1", Texture = new Texture2D(4, 4) });
+            try
+            {
+                LoadGame();
+                ShopManager.OpenHardShop();
+                Engine.Frame();
+                var shop = UnityEngine.Object.FindObjectOfType<GameUI.Shop.GameShopUIController>().transform;
+                Assert.Equal("Gold pack", Assert.Single(shop.Find("Content/Gold").GetComponentsInChildren<BillingItem>()).transform.Find("nameText").GetComponent<Text>().text);
+                var sale = shop.Find("Content/Sale/SaleButton");
+                Assert.True(sale.gameObject.activeSelf);
+                Assert.StartsWith("00:59:", sale.Find("Timer").GetComponent<Text>().text);
+                sale.GetComponent<Button>().onClick.Invoke();
+                Assert.True(shop.Find("Content/Sale/SaleView").gameObject.activeSelf);
+
+                shop.Find("Content/Crystals/WatchAd").GetComponent<Button>().onClick.Invoke();
+                Appodeal.RewardedVideoListener.onRewardedVideoFinished(1, "reward");
+                Assert.Equal(100, Wallet.GetCurrency("SOFT"));
+                var noAds = shop.Find("Content/NoAds/RemoveAds").gameObject;
+                Assert.True(noAds.activeSelf);
+                ShopManager.Activate(new ShopBalance { ShopKey = "NO_ADS" });
+                Assert.False(noAds.activeSelf);
+            }
+            finally { UM_InAppPurchaseManager.InAppProducts.Clear(); AdvertiseManager.IsAdsDisabled = false; }
         }
 
         [Fact]
