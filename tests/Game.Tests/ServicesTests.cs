@@ -419,7 +419,7 @@ namespace Game.Tests
             using var clock = new LoopbackSite();
             LoadGame();
             var rateUs = Game.UI.GameUIManager.Instance.GetController<SettingsUIController>().transform.Find("RateUs").GetComponent<Button>();   // the settings' button
-            bool ShowAfter(float seconds) { Engine.FrameTime = 10f; Engine.RunFor(seconds); Engine.FrameTime = 1f / 60f; rateUs.onClick.Invoke(); Engine.Frame(); return Loaded(Scenes.RATE_US); }
+            bool ShowAfter(float seconds) { TimeManager.setTime -= seconds; rateUs.onClick.Invoke(); Engine.Frame(); return Loaded(Scenes.RATE_US); }   // the clock moves on
             void Answer(string button) => UnityEngine.Object.FindObjectOfType<RateUsUIController>().transform.Find(button).GetComponent<Button>().onClick.Invoke();
 
             Assert.False(ShowAfter(0));
