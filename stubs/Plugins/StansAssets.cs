@@ -266,8 +266,9 @@ public static class UM_InAppPurchaseManager
 {
     public static UM_BillingClient Client { get; } = new UM_BillingClient();
 
-    /// <summary>The products of the plugin's settings: none here unless a test adds them.</summary>
-    public static List<UM_InAppProduct> InAppProducts { get; } = new List<UM_InAppProduct>();
+    /// <summary>The products of the plugin's settings: none here unless a test adds them (to Products, which only the tests reach).</summary>
+    public static IReadOnlyList<UM_InAppProduct> InAppProducts => Products;
+    internal static List<UM_InAppProduct> Products { get; } = new List<UM_InAppProduct>();
 
-    public static UM_InAppProduct GetProductById(string id) { return InAppProducts.Find(p => p.id == id); }
+    public static UM_InAppProduct GetProductById(string id) { return Products.Find(p => p.id == id); }
 }

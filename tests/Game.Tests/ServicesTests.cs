@@ -564,7 +564,7 @@ namespace Game.Tests
             string Utc(double seconds) => DateTime.UtcNow.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss");
             File.WriteAllText(Path.Combine(DataPath, StoreSaleController.CONFIG_NAME),
                 "{\"Configs\":[{\"SKU\":\"gold_pack\",\"StartTime\":\"" + Utc(-60) + "\",\"EndTime\":\"" + Utc(3600) + "\"}]}");
-            UM_InAppPurchaseManager.InAppProducts.Add(new UM_InAppProduct { id = "gold_pack", DisplayName = "Gold pack", LocalizedPrice = "$1", Texture = new Texture2D(4, 4) });
+            UM_InAppPurchaseManager.Products.Add(new UM_InAppProduct { id = "gold_pack", DisplayName = "Gold pack", LocalizedPrice = "$1", Texture = new Texture2D(4, 4) });
             try
             {
                 LoadGame();
@@ -586,7 +586,7 @@ namespace Game.Tests
                 ShopManager.Activate(new ShopBalance { ShopKey = "NO_ADS" });
                 Assert.False(noAds.activeSelf);
             }
-            finally { UM_InAppPurchaseManager.InAppProducts.Clear(); AdvertiseManager.IsAdsDisabled = false; }
+            finally { UM_InAppPurchaseManager.Products.Clear(); AdvertiseManager.IsAdsDisabled = false; }
         }
 
         [Fact]
@@ -599,7 +599,7 @@ namespace Game.Tests
             Add<StoreSaleController>("Sales");
             var text = Add<Text>("Timer");
             var unknown = Set(Add<ShowSaleButton>("SaleButton"), "_timer", text);   // a product the store does not sell
-            UM_InAppPurchaseManager.InAppProducts.Add(new UM_InAppProduct { id = "gold_pack" });
+            UM_InAppPurchaseManager.Products.Add(new UM_InAppProduct { id = "gold_pack" });
             try
             {
                 var button = Set(Add<ShowSaleButton>("SaleButton"), "_timer", text);
@@ -618,7 +618,7 @@ namespace Game.Tests
                 Engine.RunFor(30);
                 Assert.False(button.gameObject.activeSelf);
             }
-            finally { UM_InAppPurchaseManager.InAppProducts.Clear(); }
+            finally { UM_InAppPurchaseManager.Products.Clear(); }
         }
     }
 }
