@@ -1,6 +1,7 @@
 // Missing type: the farm panel of the inventory tab: one slot (a farm plot or an animal to tame) that takes an item
 // of its category from the inventory ("Seeds": feed items named *Seed*, "AnimalFeed": any feed item).
-// Moving an item into the slot takes one from the inventory and raises OnItemMoved.
+// The slot holds the first fitting record of the inventory; its click moves that item into the slot: one is taken from
+// the inventory and OnItemMoved raised.
 using System;
 using System.Linq;
 using Game.DataBase;
@@ -40,7 +41,9 @@ namespace GALMEZA.Game.Farm.UI
         public void SpawnSlot(bool canPlace)
         {
             CanPlace = canPlace;
-            if (_slot) _slot.SetInteractable(canPlace);
+            if (!_slot) return;
+            _slot.SetInteractable(canPlace);
+            _slot.SetCallback(Items.FirstOrDefault(), record => MoveItem(record as InventoryRecord));
         }
 
         public void MoveItem(InventoryRecord record)

@@ -212,6 +212,11 @@ public class SmartAITame : InteractableBase
 		SaveController.OnLoad += Load;
 	}
 
+	private void Start()
+	{
+		if (!GlobalGameManager.IsNewGame) Load(SaveController.GlobalSaveId);
+	}
+
 	private void OnDisable()
 	{
 		SaveController.OnSave -= Save;

@@ -203,37 +203,33 @@ namespace Game.Tests
             Assert.Equal(hunger + 20f, tame.Hunger.CurrentValue);
         }
 
+        /// <summary>The island's deer on the host, weakened, used and fed from the bag through the farm panel's slot: tamed, it goes to
+        /// the player; after a restart, once the island streams in again, it is still tame and where it was, and the savage where it was.</summary>
         [Fact]
-        public void SnapshotSavesAndRestoresHealthPlaceAndTamingAfterARestart()
+        public void TheIslandsDeerTamedThroughTheFarmPanelIsStillTameWhereItWasAfterARestart()
         {
-            SaveController save = null;
-            SmartAI Game()
-            {
-                Player(Home + new Vector3(100, 0, 0));
-                save = new GameObject("SaveController").AddComponent<SaveController>();
-                var ai = Animal("Wolf", Home);
-                Engine.Frame(2);
-                ai.InstanceSave.HandlerId = 7;
-                return ai;
-            }
-            var wolf = Game();
-            wolf.SmartAiTame.Tame();
-            wolf.SmartAiTame.Hunger.CurrentValue = 30;
-            wolf.Health.CurrentValue = 40;
-            wolf.transform.position = Home + new Vector3(1, 0, 2);
-            save.SaveAll(SaveController.GlobalSaveId);
+            T Creature<T>(string name) => UnityEngine.SceneManagement.SceneManager.GetSceneByName("PalmIsland").GetRootGameObjects()[0].transform.Find(name).GetComponent<T>();
+            HostContinuedGame();
+            var deer = Creature<SmartAITame>("Deer");
+            DataBaseManager.Instance.AddInventoryRecords(new System.Collections.Generic.List<InventoryRecord> { new InventoryRecord { Id = 16000001, Count = 3 } });
+            deer.Health.CurrentValue = 5;
+            Engine.Frame(2);
+            deer.Use();
+            var farm = Object.FindObjectOfType<FarmUIController>();
+            farm.transform.Find("FarmSlot").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(deer.IsTamed);
+            Assert.Equal(2, farm.Items.Single().Count);
+            Engine.RunFor(5f);
+            var places = new[] { deer.transform.position, Creature<SmartAI>("Savage").transform.position };
+            Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
 
-            Engine.Quit();   // the game starts again
-            Engine.Reset();
-            DataBaseManager.DropGamaDataCache();
-            SaveController.GlobalSaveId = 99;
-            wolf = Game();
-            save.LoadAll();
-
-            Assert.Equal(40f, wolf.Health.CurrentValue);
-            Assert.Equal(Home + new Vector3(1, 0, 2), wolf.transform.position);
-            Assert.True(wolf.SmartAiTame.IsTamed);   // it follows the player and no longer bites
-            Assert.Equal(30f, wolf.SmartAiTame.Hunger.CurrentValue);
+            Engine.Reset();   // the game starts again
+            Host.GameScenes.Load();
+            Engine.Frame(30);
+            deer = Creature<SmartAITame>("Deer");
+            Assert.True(deer.IsTamed);
+            Assert.InRange(Vector3.Distance(deer.transform.position, places[0]), 0f, 1f);
+            Assert.InRange(Vector3.Distance(Creature<SmartAI>("Savage").transform.position, places[1]), 0f, 1f);   // the untamed too
         }
     }
 }

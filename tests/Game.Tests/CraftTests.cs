@@ -327,41 +327,27 @@ namespace Game.Tests
             Assert.Equal(6, CountOf(Stone));   // 2 a 50 damage
         }
 
-        /// <summary>A scene object with its saved id baked in, a collider and the world countdown canvas prefab.</summary>
-        static T Interactable<T>(string name) where T : Component
-        {
-            var go = Inactive(name);
-            go.AddComponent<BoxCollider>();
-            var save = go.AddComponent<InstanceSave>();
-            save.HandlerId = 777;
-            var item = go.AddComponent<T>();
-            Set(item, "_instanceSave", save);
-            Set(item, "worldTimeCanvas", Inactive("TimeCanvas").AddComponent<SimpleWorldCanvas>().gameObject);
-            go.SetActive(true);
-            return item;
-        }
-
+        /// <summary>The island's farm plot on the host: Use opens the farm panel with the bag's seeds, and the panel's slot plants one;
+        /// an hour on the clock later the plot gives its crop.</summary>
         [Fact]
         public void FarmPlotGrowsASeedInAnHourThenGivesItsCrop()
         {
-            Scene();
-            var seeds = Give(16000002, 2);
+            var farm = HostContinuedGame().GetRootGameObjects()[0].GetComponentInChildren<FarmInteractable>();
+            Give(16000002, 2);
             Give(16000001, 1);                                   // meat is no seed
-            var farm = Interactable<FarmInteractable>("FarmPlot");
             farm.Use();
             var panel = Object.FindObjectOfType<FarmUIController>();
             Assert.True(panel.gameObject.activeInHierarchy);
             Assert.Equal(new[] { 16000002 }, panel.Items.Select(x => x.Id));
 
             farm.Use();                                          // opened again: one plant only
-            panel.MoveItem(DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == 16000002));
+            panel.transform.Find("FarmSlot").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(1, CountOf(16000002));
             Assert.True(farm.IsGrowing);
-            Time.fixedDeltaTime = Engine.FrameTime = 60;
-            Engine.RunFor(3540);
+            TimeManager.setTime -= 3540;
             PlayerStats.PlayerUpdate();
             Assert.False(farm.DropBase.IsPickupAble);
-            Engine.RunFor(120);
+            TimeManager.setTime -= 120;
             PlayerStats.PlayerUpdate();
             Assert.True(farm.DropBase.IsPickupAble);
             farm.DropBase.Use();
@@ -370,23 +356,26 @@ namespace Game.Tests
             Assert.False(farm.IsGrowing);
         }
 
+        /// <summary>The island's Christmas tree on the host, used with the HUD's Use button: 24 hours on the clock later the same button
+        /// takes its gift into the bag.</summary>
         [Fact]
         public void ChristmasTreeGivesItsLootAfter24Hours()
         {
-            Scene();
-            var tree = Interactable<XMassInteractable>("XmasTree");
-            tree.MaterialLerp = new Material(Shader.Find("Standard"));
-            Engine.Frame();
-            tree.Use();
+            var tree = HostContinuedGame().GetRootGameObjects()[0].GetComponentInChildren<XMassInteractable>();
+            var player = GALMEZA.Game.Person.PersonInput.Instance.transform;
+            player.position = new Vector3(tree.transform.position.x, player.position.y, tree.transform.position.z - 1.2f);   // before it, facing it
+            var use = Object.FindObjectOfType<Game.UI.PlayerControllsUIController>().UseButton.GetComponent<Button>();
+            Engine.Frame(2);
+            use.onClick.Invoke();
+            Engine.RunFor(1);
             Assert.True(tree.IsGrowing);
-            Time.fixedDeltaTime = Engine.FrameTime = 600;
-            Engine.RunFor(23 * 3600);
-            PlayerStats.PlayerUpdate();
+            TimeManager.setTime -= 23 * 3600;
+            Engine.Frame(2);
             Assert.False(tree.DropBase.IsPickupAble);
-            Engine.RunFor(4200);
-            PlayerStats.PlayerUpdate();
-            Assert.True(tree.DropBase.IsPickupAble);
-            tree.DropBase.Use();
+            TimeManager.setTime -= 4200;
+            Engine.Frame(2);
+            use.onClick.Invoke();
+            Engine.RunFor(2);
             Assert.Equal(1, CountOf(17000001));
             Assert.False(tree.IsGrowing);
         }

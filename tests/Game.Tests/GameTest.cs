@@ -39,6 +39,19 @@ namespace Game.Tests
                     t.BaseType.GetField("_isDestroyed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
+        /// <summary>A continued game on the host: a first run's save, then the host's start again; the island streams in around the player.</summary>
+        protected static UnityEngine.SceneManagement.Scene HostContinuedGame()
+        {
+            Engine.Reset();   // none of the test class's own objects
+            Host.GameScenes.Load();
+            Engine.Frame(10);
+            UnityEngine.Object.FindObjectOfType<GALMEZA.Game.SaveLoadModule.SaveController>().SaveAll(GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId);
+            Engine.Reset();
+            Host.GameScenes.Load();
+            Engine.Frame(30);
+            return UnityEngine.SceneManagement.SceneManager.GetSceneByName("PalmIsland");
+        }
+
         public virtual void Dispose()
         {
             Engine.Reset();

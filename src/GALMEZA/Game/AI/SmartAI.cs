@@ -5,7 +5,8 @@
  * player is within ReactionRadius, eases its NavMeshAgent toward the speed the states ask for, and
  * runs the behaviour's state machine. At zero health the body stays as the drop to loot (the die
  * state makes it pickable). It saves and restores itself as a SmartAISaveData row of the game
- * database on the save controller's save and load.
+ * database on the save controller's save and load, and reads it again when it starts in a continued game (a streamed
+ * scene starts after the save's load).
  */
 using System;
 using UnityEngine;
@@ -126,6 +127,7 @@ namespace GALMEZA.Game.AI
         public override void Start()
         {
             base.Start();
+            if (!GlobalGameManager.IsNewGame) Load(SaveController.GlobalSaveId);
 
             if (!_behaviour)
             {
