@@ -1,5 +1,6 @@
-// The services as the scene files hold them: GameScene's service objects, the shop's content and the settings' account row,
-// the DailyBonus and RateUsWindow scenes that the game loads additively, and the trivia quiz's own scene.
+// The services as the scene files hold them: GameScene's service objects, the shop's content, the HUD's timed sale and the
+// settings' account row, the DailyBonus, RateUsWindow and GoogleFriends scenes that the game loads additively, and the trivia
+// quiz's own scene.
 using System;
 using System.Linq;
 using GALMEZA.Plugins.Advertise.Appodeal;
@@ -86,6 +87,19 @@ namespace Host
             return shop;
         }
 
+        /// <summary>The HUD's timed sale button: it opens the bag, then the shop's tab, at the coins.</summary>
+        static void TimedSale(Transform hud, Button bag, Button storeTab, GameShopUIController shop)
+        {
+            var root = Make("TimedSale", hud);
+            var sale = Add<TimedSaleButton>(Make("SaleButton", root.transform));
+            Set(sale, "_buttonRoot", root);
+            Set(sale, "_backpackButton", bag);
+            Set(sale, "_storeButton", storeTab);
+            Set(sale, "_shopUIController", shop);
+            Set(sale, "_timer", Add<Text>(Make("Timer", sale.transform)));
+            Add<Button>(sale.gameObject).onClick.AddListener(sale.BtnShow);
+        }
+
         /// <summary>The settings panel's account row: the player's name, the Play Games avatar, the store page, and rate us.</summary>
         static void Account(Transform settings)
         {
@@ -135,6 +149,20 @@ namespace Host
             Click(root.transform, "Yes", window.Btn_Yes);
             Click(root.transform, "No", window.Btn_No);
             Click(root.transform, "Later", window.Btn_Later);
+            SceneManager.MoveGameObjectToScene(root, scene);
+            root.SetActive(true);
+        }
+
+        // ---- GoogleFriends: the gift request, the requests inbox, Exit ----
+        static void BuildGoogleFriends(Scene scene)
+        {
+            var root = Make("GoogleFriendsCanvas", null);
+            root.SetActive(false);
+            Add<Canvas>(root);
+            var friends = Add<PlayServicesUIController>(root);
+            Click(root.transform, "SendGift", friends.SendGiftRequest);
+            Click(root.transform, "Inbox", friends.OpenInbox);
+            Click(root.transform, "Exit", friends.Exit);
             SceneManager.MoveGameObjectToScene(root, scene);
             root.SetActive(true);
         }

@@ -1,6 +1,7 @@
 // Missing type: the craft panel of the craft tab. It shows the chosen recipe (its resources through
 // CraftCheckUIController, its results), starts the craft through CraftManager and offers cancel, speed-up and take.
 // CraftManager switches its states: Recipie (craft button), Progress (progress view, cancel, speed-up), Take.
+// While enabled it shows its results again when the multiplier changes.
 using System.Linq;
 using Game.DataBase;
 using Game.UI.Craft;
@@ -43,6 +44,17 @@ public class CraftPanelUIController : MonoBehaviour
         if (manager.ActiveWorkbench)
             manager.StartCraftCoroutine(manager._craftingData);
         manager.ActiveWorkbench = null;
+        CraftManager.OnMultiplierChange += OnMultiplierChange;
+    }
+
+    void OnDisable()
+    {
+        CraftManager.OnMultiplierChange -= OnMultiplierChange;
+    }
+
+    void OnMultiplierChange(int multiplier)
+    {
+        SpawnResults(Results);
     }
 
     public void SetState(CraftStates state)

@@ -1,5 +1,5 @@
 // Missing type: the player menu canvas; its UIControllers are the tabs (inventory first, craft, shop...).
-// It is the panel shown for PLAYER_CANVAS and for Inventory.
+// It is the panel shown for PLAYER_CANVAS and for Inventory, which shows the inventory tab with its grid.
 using GALMEZA.Game;
 using Game.UI;
 
@@ -13,6 +13,7 @@ public class PlayerCanvasUIController : UIControllerParent
     public override void SetActive(ControllerNames name)
     {
         SetActive(name == Name || name == ControllerNames.Inventory);
+        if (name == ControllerNames.Inventory) SetActiveController<InventoryTabUIController>().SetActiveController<InventoryUIController>();
     }
 
     public override void OnActivate(bool state)

@@ -350,7 +350,7 @@ namespace Game.Tests
         }
 
         /// <summary>The island's farm plot on the host: Use opens the farm panel with the bag's seeds, and the panel's slot plants one;
-        /// an hour on the clock later the plot gives its crop.</summary>
+        /// the HUD's bag then shows the grid again; an hour on the clock later the plot gives its crop.</summary>
         [Fact]
         public void FarmPlotGrowsASeedInAnHourThenGivesItsCrop()
         {
@@ -366,6 +366,9 @@ namespace Game.Tests
             panel.transform.Find("FarmSlot").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(1, CountOf(16000002));
             Assert.True(farm.IsGrowing);
+            GameUIManager.Instance.transform.Find("GameCanvas/Hud/Bag").GetComponent<Button>().onClick.Invoke();
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.True(GameUIManager.Instance.GetControllerRecursive<InventoryUIController>().gameObject.activeInHierarchy);
             TimeManager.setTime -= 3540;
             PlayerStats.PlayerUpdate();
             Assert.False(farm.DropBase.IsPickupAble);

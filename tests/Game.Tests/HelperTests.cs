@@ -216,30 +216,17 @@ namespace Game.Tests
         public void ItemToEquipHintPointsTheGestureHandAtTheItemsSlot()
         {
             NewGame();
-            DataBaseManager.GameDataBase.AddRecord(new InventoryRecord(13000001, 1), rec => rec.Id == 13000001, (a, b) => a + b);   // a stone axe
-            var tab = GameUIManager.Instance.GetControllerRecursive<InventoryTabUIController>();   // the tab's inventory grid
-            var grid = new GameObject("Grid");
-            grid.SetActive(false);
-            grid.transform.SetParent(tab.transform, false);
-            var slot = new GameObject("Slot");
-            slot.SetActive(false);
-            slot.transform.position = new Vector3(5, 6, 0);   // where the grid's layout puts it
-            var prefab = slot.AddComponent<SimpleUISlot>();
-            prefab.SlotImage = slot.AddComponent<Image>();
-            Set(prefab, "SlotText", slot.AddComponent<Text>());
-            Set(prefab, "_button", slot.AddComponent<Button>());
-            var inventory = grid.AddComponent<InventoryUIController>();
-            Set(inventory, "_slotPrefab", prefab);
-            Set(inventory, "_root", grid.transform);
-            tab.UIControllers = new GALMEZA.Game.UIController[] { inventory };
-            grid.SetActive(true);
-
-            GameUIManager.Instance.SetActiveController<PlayerCanvasUIController>().SetActiveController<InventoryTabUIController>();
+            foreach (var id in new[] { 19000001, 13000001 })   // wood, and a stone axe
+                DataBaseManager.GameDataBase.AddRecord(new InventoryRecord(id, 1), rec => rec.Id == id, (a, b) => a + b);
+            GameUIManager.Instance.transform.Find("GameCanvas/Hud/Bag").GetComponent<Button>().onClick.Invoke();   // the grid, laid out
             Await(HelperMessageType.HasItemToEquip);
+            var slots = GameUIManager.Instance.GetControllerRecursive<InventoryUIController>().GetComponentsInChildren<SimpleUISlot>();
+            var axe = slots.Single(x => ((InventoryRecord)x.OnClickData).Id == 13000001).transform.position;
+            Assert.Single(slots, x => x.transform.position == axe);
             var ui = UnityEngine.Object.FindObjectOfType<HelperUIController>();
             Assert.True(ui.HighlightBG.gameObject.activeSelf);
-            Assert.Equal(new Vector3(5, 6, 0), ui.HighlightBG.position);
-            Assert.Equal(new Vector3(5, 6, 0), ui.GestureRoot.position);
+            Assert.Equal(axe, ui.HighlightBG.position);
+            Assert.Equal(axe, ui.GestureRoot.position);
             var hand = ui.GestureRoot.GetComponentInChildren<Animator>();
             Assert.True(hand.GetBool("UseAction"));
             Assert.Equal((int)GameUI.Gestures.GestureManager.GestureType.Tap, hand.GetInteger("ActionID"));

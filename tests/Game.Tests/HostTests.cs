@@ -121,8 +121,8 @@ namespace Game.Tests
         }
 
         /// <summary>In a continued game: the HUD's AutoAttack toggle sets PlayerAttack's, a falling stat flashes its bar, the settings
-        /// open with hints as saved and keep the hint events not yet shown, the craft panel's buttons change the multiplier,
-        /// and the error dialog's store button opens the shop.</summary>
+        /// open with hints as saved and keep the hint events not yet shown, the Hints, Run and Crouch toggles swap their sprites,
+        /// the craft panel's buttons change the multiplier that its results show, and the error dialog's store button opens the shop.</summary>
         [Fact]
         public void TheHudsTogglesAndTheSettingsDoWhatTheyShow()
         {
@@ -144,11 +144,25 @@ namespace Game.Tests
             Press("GameCanvas/Hud/SettingsButton");
             Assert.True(ui.Find("Settings/Hints").GetComponent<Toggle>().isOn && helper.IsHelperEnabled);
             Assert.True(helper.EventListener.IsRecieved(HelperSystem.HelperEventType.Crouch));
+            foreach (var path in new[] { "Settings/Hints", "GameCanvas/Hud/Run", "GameCanvas/Hud/Crouch" })
+            {
+                var toggle = ui.Find(path).GetComponent<Toggle>();
+                toggle.isOn = !toggle.isOn;
+                var first = toggle.GetComponent<Image>().sprite;
+                toggle.isOn = !toggle.isOn;
+                Assert.NotNull(first);
+                Assert.NotNull(toggle.GetComponent<Image>().sprite);
+                Assert.NotSame(first, toggle.GetComponent<Image>().sprite);
+            }
 
+            Press("GameCanvas/Hud/Bag");
+            Press("PlayerCanvas/Tabs/CraftTab");
+            Object.FindObjectOfType<CraftRecepiesUIController>().GetComponentInChildren<Button>().onClick.Invoke();   // the stone axe
             Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/MultiplierUp");
             Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/MultiplierUp");
             Press("PlayerCanvas/CraftTab/CraftPanel/recipiePanel/MultiplierDown");
             Assert.Equal(2, CraftManager.Instance.CurrentMultiplier);
+            Assert.Equal("StoneAxe x2", ui.Find("PlayerCanvas/CraftTab/CraftPanel/Results").GetComponent<Text>().text);
 
             ErrorDialog.CreateInstance(GameUIManager.Instance);   // its scene loads
             Engine.Frame(2);

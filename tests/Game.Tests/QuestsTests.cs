@@ -390,7 +390,9 @@ namespace Game.Tests
             var c = GameScene();
             var quest = Give(c, 10);
             var canvas = new GameObject("PlayerCanvas").AddComponent<PlayerCanvasUIController>();
-            canvas.UIControllers = new GALMEZA.Game.UIController[0];
+            var tab = new GameObject("InventoryTab").AddComponent<InventoryTabUIController>();   // where the bag opens
+            tab.UIControllers = new GALMEZA.Game.UIController[0];
+            canvas.UIControllers = new GALMEZA.Game.UIController[] { tab };
             var ui = new GameObject("UI").AddComponent<Game.UI.GameUIManager>();
             ui.UIControllers = new GALMEZA.Game.UIController[] { canvas };
             ui.SetActiveController(Game.UI.ControllerNames.GlobalMapController);

@@ -201,16 +201,19 @@ namespace Game.Tests
             Assert.DoesNotContain(_log, l => l.Contains("NullReferenceException"));
         }
 
+        /// <summary>The host's GoogleFriends scene, loaded as the admin panel loads it: its buttons ask Play Games, and Exit unloads it.</summary>
         [Fact]
         public void PlayGamesPanelExitUnloadsItsScene()
         {
-            SceneManager.AddToBuild(PlayServicesUIController.SCENE_NAME);
-            SceneManager.LoadScene(PlayServicesUIController.SCENE_NAME, LoadSceneMode.Additive);
-            Engine.Frame();
-            var panel = new GameObject("GoogleFriendsCanvas");
-            SceneManager.MoveGameObjectToScene(panel, SceneManager.GetSceneByName(PlayServicesUIController.SCENE_NAME));
-            var ui = panel.AddComponent<PlayServicesUIController>();
-            ui.Exit();
+            Host.GameScenes.Load();
+            SceneManager.LoadSceneAsync(PlayServicesUIController.SCENE_NAME, LoadSceneMode.Additive);
+            Engine.Frame(2);
+            var panel = UnityEngine.Object.FindObjectOfType<PlayServicesUIController>().transform;
+            panel.Find("SendGift").GetComponent<Button>().onClick.Invoke();
+            panel.Find("Inbox").GetComponent<Button>().onClick.Invoke();
+            Assert.Contains("[GooglePlay] game request not sent: not connected", _log);
+            Assert.Contains("[GooglePlay] requests dialog unavailable: not connected", _log);
+            panel.Find("Exit").GetComponent<Button>().onClick.Invoke();
             Engine.Frame();
             Assert.False(SceneManager.GetSceneByName(PlayServicesUIController.SCENE_NAME).isLoaded);
             Assert.True(panel == null);
@@ -555,7 +558,8 @@ namespace Game.Tests
             Assert.Equal("You have not enought gold!", title.text);
         }
 
-        /// <summary>The host's shop opened as the not-enough-gold dialog opens it: a tile for each store product, the store sale's
+        /// <summary>In a continued game, the HUD's timed sale button opens the bag, the shop's tab and its coins, with no exception
+        /// from its start to the quit; the host's shop opened as the not-enough-gold dialog opens it: a tile for each store product, the store sale's
         /// button that shows the sale, the ad button that pays crystals, and the remove-ads button gone once ads are bought off.</summary>
         [Fact]
         public void TheShopShowsTheStoreProductsItsSaleAndItsAdButtons()
@@ -565,12 +569,24 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(DataPath, StoreSaleController.CONFIG_NAME),
                 "{\"Configs\":[{\"SKU\":\"gold_pack\",\"StartTime\":\"" + Utc(-60) + "\",\"EndTime\":\"" + Utc(3600) + "\"}]}");
             UM_InAppPurchaseManager.Products.Add(new UM_InAppProduct { id = "gold_pack", DisplayName = "Gold pack", LocalizedPrice = "$1", Texture = new Texture2D(4, 4) });
+            var thrown = new List<string>();
+            Application.LogCallback onException = (text, trace, type) => { if (type == LogType.Exception) thrown.Add(text + trace); };
+            Application.logMessageReceived += onException;
             try
             {
-                LoadGame();
+                LoadGame();   // a first run with its save, then the game again, its clock known: the HUD's sale shows in a continued game
+                UnityEngine.Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
+                Engine.Reset();
+                Host.GameScenes.Load();
+                Engine.Frame(2);
+                var timed = Game.UI.GameUIManager.Instance.transform.Find("GameCanvas/Hud/TimedSale");
+                Assert.True(timed.Find("SaleButton").gameObject.activeInHierarchy);
+                timed.Find("SaleButton").GetComponent<Button>().onClick.Invoke();
+                var shop = UnityEngine.Object.FindObjectOfType<GameUI.Shop.GameShopUIController>().transform;
+                Assert.Equal(800f, shop.Find("Content").localPosition.y);   // at the coins
+                Assert.False(timed.gameObject.activeSelf);
                 ShopManager.OpenHardShop();
                 Engine.Frame();
-                var shop = UnityEngine.Object.FindObjectOfType<GameUI.Shop.GameShopUIController>().transform;
                 Assert.Equal("Gold pack", Assert.Single(shop.Find("Content/Gold").GetComponentsInChildren<BillingItem>()).transform.Find("nameText").GetComponent<Text>().text);
                 var sale = shop.Find("Content/Sale/SaleButton");
                 Assert.True(sale.gameObject.activeSelf);
@@ -585,8 +601,10 @@ namespace Game.Tests
                 Assert.True(noAds.activeSelf);
                 ShopManager.Activate(new ShopBalance { ShopKey = "NO_ADS" });
                 Assert.False(noAds.activeSelf);
+                Engine.Quit();
+                Assert.DoesNotContain(thrown, x => x.Contains("SaleButton"));
             }
-            finally { UM_InAppPurchaseManager.Products.Clear(); AdvertiseManager.IsAdsDisabled = false; }
+            finally { UM_InAppPurchaseManager.Products.Clear(); AdvertiseManager.IsAdsDisabled = false; Application.logMessageReceived -= onException; }
         }
 
         [Fact]
