@@ -1,4 +1,4 @@
-// Engine stand-in: a NavMeshAgent that steps straight toward its destination at its speed each frame; no navmesh is computed (every point is on it).
+// Engine stand-in: a NavMeshAgent that steps straight toward its destination at its speed each frame; no navmesh is computed (it lies on the ground's colliders).
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -17,11 +17,17 @@ namespace UnityEngine.AI
     public static class NavMesh
     {
         public const int AllAreas = -1;
-        /// <summary>With no navmesh here, the point itself is the nearest point on it.</summary>
+        /// <summary>A navmesh lies on the ground: the nearest top of a solid collider on the vertical through the point, within maxDistance of it.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, mask = areaMask, hit = true };
-            return true;
+            hit = new NavMeshHit();
+            foreach (var ground in Physics.RaycastAll(sourcePosition + Vector3.up * maxDistance, Vector3.down, 2f * maxDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+            {
+                float distance = Mathf.Abs(ground.point.y - sourcePosition.y);
+                if (distance <= maxDistance && (!hit.hit || distance < hit.distance))
+                    hit = new NavMeshHit { position = ground.point, normal = ground.normal, distance = distance, mask = areaMask, hit = true };
+            }
+            return hit.hit;
         }
     }
 

@@ -671,6 +671,9 @@ namespace Game.Tests
         [Fact]
         public void NavFollowerWalksAfterItsTarget()
         {
+            var ground = GameObject.CreatePrimitive(PrimitiveType.Cube);   // where the navmesh lies
+            ground.transform.localScale = new Vector3(100, 1, 100);
+            ground.transform.position = Vector3.down / 2;
             var player = new GameObject("Player");
             player.transform.position = new Vector3(6, 0, 8);
             var pet = new GameObject("Pet");
