@@ -304,7 +304,8 @@ namespace Host
                 var effector = Add<BaseEffector>(go);
                 effector.ObjectType = source.Item4;
                 var chips = Add<ParticleSystem>(Make(source.Item1 + "Chips", prefabs.transform)).gameObject;
-                if (source.Item4 == DamageType.Tree) { effector.treeParticle = chips; env.DisplayName = "Tree"; } else effector.stoneParticle = chips;
+                if (source.Item4 == DamageType.Tree) effector.treeParticle = chips; else effector.stoneParticle = chips;
+                env.DisplayName = source.Item1;
                 Set(env, "_effector", effector);
             }
 
@@ -353,13 +354,18 @@ namespace Host
             {
                 var go = Make(name, root.transform);
                 go.transform.position = position;
-                Add<CapsuleCollider>(go);
+                Add<CapsuleCollider>(go).center = Vector3.up;   // its height of 2 standing on the ground
                 Add<Animator>(go);
                 Add<NavMeshAgent>(go);
                 Saved<InstanceSave>(go);
                 Add<TBehaviour>(go);
                 var ai = Add<SmartAI>(go);
                 ai.SourceId = sourceId;   // its balance row
+                ai.DisplayName = name;
+                var effector = Add<BaseEffector>(go);
+                effector.ObjectType = DamageType.Animal;
+                effector.animalParticle = Add<ParticleSystem>(Make(name + "Blood", prefabs.transform)).gameObject;
+                Set(ai, "_effector", effector);
                 ai.Group = Make(name + "Group", root.transform).transform;   // what it patrols around
                 ai.Group.position = position;
                 return ai;

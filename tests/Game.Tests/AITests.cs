@@ -215,23 +215,52 @@ namespace Game.Tests
             Assert.Equal(hunger + 20f, tame.Hunger.CurrentValue);
         }
 
-        /// <summary>The island's deer on the host, weakened, used and fed from the bag through the farm panel's slot: tamed, it goes to
-        /// the player; after a restart, once the island streams in again, it is still tame and where it was, and the savage where it was.</summary>
+        /// <summary>The island's deer on the host, brought down by the player: two arrows from beyond its reach, then the spear as it
+        /// flees, each hit with its blood; used and fed from the bag through the farm panel's slot: tamed, it goes to the player, and
+        /// once hungry it is fed; after a restart, once the island streams in again, it is still tame and where it was, and the savage too.</summary>
         [Fact]
-        public void TheIslandsDeerTamedThroughTheFarmPanelIsStillTameWhereItWasAfterARestart()
+        public void TheIslandsDeerBroughtDownAndTamedThroughTheFarmPanelIsStillTameWhereItWasAfterARestart()
         {
             T Creature<T>(string name) => UnityEngine.SceneManagement.SceneManager.GetSceneByName("PalmIsland").GetRootGameObjects()[0].transform.Find(name).GetComponent<T>();
             HostContinuedGame();
             var deer = Creature<SmartAITame>("Deer");
-            DataBaseManager.Instance.AddInventoryRecords(new System.Collections.Generic.List<InventoryRecord> { new InventoryRecord { Id = 16000001, Count = 3 } });
-            deer.Health.CurrentValue = 5;
-            Engine.Frame(2);
+            DataBaseManager.Instance.AddInventoryRecords(new System.Collections.Generic.List<InventoryRecord> { new InventoryRecord { Id = 16000001, Count = 3 },
+                new InventoryRecord(13000005, 1), new InventoryRecord(13000002, 1), new InventoryRecord(11000001, 10) { Name = "Arrow" } });
+            InventoryRecord Bag(int id) => DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == id);
+            var player = GALMEZA.Game.Person.PersonInput.Instance;
+            void Aim() => player._controller._targetManager.LookAt(deer.transform.position + Vector3.up, 1);
+            void Hit(float distance, float hold)   // the player before the deer, aiming at it, holds the attack and lets go
+            {
+                player.transform.position = deer.transform.position + new Vector3(0, 1, distance);   // north of it: it flees away from the savage
+                Aim();
+                CnControls.CnInputManager.SetButton(UserControl.SCREEN_TOUCH, true, new Vector3(Screen.width / 2, Screen.height / 2, 0));
+                Engine.RunFor(hold);
+                Aim();
+                CnControls.CnInputManager.SetButton(UserControl.SCREEN_TOUCH, false);
+                Engine.RunFor(1.5f);
+            }
+            PlayerEquipManager.Instance.Equip(Bag(13000005));
+            PlayerEquipManager.Instance.TakeSupply(Bag(11000001));
+            Hit(17, 1);
+            Hit(17, 1);
+            Assert.Equal(34f, deer.Health.CurrentValue);   // 60, less 13 an arrow; it grazes on
+            PlayerEquipManager.Instance.Equip(Bag(13000002));
+            Hit(1.5f, 0.05f);
+            Hit(1.5f, 0.05f);
+            Assert.True(deer.TameEnabled);   // 4 left, under a tenth
+            Assert.Equal(0f, deer.transform.position.y, 3);   // it fled on the ground
+            Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("DeerBlood"));
+
             deer.Use();
             var farm = Object.FindObjectOfType<FarmUIController>();
             farm.transform.Find("FarmSlot").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.True(deer.IsTamed);
             Assert.Equal(2, farm.Items.Single().Count);
-            Engine.RunFor(5f);
+            Engine.RunFor(125f);   // hunger falls as time passes
+            Assert.True(deer.FeedEnabled);
+            float hunger = deer.Hunger.CurrentValue;
+            deer.Use();
+            Assert.Equal(hunger + 20f, deer.Hunger.CurrentValue);
             var places = new[] { deer.transform.position, Creature<SmartAI>("Savage").transform.position };
             Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
 
