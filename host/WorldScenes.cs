@@ -344,8 +344,8 @@ namespace Host
             var bed = Interactable(Add<SleepingPlaceInteractable>(Thing("Bed", new Vector3(2, 0, 14), new Vector3(1, 1, 2))));
             bed.layingPosition = Make("LayingPosition", bed.transform).transform;
 
-            // the lagoon off the island's corner: the sea surface a little above the ground, fish in it
-            var water = Thing("Water", new Vector3(-25, -2.2f, 0), new Vector3(40, 2.4f, 80));
+            // the lagoon off the island's corner, west of the boat: deeper than the player is tall, so he swims in it and looks under; fish in it
+            var water = Thing("Water", new Vector3(-30, -2.2f, 0), new Vector3(36, 4.7f, 80));
             water.tag = "Water";
             water.GetComponent<BoxCollider>().isTrigger = true;
             var fish = Add<DropBase>(water);

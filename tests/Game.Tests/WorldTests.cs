@@ -422,10 +422,12 @@ namespace Game.Tests
             finally { GlobalMapUIController.OnMapOpen -= onOpen; }
         }
 
-        /// <summary>The host's Weather scene under GameScene's day cycle: the sky's hour follows the day, and a rolled weather reaches the clouds and fog.</summary>
+        /// <summary>The host's Weather scene under GameScene's day cycle: the sky's hour follows the day, and a rolled weather reaches the clouds and fog;
+        /// the player walks into the island's lagoon: under its water the fog is in its underwater mode, and swimming up it is not.</summary>
         [Fact]
         public void TheHostsDayCycleDrivesTheWeatherScenesSkyCloudsAndFog()
         {
+            Cutscenes.NewGameCutscene.IsDone = true;   // the player spawns at once
             Host.GameScenes.Load();
             var weather = UnityEngine.Object.FindObjectOfType<SimpleWeather>();
             weather.PercentsPair = new[] { new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.HeavyRain, 1) };
@@ -434,6 +436,18 @@ namespace Game.Tests
             Assert.Equal(24f * DayCycleManager.Instance.DayCycle.Percents, TOD_Sky.Instance.Cycle.Hour, 3);
             Assert.All(new AbstractWeatherEffect[] { UnityEngine.Object.FindObjectOfType<SimpleClouds>(), UnityEngine.Object.FindObjectOfType<SimpleFog>() },
                 e => Assert.Equal(SimpleWeather.WeatherType.HeavyRain, e.WeatherType));
+
+            var fog = UnityEngine.Object.FindObjectOfType<SimpleFog>();
+            var player = PersonInput.Instance;
+            player.transform.position = new Vector3(-8, 1, 0);   // on the shore, facing the lagoon
+            player._controller._targetManager._targetRotation = new Vector3(0, -90, 0);
+            CnControls.CnInputManager.SetAxis("Vertical", 1);
+            Engine.RunFor(2f);
+            Assert.Equal((true, true, TOD_FogType.None), (fog.IsUnderwater, fog.UnderwaterFogReciver.activeSelf, TOD_Sky.Instance.Fog.Mode));
+            player._controller._targetManager._targetRotation.x = -60;   // looking up
+            Engine.RunFor(0.5f);
+            CnControls.CnInputManager.SetAxis("Vertical", 0);
+            Assert.Equal((false, TOD_FogType.Color, PersonInput.PersonMoveState.Swim), (fog.IsUnderwater, TOD_Sky.Instance.Fog.Mode, player._moveState));
         }
 
         /// <summary>The host's boat: boarded, RockIsland tapped on the map and sailed to; the voyage ends there with its rider aboard.</summary>
