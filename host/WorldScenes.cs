@@ -338,6 +338,7 @@ namespace Host
             var farm = Grower<FarmInteractable>("FarmPlot", new Vector3(-3, 0, 12));
             Add<InteractableStateMachine>(farm.gameObject).allInteractable = new InteractableBase[] { farm, farm.DropBase };   // plant, then harvest
             var xmas = Grower<XMassInteractable>("XmasTree", new Vector3(12, 0, 12));
+            Set(xmas.DropBase, "Offset", new Vector3(0, 1, 1));   // its gift's place beside it (the icon, where a sack lands with the bag full)
             xmas.MaterialLerp = new Material((Shader)null);
             xmas._source = Add<AudioSource>(xmas.gameObject);
 

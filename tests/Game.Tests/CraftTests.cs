@@ -378,8 +378,8 @@ namespace Game.Tests
             Assert.False(farm.IsGrowing);
         }
 
-        /// <summary>The island's Christmas tree on the host, used with the HUD's Use button: 24 hours on the clock later the same button
-        /// takes its gift into the bag.</summary>
+        /// <summary>The island's Christmas tree on the host, used with the HUD's Use button: 24 hours on the clock later, with the bag full,
+        /// the same button before its gift beside it puts the gift in a sack there, and once the bag has room takes the sack into it.</summary>
         [Fact]
         public void ChristmasTreeGivesItsLootAfter24Hours()
         {
@@ -395,9 +395,18 @@ namespace Game.Tests
             Engine.Frame(2);
             Assert.False(tree.DropBase.IsPickupAble);
             TimeManager.setTime -= 4200;
+            DataBaseManager.Instance.AddInventoryRecords(Enumerable.Range(1, 60).Select(i => new InventoryRecord(19000100 + i, 1)).ToList());   // the bag full
             Engine.Frame(2);
             use.onClick.Invoke();
             Engine.RunFor(2);
+            var sack = Object.FindObjectsOfType<DropBase>().Single(d => d.name.StartsWith("Sack"));
+            Assert.Equal(tree.DropBase.IconPosition, sack.transform.position);
+            DataBaseManager.Instance.RemoveInventoryRecord(DataBaseManager.GameDataBase.GetRecord<InventoryRecord>(r => r.Id == 19000101));
+            GALMEZA.Game.Person.PersonInput.Instance._controller._targetManager.LookAt(sack.transform.position, 1);   // the player looks at it
+            Engine.Frame(2);
+            use.onClick.Invoke();
+            Engine.RunFor(2);
+            Assert.False(sack.gameObject.activeSelf);
             Assert.Equal(1, CountOf(17000001));
             Assert.False(tree.IsGrowing);
         }
