@@ -25,7 +25,8 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Debug.Log("[Host] data folder: " + Application.persistentDataPath);
             TimeManager.TimeServerUrl = Environment.GetEnvironmentVariable("GAME_TIME_SERVER_URL") ?? "http://127.0.0.1:8085/";   // stubs/TimeServer
-            BalanceLoader.ServerUrl = TimeManager.TimeServerUrl.TrimEnd('/');   // on loopback; it serves no balance, so the loader goes on offline
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_INTERNET_CHECK_URL")))
+                Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", TimeManager.TimeServerUrl);   // on loopback, as the clock
 
             if (scene == GameScenes.Quiz) GameScenes.LoadQuiz();
             else GameScenes.Load();

@@ -493,7 +493,7 @@ namespace Game.Tests
                 Run(3, "Missing.txt");
                 Assert.Equal(2, PlayerPrefs.GetInt(BalanceLoader.DOWNLOADED_CONFIG_VERSION_KEY));
             }
-            finally { BalanceLoader.OnBalanceLoaded -= done; BalanceLoader.ServerUrl = BalanceLoader.SERVER_PATH; }
+            finally { BalanceLoader.OnBalanceLoaded -= done; BalanceLoader.ServerUrl = TimeManager.TimeServerUrl.TrimEnd('/'); }
         }
 
         [Fact]
