@@ -304,7 +304,8 @@ namespace Host
                 var effector = Add<BaseEffector>(go);
                 effector.ObjectType = source.Item4;
                 var chips = Add<ParticleSystem>(Make(source.Item1 + "Chips", prefabs.transform)).gameObject;
-                if (source.Item4 == DamageType.Tree) { effector.treeParticle = chips; env.DisplayName = "Tree"; } else effector.stoneParticle = chips;
+                if (source.Item4 == DamageType.Tree) effector.treeParticle = chips; else effector.stoneParticle = chips;
+                env.DisplayName = source.Item1;
                 Set(env, "_effector", effector);
             }
 
@@ -337,14 +338,15 @@ namespace Host
             var farm = Grower<FarmInteractable>("FarmPlot", new Vector3(-3, 0, 12));
             Add<InteractableStateMachine>(farm.gameObject).allInteractable = new InteractableBase[] { farm, farm.DropBase };   // plant, then harvest
             var xmas = Grower<XMassInteractable>("XmasTree", new Vector3(12, 0, 12));
+            Set(xmas.DropBase, "Offset", new Vector3(0, 1, 1));   // its gift's place beside it (the icon, where a sack lands with the bag full)
             xmas.MaterialLerp = new Material((Shader)null);
             xmas._source = Add<AudioSource>(xmas.gameObject);
 
             var bed = Interactable(Add<SleepingPlaceInteractable>(Thing("Bed", new Vector3(2, 0, 14), new Vector3(1, 1, 2))));
             bed.layingPosition = Make("LayingPosition", bed.transform).transform;
 
-            // the lagoon off the island's corner: the sea surface a little above the ground, fish in it
-            var water = Thing("Water", new Vector3(-25, -2.2f, 0), new Vector3(40, 2.4f, 80));
+            // the lagoon off the island's corner, west of the boat: deeper than the player is tall, so he swims in it and looks under; fish in it
+            var water = Thing("Water", new Vector3(-30, -2.2f, 0), new Vector3(36, 4.7f, 80));
             water.tag = "Water";
             water.GetComponent<BoxCollider>().isTrigger = true;
             var fish = Add<DropBase>(water);
@@ -353,13 +355,18 @@ namespace Host
             {
                 var go = Make(name, root.transform);
                 go.transform.position = position;
-                Add<CapsuleCollider>(go);
+                Add<CapsuleCollider>(go).center = Vector3.up;   // its height of 2 standing on the ground
                 Add<Animator>(go);
                 Add<NavMeshAgent>(go);
                 Saved<InstanceSave>(go);
                 Add<TBehaviour>(go);
                 var ai = Add<SmartAI>(go);
                 ai.SourceId = sourceId;   // its balance row
+                ai.DisplayName = name;
+                var effector = Add<BaseEffector>(go);
+                effector.ObjectType = DamageType.Animal;
+                effector.animalParticle = Add<ParticleSystem>(Make(name + "Blood", prefabs.transform)).gameObject;
+                Set(ai, "_effector", effector);
                 ai.Group = Make(name + "Group", root.transform).transform;   // what it patrols around
                 ai.Group.position = position;
                 return ai;
