@@ -147,10 +147,11 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        /// <summary>Runs frames until the condition holds (downloads finish on background tasks).</summary>
+        /// <summary>Runs frames until the condition holds, for up to ten seconds (downloads finish on background tasks, which a
+        /// busy thread pool may start late).</summary>
         static void FramesUntil(Func<bool> done)
         {
-            for (int i = 0; i < 600 && !done(); i++)
+            for (var wait = System.Diagnostics.Stopwatch.StartNew(); wait.ElapsedMilliseconds < 10000 && !done();)
             {
                 Engine.Frame();
                 Thread.Sleep(1);
@@ -193,7 +194,9 @@ namespace Game.Tests
             var dialog = go.AddComponent<ErrorDialog>();
             Set(dialog, "_titleText", new GameObject("Title").AddComponent<Text>());
             Set(dialog, "_messageText", new GameObject("Message").AddComponent<Text>());
-            Set(dialog, "panel", new GameObject("DialogPanel"));
+            var panel = Child("DialogPanel", go.transform);
+            panel.SetActive(false);   // shown with the question
+            Set(dialog, "panel", panel);
             var ok = new GameObject("Ok").AddComponent<Button>();
             Set(dialog, "ActionButton", ok.gameObject);
             Set(dialog, "CloseButton", new GameObject("Cancel").AddComponent<Button>().gameObject);
@@ -239,7 +242,7 @@ namespace Game.Tests
             Assert.True(player._controller.Cc.enabled);
 
             player.transform.position = new Vector3(1450, 0, 100);   // 450 south of RockIsland's centre: root (13,0,5), 300 x 100, in a bundle
-            FramesUntil(() => ErrorDialog.Instance.GetComponentsInChildren<Transform>(true).Any(t => t.name == "DialogPanel" && t.gameObject.activeSelf));
+            FramesUntil(() => ErrorDialog.Instance.GetComponentsInChildren<Transform>(true).Any(t => t.name == "DialogPanel" && t.gameObject.activeSelf) && !Loaded("PalmIsland"));
             Assert.False(Loaded("PalmIsland"));   // left behind
             Assert.False(Loaded("RockIsland"));   // not before he agrees to the download
             ok.onClick.Invoke();
