@@ -37,8 +37,9 @@ namespace Game.Tests
 
         /// <summary>What the player reaches in a continued game: the island near the spawn with its world objects where Use finds them;
         /// the HUD's bag and the canvas's tabs and craft buttons craft an axe; a slot chosen in the inventory grid opens the context menu,
-        /// whose button equips the axe or opens a pack, spun and taken with the pack panel's buttons; a tap swings it to its peak on a
-        /// tree; the game-over panel's button respawns; the HUD opens the quests; boarding the boat opens the map.</summary>
+        /// whose button equips the axe or opens a pack, spun and taken with the pack panel's buttons; the crosshair takes its attack colour
+        /// on a tree, where a tap swings it to its peak, and its rest colour on the sky; the game-over panel's button respawns; the HUD opens
+        /// the quests; boarding the boat opens the map.</summary>
         [Fact]
         public void TheScenesHoldWhatThePlayerReaches()
         {
@@ -83,14 +84,22 @@ namespace Game.Tests
             Press("PlayerCanvas/Close");
 
             GameUIManager.Instance.SetActiveController(ControllerNames.Gameplay);
+            var crossHair = CrossHairUIController.Instance.transform.Find("Root/Image").GetComponent<Image>();
+            var rest = crossHair.color;
+            Assert.Equal(1f, rest.a);
             var wood = island.GetRootGameObjects()[0].transform.Find("Tree").GetComponent<EnvironmentObject>();
             PersonInput.Instance.transform.position = wood.transform.position + new Vector3(0, 1, -1.5f);   // before it, facing it
             Engine.Frame(2);
+            Assert.Equal(1f, crossHair.color.a);   // the attack colour on the aimed tree
+            Assert.NotEqual(rest, crossHair.color);
             CnInputManager.SetButton(UserControl.SCREEN_TOUCH, true);
             Engine.Frame();
             CnInputManager.SetButton(UserControl.SCREEN_TOUCH, false);
             Engine.Frame(30);
             Assert.True(wood.Health.Percents < 1);   // the swing's peak (AttackWeapon.OnPeak) hit it
+            PersonInput.Instance._controller._targetManager.LookAt(wood.transform.position + Vector3.up * 100, 1);   // the sky
+            Engine.Frame(2);
+            Assert.Equal(rest, crossHair.color);
 
             PlayerStats.Instance.Health.CurrentValue = 0;
             var gameOver = GameUIManager.Instance.GetController<GameOverUIConroller>();
