@@ -1,4 +1,4 @@
-// Engine stand-in: a NavMeshAgent that steps straight toward its destination at its speed each frame; no navmesh is computed (it lies on the ground's colliders).
+// Engine stand-in: a NavMeshAgent that steps straight toward its destination, put on the navmesh, at its speed each frame; no navmesh is computed (it lies on the tops of the colliders that don't move).
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -23,6 +23,7 @@ namespace UnityEngine.AI
             hit = new NavMeshHit();
             foreach (var ground in Physics.RaycastAll(sourcePosition + Vector3.up * maxDistance, Vector3.down, 2f * maxDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
             {
+                if (ground.collider is CharacterController || ground.collider.GetComponent<NavMeshAgent>()) continue;   // bodies that move are not baked in
                 float distance = Mathf.Abs(ground.point.y - sourcePosition.y);
                 if (distance <= maxDistance && (!hit.hit || distance < hit.distance))
                     hit = new NavMeshHit { position = ground.point, normal = ground.normal, distance = distance, mask = areaMask, hit = true };
@@ -48,7 +49,7 @@ namespace UnityEngine.AI
         public bool SetDestination(Vector3 target)
         {
             if (!isOnNavMesh) { Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh."); return false; }
-            destination = target;
+            destination = NavMesh.SamplePosition(target, out NavMeshHit onMesh, 2f, NavMesh.AllAreas) ? onMesh.position : target;   // the navmesh's point within an agent's height
             hasPath = true;
             return true;
         }

@@ -215,9 +215,9 @@ namespace Game.Tests
             Assert.Equal(hunger + 20f, tame.Hunger.CurrentValue);
         }
 
-        /// <summary>The island's deer on the host, brought down by the player: two arrows from beyond its reach, then the spear as it
-        /// flees, each hit with its blood; used and fed from the bag through the farm panel's slot: tamed, it goes to the player, and
-        /// once hungry it is fed; after a restart, once the island streams in again, it is still tame and where it was, and the savage too.</summary>
+        /// <summary>The island's deer on the host, brought down by the player: two arrows from beyond its reach (the crosshair shows the
+        /// bow's sprite), then the spear as it flees, each hit with its blood; used and fed from the bag through the farm panel's slot:
+        /// tamed, it goes to the player, and once hungry it is fed, then follows him on the ground; after a restart, once the island streams in again, it is still tame and where it was, and the savage too.</summary>
         [Fact]
         public void TheIslandsDeerBroughtDownAndTamedThroughTheFarmPanelIsStillTameWhereItWasAfterARestart()
         {
@@ -239,7 +239,13 @@ namespace Game.Tests
                 CnControls.CnInputManager.SetButton(UserControl.SCREEN_TOUCH, false);
                 Engine.RunFor(1.5f);
             }
+            var crossHair = CrossHairUIController.Instance;
+            var sprite = crossHair.transform.Find("Root/Image").GetComponent<UnityEngine.UI.Image>();
+            Assert.NotNull(sprite.sprite);
+            Assert.Same(crossHair.DefaultCrossHair, sprite.sprite);
             PlayerEquipManager.Instance.Equip(Bag(13000005));
+            Assert.Same(crossHair.arrayAttackTypes.Single(x => x.AttackType == GameItems.AttackType.Bow).sprite, sprite.sprite);   // the bow's
+            Assert.NotSame(crossHair.DefaultCrossHair, sprite.sprite);
             PlayerEquipManager.Instance.TakeSupply(Bag(11000001));
             Hit(17, 1);
             Hit(17, 1);
@@ -261,6 +267,13 @@ namespace Game.Tests
             float hunger = deer.Hunger.CurrentValue;
             deer.Use();
             Assert.Equal(hunger + 20f, deer.Hunger.CurrentValue);
+            deer.transform.position = new Vector3(30, 0, 30);   // on open ground, 20 m from him: the tame deer follows him on the ground
+            player.transform.position = new Vector3(50, 1, 30);
+            float away = Vector3.Distance(deer.transform.position, player.transform.position);
+            var states = deer.GetComponent<SmartAIBehaviourBase>();
+            for (int i = 0; i < 40; i++, Engine.RunFor(0.2f))   // once its idle wait is over
+                if (states.CheckState(States.Evade)) Assert.Equal(0f, deer.transform.position.y, 3);
+            Assert.True(Vector3.Distance(deer.transform.position, player.transform.position) < away - 5f);
             var places = new[] { deer.transform.position, Creature<SmartAI>("Savage").transform.position };
             Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
 
