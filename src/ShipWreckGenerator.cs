@@ -258,11 +258,11 @@ public class ShipWreckGenerator : MonoBehaviour {
 
     public void Save()
     {
-        // Only active objects are saved. Each name is cut at the first '(', so "Crate(Clone)" is
+        // Only existing active objects are saved. Each name is cut at the first '(', so "Crate(Clone)" is
         // saved as "Crate" and matches the prefab name that Load looks up.
         var arr = new SerialArray
         (
-            spawned.Where(x => x.activeSelf).Select(x =>
+            spawned.Where(x => x && x.activeSelf).Select(x =>
                 new SerialObject(x, x.name.Split(new char[] { '(' })[0])).ToArray()
         );
 
