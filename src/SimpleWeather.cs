@@ -137,7 +137,10 @@ public class SimpleWeather : AbstractWeatherComponent
             var type = RandomizeWeather();
             foreach (var effect in WeaterEffects)
             {
-                effect.WeatherType = type;
+                if (effect)
+                {
+                    effect.WeatherType = type;
+                }
             }
 
             // The modulo keeps the overshoot past the interval, so the next reroll is not delayed
@@ -151,7 +154,10 @@ public class SimpleWeather : AbstractWeatherComponent
     {
         foreach (var effect in WeaterEffects)
         {
-            effect.UpdateShaderProperties();
+            if (effect)
+            {
+                effect.UpdateShaderProperties();
+            }
         }
     }
 
