@@ -36,7 +36,7 @@ namespace Game.Tests
             clouds.Parameters = new SimpleClouds.CloudParameters();
             Set(clouds, "m_CloudsGradient", new UnityEngine.Gradient());
             var weather = sky.AddComponent<SimpleWeather>();
-            weather.WeaterEffects = new AbstractWeatherEffect[] { rain, clouds };
+            weather.WeaterEffects = new AbstractWeatherEffect[] { rain, null, clouds };   // a slot left empty
             weather.PercentsPair = new[] { new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.Clear, 0), new SimpleWeather.WeatherPercents(SimpleWeather.WeatherType.HeavyRain, 1) };
             weather.RandomizeSeconds = 1; weather.CurrentSeconds = 0;
             Day(weather);
@@ -575,6 +575,11 @@ namespace Game.Tests
             Engine.Reset();
             SaveController.GlobalSaveId = 99;
             Assert.Equal(layout, Game());
+
+            var gen = UnityEngine.Object.FindObjectsOfType<ShipWreckGenerator>().Single(g => g.IsActive);
+            UnityEngine.Object.DestroyImmediate(gen.spawned[0]);   // a wreck destroyed elsewhere
+            UnityEngine.Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
+            Assert.Equal(2, JsonUtility.FromJson<SerialArray>(SaveController.GetKey<string>(gen.saveModule.HandlerId + ShipWreckGenerator.WRECK_KEY, SaveController.GlobalSaveId)).SerialObjects.Length);
         }
 
         [Fact]
