@@ -403,6 +403,8 @@ namespace HelperSystem
                 new ActionBasic(RaiseOnCompleteAction, HelperMessageType.EquipFishingRod),
                 new ActionBasic(RaiseOnCompleteAction, HelperMessageType.EquipBucket),
                 new ActionBasic(RaiseOnCompleteAction, HelperMessageType.EquipMeleeWeapon),
+                new ActionBasic(RaiseOnCompleteAction, HelperMessageType.FishingTap),
+                new ActionBasic(RaiseOnCompleteAction, HelperMessageType.FishingSwipe),
                 new ActionBasic(RaiseOnCompleteAction, HelperMessageType.CraftItemSelected),  
                 new ActionPlayerHasItemToEquip(RaiseOnCompleteAction, HelperMessageType.HasItemToEquip),   
             };

@@ -98,6 +98,12 @@ namespace Game.Tests
             Engine.Frame();
             Assert.True(Helper.IsTutorialComplete());
             Assert.NotEqual(Text(HelperMessageType.TutorialPhase4), Hint());
+
+            UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<NewGameCutscene>().gameObject);   // phase 1 where no cutscene is
+            bool done = false;
+            new HelperSystem.Actions.ActionTutorialPhase1(_ => done = true).Execute();
+            Input(0, 1f);
+            RunUntil(() => done);
         }
 
         /// <summary>The tutorial played and its last hint closed with a tap on Use, as the player does.</summary>
@@ -142,6 +148,8 @@ namespace Game.Tests
                 (HelperMessageType.EquipMeleeWeapon, () => player.GetComponent<PlayerEquipManager>().Equip(new InventoryRecord(13000001, 1))),
                 (HelperMessageType.EquipBow, () => player.GetComponent<PlayerEquipManager>().Equip(new InventoryRecord(13000005, 1))),
                 (HelperMessageType.EquipFishingRod, () => player.GetComponent<PlayerEquipManager>().Equip(new InventoryRecord(13000004, 1))),
+                (HelperMessageType.FishingTap, () => Game.Fishing.FishingSystem.Instance.StartFishing()),
+                (HelperMessageType.FishingSwipe, () => Game.Fishing.FishingSystem.Instance.PullBtn()),
                 (HelperMessageType.EquipBucket, () => player.GetComponent<PlayerEquipManager>().Equip(new InventoryRecord(13000003, 1))),
                 (HelperMessageType.PlayerUnderwater, () => water.transform.position = player.transform.position),
                 (HelperMessageType.DetectResource, () => Bed(InteractionTrigger.Instance.transform.position)),

@@ -75,7 +75,7 @@ namespace HelperSystem.Actions
 
 	    private float GetDeltaDistance()
 	    {
-	        return (_cutscene.GetPlayerPosition() - _initialPos).sqrMagnitude;
+	        return _cutscene != null ? (_cutscene.GetPlayerPosition() - _initialPos).sqrMagnitude : 0f;
 	    }
 
         private void CompleteAction()
