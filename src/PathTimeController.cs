@@ -36,7 +36,8 @@ public class PathTimeController : MonoBehaviour {
 				_agent.speed = GALMEZA.Game.GlobalMap.PathManager.Instance.Data.Passive ? distanceDivider.MinValue : distanceDivider.MaxValue;
 			}
 
-			_UiController.UpdateTimer(TimeManager.CurrentDateTime.AddSeconds(SecondsToTarget) - TimeManager.CurrentDateTime);
+			if (!float.IsInfinity(SecondsToTarget))
+				_UiController.UpdateTimer(TimeManager.CurrentDateTime.AddSeconds(SecondsToTarget) - TimeManager.CurrentDateTime);
 			BoatManager.Instance.BoatController._durability.CurrentValue -= BoatManager.Instance.BoatController._agent.desiredVelocity.magnitude * Time.deltaTime;
 
 			if (BoatManager.Instance.BoatController._agent.remainingDistance < BoatManager.Instance.BoatController._agent.stoppingDistance) {
