@@ -249,6 +249,13 @@ namespace Game.Tests
             FramesUntil(() => Loaded("RockIsland"));
             Assert.True(Loaded("RockIsland"));
             Assert.True(File.Exists(Path.Combine(DataPath, "AssetBundles", "rockisland")));   // cached for the next time
+
+            Environment.SetEnvironmentVariable("GAME_INTERNET_CHECK_URL", "http://127.0.0.1:9/");   // offline, the island comes back from the cache
+            player.transform.position = new Vector3(100, 0, 100);
+            FramesUntil(() => !Loaded("RockIsland"));
+            player.transform.position = new Vector3(1450, 0, 100);
+            FramesUntil(() => Loaded("RockIsland"));
+            Assert.True(Loaded("RockIsland"));
         }
 
         [Fact]
