@@ -40,7 +40,9 @@ public class SimpleWeather : AbstractWeatherComponent
     public void SetFadeTime()
     {
         foreach (var effect in WeaterEffects) {
-            effect.FadeTime = FadeTime;
+            if (effect) {
+                effect.FadeTime = FadeTime;
+            }
         }
     }
 
