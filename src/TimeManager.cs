@@ -102,12 +102,14 @@ public class TimeManager : MonoBehaviour
     public IEnumerator GetTime()
     {
         var myHttpWebRequest = (HttpWebRequest)WebRequest.Create(TimeServerUrl);
-        yield return myHttpWebRequest;
+        var responseTask = myHttpWebRequest.GetResponseAsync();
+        while (!responseTask.IsCompleted)
+            yield return null;
 
         WebResponse response = null;
         try
         {
-            response = myHttpWebRequest.GetResponse();
+            response = responseTask.Result;
         }
         catch (Exception)
         {
@@ -118,6 +120,7 @@ public class TimeManager : MonoBehaviour
         }
 
         var todaysDates = response.Headers["date"];
+        response.Close();
         // The header uses the fixed English GMT form, so it is parsed with the invariant culture.
         // AssumeUniversal without AdjustToUniversal turns the result into local time.
         _currentDateTime = DateTime.ParseExact(todaysDates, "ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.AssumeUniversal);

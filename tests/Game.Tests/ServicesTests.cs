@@ -257,6 +257,7 @@ namespace Game.Tests
             public readonly ConcurrentDictionary<string, string> Files = new ConcurrentDictionary<string, string>();
             public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
             public readonly DateTime Date = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            public int Delay;   // ms before each answer
 
             public Server()
             {
@@ -273,6 +274,7 @@ namespace Game.Tests
             {
                 var path = c.Request.Url.AbsolutePath.TrimStart('/');
                 Requests.Enqueue(path);
+                Thread.Sleep(Delay);
                 c.Response.Headers["Date"] = Date.ToString("r");
                 if (Files.TryGetValue(path, out var body)) c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
                 else c.Response.StatusCode = 404;
@@ -292,7 +294,8 @@ namespace Game.Tests
             server.Files[""] = "home page";
             TimeManager.TimeServerUrl = server.Url;
             new GameObject("Time").AddComponent<TimeManager>();
-            Engine.Frame(3);
+            for (var wait = Stopwatch.StartNew(); !TimeManager.IsInited && wait.ElapsedMilliseconds < 5000;) Engine.Frame();
+            Engine.Frame();
             return server;
         }
 
@@ -329,6 +332,20 @@ namespace Game.Tests
             Assert.Equal(date, TimeManager.GetFirstLaunchTime());
             Engine.RunFor(60);
             Assert.InRange((TimeManager.CurrentDateTime - date).TotalSeconds, 60, 61);
+
+            // A resume asks again, and a slow answer holds no frame up.
+            var asked = false;
+            Action onTime = () => asked = true;
+            TimeManager.OnTimeInited += onTime;
+            server.Delay = 1000;
+            Engine.Pause(true);
+            Engine.Pause(false);
+            var frames = Stopwatch.StartNew();
+            Engine.Frame(2);
+            Assert.InRange(frames.ElapsedMilliseconds, 0, 500);
+            while (!asked && frames.ElapsedMilliseconds < 5000) Engine.Frame();
+            TimeManager.OnTimeInited -= onTime;
+            Assert.True(asked);
 
             // The next launch, offline: the clock goes on from the saved time; the first launch stays.
             Restart();
