@@ -119,6 +119,12 @@ public class CloudServicesManager : AutoSingletonMonoBehaviour<CloudServicesMana
         else
         {
             SA_StatusBar.text = "Games Save Failed";
+            // A failed result names no snapshot: every waiting load gets the failure.
+            var waiting = waitForLoad.Values.ToList();
+            waitForLoad.Clear();
+            foreach (var callback in waiting)
+                if (callback != null)
+                    callback.Invoke(result);
         }
     }
 
@@ -145,7 +151,11 @@ public class CloudServicesManager : AutoSingletonMonoBehaviour<CloudServicesMana
         Debug.Log("LoadAvailableSavedGames... ");
 
         if (callback != null)
-            GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded += callback;
+        {
+            Action<GooglePlayResult> once = null;
+            once = res => { GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded -= once; callback(res); };
+            GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded += once;
+        }
 
         GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded += AvailableKeysLoaded;
         GooglePlaySavedGamesManager.Instance.LoadAvailableSavedGames();
