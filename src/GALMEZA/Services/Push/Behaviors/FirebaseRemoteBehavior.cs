@@ -96,6 +96,8 @@ namespace GALMEZA.Services.Push.Behaviors
                 body = e.Message.Notification.Body;
             }
             var remotePush = new RemoteData(e.Message.MessageId, title, body, dictData);
+            if (_recievedCallback != null)
+                _recievedCallback(new List<RemoteData> { remotePush });
         }
 
 
