@@ -42,7 +42,13 @@ public class FirebaseRemoteConfig : GALMEZA.Patterns.Singleton<FirebaseRemoteCon
             return;
 
         _fetch = Firebase.RemoteConfig.FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-        _fetch.ContinueWith(FetchComplete);
+    }
+
+    // The finished fetch is handled on the main thread, where Unity's APIs may be called.
+    private void Update()
+    {
+        if (_fetch != null && _fetch.IsCompleted)
+            FetchComplete(_fetch);
     }
 
     public static String GetString(String key) {
