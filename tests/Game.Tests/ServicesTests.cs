@@ -65,6 +65,12 @@ namespace Game.Tests
 
                 Engine.RunFor(6f);   // the next poll finds nothing left
                 Assert.Single(batches);
+
+                // A Firebase message reaches the callback as a batch of one.
+                var firebase = new FirebaseRemoteBehavior(onPush);
+                firebase.OnMessageRecieved(null, new Firebase.Messaging.MessageReceivedEventArgs(new Firebase.Messaging.FirebaseMessage { Notification = new Firebase.Messaging.FirebaseNotification { Title = "Sale" } }));
+                firebase.Dispose();
+                Assert.Equal("Sale", Assert.Single(batches[1]).Title);
             }
             finally { PushController.OnRemoteMessageRecievedEvent -= onPush; }
         }
@@ -154,9 +160,9 @@ namespace Game.Tests
 
             var config = new GameObject("RemoteConfig").AddComponent<FirebaseRemoteConfig>();
             Engine.Frame();
-            // The fetch ends (on a worker thread) in failure, which applies the cached values again.
+            // The fetch ends in failure, which applies the cached values again.
             var wait = Stopwatch.StartNew();
-            while (_log.Count(l => l.StartsWith("[Remote Config] Keys")) < 2 && wait.ElapsedMilliseconds < 5000) Thread.Sleep(10);
+            while (_log.Count(l => l.StartsWith("[Remote Config] Keys")) < 2 && wait.ElapsedMilliseconds < 5000) Engine.Frame();
 
             Assert.Contains("[Remote Config] Fetch failed for unknown reason", _log);
             Assert.Equal("http://127.0.0.1:8090", FirebaseRemoteConfig.GetString("production_ip"));
@@ -462,12 +468,19 @@ namespace Game.Tests
             {
                 var cloud = Add<CloudServicesManager>("Cloud");
                 Add<SaveController>("Save");
+                GP_SpanshotLoadResult failed = null;
+                cloud.LoadData("SaveSlot99", r => failed = r);   // nothing saved yet: the caller hears so, and the next load waits anew
+                Assert.False(failed.isSuccess);
                 SaveController.WriteKey("DayCycle", 0.25f, 99);
                 SaveController.Instance.SaveAll(99);
                 byte[] slot = null;
                 cloud.LoadData("SaveSlot99", r => slot = r.Snapshot.bytes);
                 Assert.Equal(File.ReadAllBytes(SaveController.LoadPath + "SaveSlot99"), slot);
                 Add<AdminPanelUIContoller>("Admin").CloudLoadData();   // a load with no callback
+                var listed = 0;
+                cloud.LoadAvalibleData(r => listed++);
+                cloud.LoadAvalibleData(r => listed++);
+                Assert.Equal(2, listed);   // each caller hears its own listing once
 
                 var name = Add<PlayerNameManager>("Name");
                 name.InputField = name.gameObject.AddComponent<InputField>();
@@ -524,9 +537,13 @@ namespace Game.Tests
             Firebase.RemoteConfig.FirebaseRemoteConfig.ServerUrl = server.Url + "config";
             try
             {
+                var loadedOn = 0;
+                Application.LogCallback onLoaded = (c, t, type) => { if (c == "[Remote Config] Remote data loaded and ready.") loadedOn = Environment.CurrentManagedThreadId; };
+                Application.logMessageReceived += onLoaded;
                 var config = Add<FirebaseRemoteConfig>("RemoteConfig");
-                Engine.Frame();
-                for (var wait = Stopwatch.StartNew(); !_log.Contains("[Remote Config] Remote data loaded and ready.") && wait.ElapsedMilliseconds < 5000;) Thread.Sleep(10);
+                for (var wait = Stopwatch.StartNew(); loadedOn == 0 && wait.ElapsedMilliseconds < 5000;) Engine.Frame();
+                Application.logMessageReceived -= onLoaded;
+                Assert.Equal(Environment.CurrentManagedThreadId, loadedOn);   // on the main thread, where the engine may be called
                 Assert.Equal("gold_pack", FirebaseRemoteConfig.GetString("sale_sku"));
                 Assert.Contains(config.SettedPairs, p => p.key == "sale_sku" && p.value == "gold_pack");
                 var cached = GALMEZA.Patterns.Base.XmlSerial.ReadXml<PairArray>(DataPath + FirebaseRemoteConfig.SAVE_PATH);
