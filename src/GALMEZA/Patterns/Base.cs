@@ -342,9 +342,9 @@ namespace GALMEZA.Patterns
 
 			// store as a Vector3
 			Vector3 result = new Vector3 (
-				float.Parse (sArray [0]),
-				float.Parse (sArray [1]),
-				float.Parse (sArray [2]));
+				float.Parse (sArray [0], System.Globalization.CultureInfo.InvariantCulture),
+				float.Parse (sArray [1], System.Globalization.CultureInfo.InvariantCulture),
+				float.Parse (sArray [2], System.Globalization.CultureInfo.InvariantCulture));
 
 			return result;
 		}
