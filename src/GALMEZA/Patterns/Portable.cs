@@ -49,8 +49,8 @@ namespace GALMEZA.Patterns
 
         protected virtual void OnDestroy()
         {
-            _instance = null;
-            Portable<T>.applicationIsQuitting = true;
+            if (_instance == this)
+                _instance = null;
         }
 
         protected virtual void OnApplicationQuit()
