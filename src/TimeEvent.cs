@@ -125,7 +125,7 @@ public class TimeEvent
 	{
 		if (TimeManager.IsInited)
 		{
-			return (StartTime - TimeManager.CurrentDateTime).Seconds;
+			return (float)(TimeManager.CurrentDateTime - StartTime).TotalSeconds;
 		}
 
 		return -1;
