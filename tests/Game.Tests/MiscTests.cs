@@ -91,7 +91,13 @@ namespace Game.Tests
             var panel = GALMEZA.Patterns.Singleton<QuestionPanel>.Instance;
             Assert.Equal("QuestionPanel", panel.name);
             Assert.Same(panel, QuestionPanel.Instance);
+
+            Object.Destroy(Kept.Instance.gameObject);   // as a scene change does: the next use makes another
+            Engine.Frame();
+            Assert.True(Kept.Instance);
         }
+
+        class Kept : GALMEZA.Patterns.Portable<Kept> { }
 
         public class Box { public string Name; public int Size; }
 
@@ -110,6 +116,10 @@ namespace Game.Tests
             Assert.Equal(new Vector3(1, 2.5f, -3), GALMEZA.Patterns.Base.ToVector("(1, 2.5, -3)"));
             Assert.Equal(new Vector3(4, 5, 6), GALMEZA.Patterns.Base.ToVector("4,5,6"));
             Assert.Equal(Vector3.one, GALMEZA.Patterns.Base.ToVector("", Vector3.one));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a device whose decimal mark is a comma
+            try { Assert.Equal(new Vector3(1, 2.5f, -3), GALMEZA.Patterns.Base.ToVector("(1, 2.5, -3)")); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             Assert.Equal(new Vector3(1.5f, 0, -1), GALMEZA.Patterns.Base.Round(new Vector3(1.3f, 0.2f, -1.1f), 0.5f));
         }
 

@@ -575,6 +575,8 @@ namespace Game.Tests
             Engine.Reset();
             SaveController.GlobalSaveId = 99;
             Assert.Equal(layout, Game());
+            Engine.RunFor(90);
+            Assert.InRange(UnityEngine.Object.FindObjectOfType<FirstWreckEvent>().TimeEvent.SecondsFromStart(), 90, 120);   // all the seconds since it began
         }
 
         [Fact]
