@@ -198,7 +198,7 @@ public static class BalanceManager
 
     public static Resource GetItemRes(int sourceId)
     {
-        var source = SourceBalance.FirstOrDefault(x => x.Id == sourceId);
+        var source = SourceBalance?.FirstOrDefault(x => x.Id == sourceId);
 
         if (source == null)
         {

@@ -74,7 +74,7 @@ namespace GALMEZA.Reusable
 
         public void SetCurrentToMax()
         {
-            _currentValue = MaxValue;
+            CurrentValue = MaxValue;
         }
     }
 }

@@ -60,7 +60,7 @@ namespace GALMEZA.Services.Push.Additional
                 // entry.
                 if (message == null || message.recievedData == null)
                 {
-                    return;
+                    break;
                 }
                 foreach (var handler in _handlers)
                 {
