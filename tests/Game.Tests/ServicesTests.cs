@@ -65,6 +65,12 @@ namespace Game.Tests
 
                 Engine.RunFor(6f);   // the next poll finds nothing left
                 Assert.Single(batches);
+
+                // A Firebase message reaches the callback as a batch of one.
+                var firebase = new FirebaseRemoteBehavior(onPush);
+                firebase.OnMessageRecieved(null, new Firebase.Messaging.MessageReceivedEventArgs(new Firebase.Messaging.FirebaseMessage { Notification = new Firebase.Messaging.FirebaseNotification { Title = "Sale" } }));
+                firebase.Dispose();
+                Assert.Equal("Sale", Assert.Single(batches[1]).Title);
             }
             finally { PushController.OnRemoteMessageRecievedEvent -= onPush; }
         }
@@ -154,9 +160,9 @@ namespace Game.Tests
 
             var config = new GameObject("RemoteConfig").AddComponent<FirebaseRemoteConfig>();
             Engine.Frame();
-            // The fetch ends (on a worker thread) in failure, which applies the cached values again.
+            // The fetch ends in failure, which applies the cached values again.
             var wait = Stopwatch.StartNew();
-            while (_log.Count(l => l.StartsWith("[Remote Config] Keys")) < 2 && wait.ElapsedMilliseconds < 5000) Thread.Sleep(10);
+            while (_log.Count(l => l.StartsWith("[Remote Config] Keys")) < 2 && wait.ElapsedMilliseconds < 5000) Engine.Frame();
 
             Assert.Contains("[Remote Config] Fetch failed for unknown reason", _log);
             Assert.Equal("http://127.0.0.1:8090", FirebaseRemoteConfig.GetString("production_ip"));
@@ -257,6 +263,7 @@ namespace Game.Tests
             public readonly ConcurrentDictionary<string, string> Files = new ConcurrentDictionary<string, string>();
             public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
             public readonly DateTime Date = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            public int Delay;   // ms before each answer
 
             public Server()
             {
@@ -273,6 +280,7 @@ namespace Game.Tests
             {
                 var path = c.Request.Url.AbsolutePath.TrimStart('/');
                 Requests.Enqueue(path);
+                Thread.Sleep(Delay);
                 c.Response.Headers["Date"] = Date.ToString("r");
                 if (Files.TryGetValue(path, out var body)) c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(body));
                 else c.Response.StatusCode = 404;
@@ -292,7 +300,8 @@ namespace Game.Tests
             server.Files[""] = "home page";
             TimeManager.TimeServerUrl = server.Url;
             new GameObject("Time").AddComponent<TimeManager>();
-            Engine.Frame(3);
+            for (var wait = Stopwatch.StartNew(); !TimeManager.IsInited && wait.ElapsedMilliseconds < 5000;) Engine.Frame();
+            Engine.Frame();
             return server;
         }
 
@@ -329,6 +338,20 @@ namespace Game.Tests
             Assert.Equal(date, TimeManager.GetFirstLaunchTime());
             Engine.RunFor(60);
             Assert.InRange((TimeManager.CurrentDateTime - date).TotalSeconds, 60, 61);
+
+            // A resume asks again, and a slow answer holds no frame up.
+            var asked = false;
+            Action onTime = () => asked = true;
+            TimeManager.OnTimeInited += onTime;
+            server.Delay = 1000;
+            Engine.Pause(true);
+            Engine.Pause(false);
+            var frames = Stopwatch.StartNew();
+            Engine.Frame(2);
+            Assert.InRange(frames.ElapsedMilliseconds, 0, 500);
+            while (!asked && frames.ElapsedMilliseconds < 5000) Engine.Frame();
+            TimeManager.OnTimeInited -= onTime;
+            Assert.True(asked);
 
             // The next launch, offline: the clock goes on from the saved time; the first launch stays.
             Restart();
@@ -445,12 +468,19 @@ namespace Game.Tests
             {
                 var cloud = Add<CloudServicesManager>("Cloud");
                 Add<SaveController>("Save");
+                GP_SpanshotLoadResult failed = null;
+                cloud.LoadData("SaveSlot99", r => failed = r);   // nothing saved yet: the caller hears so, and the next load waits anew
+                Assert.False(failed.isSuccess);
                 SaveController.WriteKey("DayCycle", 0.25f, 99);
                 SaveController.Instance.SaveAll(99);
                 byte[] slot = null;
                 cloud.LoadData("SaveSlot99", r => slot = r.Snapshot.bytes);
                 Assert.Equal(File.ReadAllBytes(SaveController.LoadPath + "SaveSlot99"), slot);
                 Add<AdminPanelUIContoller>("Admin").CloudLoadData();   // a load with no callback
+                var listed = 0;
+                cloud.LoadAvalibleData(r => listed++);
+                cloud.LoadAvalibleData(r => listed++);
+                Assert.Equal(2, listed);   // each caller hears its own listing once
 
                 var name = Add<PlayerNameManager>("Name");
                 name.InputField = name.gameObject.AddComponent<InputField>();
@@ -507,9 +537,13 @@ namespace Game.Tests
             Firebase.RemoteConfig.FirebaseRemoteConfig.ServerUrl = server.Url + "config";
             try
             {
+                var loadedOn = 0;
+                Application.LogCallback onLoaded = (c, t, type) => { if (c == "[Remote Config] Remote data loaded and ready.") loadedOn = Environment.CurrentManagedThreadId; };
+                Application.logMessageReceived += onLoaded;
                 var config = Add<FirebaseRemoteConfig>("RemoteConfig");
-                Engine.Frame();
-                for (var wait = Stopwatch.StartNew(); !_log.Contains("[Remote Config] Remote data loaded and ready.") && wait.ElapsedMilliseconds < 5000;) Thread.Sleep(10);
+                for (var wait = Stopwatch.StartNew(); loadedOn == 0 && wait.ElapsedMilliseconds < 5000;) Engine.Frame();
+                Application.logMessageReceived -= onLoaded;
+                Assert.Equal(Environment.CurrentManagedThreadId, loadedOn);   // on the main thread, where the engine may be called
                 Assert.Equal("gold_pack", FirebaseRemoteConfig.GetString("sale_sku"));
                 Assert.Contains(config.SettedPairs, p => p.key == "sale_sku" && p.value == "gold_pack");
                 var cached = GALMEZA.Patterns.Base.XmlSerial.ReadXml<PairArray>(DataPath + FirebaseRemoteConfig.SAVE_PATH);
