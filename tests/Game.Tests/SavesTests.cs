@@ -134,15 +134,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KeysAndInventorySavedOnResumeSurviveARestart()
+        public void KeysAndInventorySavedOnPauseSurviveARestart()
         {
+            var fresh = new System.Runtime.Loader.AssemblyLoadContext("Fresh", true);   // the game's code loaded anew, as a new process starts it
+            var location = fresh.LoadFromAssemblyPath(typeof(SaveController).Assembly.Location).GetType(typeof(SaveController).FullName).GetField("locationKeys").GetValue(null);
+            Assert.EndsWith("/Location99", (string)location.GetType().GetField("FilePath").GetValue(location));   // the buildings' file in the keys' default slot
+            fresh.Unload();
             var db = Scene();
             var save = new GameObject("SaveController").AddComponent<SaveController>();
             SaveController.WriteKey("DayCycle", 0.25f, SaveController.GlobalSaveId);
             db.AddInventoryRecords(new List<InventoryRecord> { new InventoryRecord(14000002, 4) });
             save.IsSessionSaved = true;
-            Engine.Pause(true);
-            Engine.Pause(false);    // back from the background: SaveAll writes the game database
+            Engine.Pause(true);     // to the background, where the app is killed: SaveAll writes the game database
 
             Engine.Quit();
             Engine.Reset();

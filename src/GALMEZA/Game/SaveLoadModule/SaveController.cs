@@ -15,9 +15,9 @@ namespace GALMEZA.Game.SaveLoadModule {
         
         [SerializeField] public bool IsSessionSaved;
         public const string BACKUP_POSTFIX = "_Backup";
+        private static int _globalSaveId = 99; //Global DEFAULT saveId slot
         public static BinSaveToFile locationKeys = new BinSaveToFile(LoadPath + locationFileName + GlobalSaveId);
         static BinSaveToFile _savedKeys;
-        private static int _globalSaveId = 99; //Global DEFAULT saveId slot
 
         public bool isDestroyOnSave = true;
 
@@ -41,7 +41,7 @@ namespace GALMEZA.Game.SaveLoadModule {
 
             if (isDestroyOnSave) {
                 foreach (KeyValuePair<int, BuildObject> obj in objects) {
-                    SmartPool.Instance.Despawn(obj.Value.gameObject);
+                    if (obj.Value != null) SmartPool.Instance.Despawn(obj.Value.gameObject);
                 }
             }
 
@@ -99,7 +99,7 @@ namespace GALMEZA.Game.SaveLoadModule {
         }
 
         void OnApplicationPause(bool state) {
-            if (!state && IsSessionSaved) {
+            if (state && IsSessionSaved) {
                 SaveAll(GlobalSaveId);
             }
         }
