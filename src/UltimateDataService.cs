@@ -71,6 +71,11 @@ public class UltimateDataService
             while (!loadingUnit.isDone)
             { }
 
+            if (!string.IsNullOrEmpty(loadingUnit.error))
+            {
+                Debug.LogWarning("Database not loaded: " + loadingUnit.error);
+                return filepath;
+            }
             System.IO.File.WriteAllBytes(filepath, loadingUnit.bytes);
 
             Debug.LogError("Connection here");
@@ -198,7 +203,7 @@ public class UltimateDataService
             }
             else
             {
-                recToChange = howToChange(recToChange, record);
+                table[table.IndexOf(recToChange)] = howToChange(recToChange, record);
             }
         }
 
@@ -232,7 +237,7 @@ public class UltimateDataService
         }
         else
         {
-            element = predicate(element, record);
+            element = table[table.IndexOf(element)] = predicate(element, record);
         }
 
         if (deletedTableList != null && deletedTableList.Contains(element))
@@ -415,20 +420,20 @@ public class UltimateDataService
             value = valueNode.Value.ToString();
             return value;
         }
-        var unaryExpressionValue = binaryExpression.Right as ConstantExpression;
-        if (unaryExpressionValue != null)
+        var unaryExpressionValue = binaryExpression.Right as UnaryExpression;
+        if (unaryExpressionValue != null && !IsParameterMember(unaryExpressionValue.Operand))
         {
-            value = unaryExpressionValue.Value.ToString();
+            value = Expression.Lambda(unaryExpressionValue).Compile().DynamicInvoke().ToString();
             return value;
         }
         var memberValue = binaryExpression.Right as MemberExpression;
-        if (memberValue != null)
+        if (memberValue != null && !IsParameterMember(memberValue))
         {
             value = GetValue<object>(memberValue).ToString();
             return value;
         }
         var isLeft = binaryExpression.Left as MemberExpression;
-        if (isLeft != null)
+        if (isLeft != null && !IsParameterMember(isLeft))
         {
             value = GetValue<object>(isLeft).ToString();
             return value;
@@ -437,6 +442,12 @@ public class UltimateDataService
         Debug.Log("Get Expression Value Failed");
 
         return value;
+    }
+
+    static bool IsParameterMember(Expression expression)
+    {
+        var member = expression as MemberExpression;
+        return member != null && member.Expression is ParameterExpression;
     }
 
     private static T GetValue<T>(MemberExpression member)
@@ -483,7 +494,7 @@ public class UltimateDataService
 
     public List<T> UltimateDataToCache<T, TName>(int id) where T : new()
     {
-        var datas = GetRecords<UltimateData, TName>(x => (x.Id / ID_TO_GROUP_DIVIDER == id / ID_TO_GROUP_DIVIDER)).OrderBy(x => x.Id).ToArray();
+        var datas = (GetRecords<UltimateData, TName>(x => (x.Id / ID_TO_GROUP_DIVIDER == id / ID_TO_GROUP_DIVIDER)) ?? new UltimateData[0]).OrderBy(x => x.Id).ToArray();
 
         var idList = datas.GroupBy(x => x.Id).Select(x => x.First()).ToArray();
 
@@ -525,7 +536,7 @@ public class UltimateDataService
 
     public List<T> UltimateDataToCache<T>() where T : new()
     {
-        var datas = GetCachedTableOrCreate<UltimateData>();
+        var datas = GetCachedTableOrCreate<UltimateData>().OrderBy(x => x.Id).ToArray();
 
         var idList = datas.GroupBy(x => x.Id).Select(x => x.First()).ToArray();
 

@@ -98,7 +98,7 @@ public static class UltimateExtensions
             {
                 Id = id,
                 PropertyName = properties[i].Name,
-                Value = properties[i].GetValue(data, null).ToString(),
+                Value = (properties[i].GetValue(data, null) ?? string.Empty).ToString(),
                 Type = properties[i].PropertyType.Name
             };
         }

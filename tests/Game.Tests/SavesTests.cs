@@ -66,7 +66,7 @@ namespace Game.Tests
             using (var db = new SQLite.SQLiteConnection(Path.Combine(DataPath, "BalanceUltimate.db")))
             {
                 db.Execute("create table UltimateData(Id integer, PropertyName varchar, Value varchar, Type varchar)");
-                foreach (var row in new[] { "13000001,Name,Berry", "13000001,FoodRegen,5", "13000001,EnergyRegen,0.5", "13000002,Name,Fish", "12000001,Name,Axe" })
+                foreach (var row in new[] { "13000001,Name,Berry", "13000002,Name,Fish", "13000001,FoodRegen,5", "13000001,EnergyRegen,0.5", "12000001,Name,Axe" })
                 {
                     var v = row.Split(',');
                     db.Execute("insert into UltimateData values (?, ?, ?, ?)", int.Parse(v[0]), v[1], v[2], "String");
@@ -79,12 +79,19 @@ namespace Game.Tests
 
             Assert.Equal(("Berry", 5, 0.5f), (food.Name, food.FoodRegen, food.EnergyRegen));
             Assert.Equal(new[] { "Berry", "Fish" }, balance.GetCachedTableOrCreate<Food>().Select(f => f.Name));
+            Assert.Equal(new[] { "Axe", "Berry", "Fish" }, balance.GetTable<Weapon, UltimateData>().Select(w => w.Name));   // one item's rows apart in the table
+            long fish = 13000002;
+            int axe = 12000001;
+            Assert.Equal("Fish", balance.GetRecord<Supply, UltimateData>(x => x.Id == (int)fish).Name);   // a conversion on the right
+            Assert.Equal("Axe", balance.GetRecord<Armour, UltimateData>(x => axe == x.Id).Name);          // the operands reversed
+            Assert.Null(new UltimateDataService("Empty.db").GetRecord<Food, BaseItem>(x => x.Id == id));   // no UltimateData table
+            Assert.Equal("", new Food().ToUltimate(13000003).Single(d => d.PropertyName == "Name").Value);  // a null string is stored empty
         }
 
         [Fact]
         public void GameDbWritesInventoryAndReadsItBackAfterReopening()
         {
-            // No game DB yet: the first open copies the (absent) packaged one and starts empty.
+            // No game DB yet and none packaged to copy: the first open starts empty.
             var game = new UltimateDataService("1AndroidGameUltimate.db");
             Assert.Same(game.GetCachedTableOrCreate<InventoryRecord>(), game.GetCachedTableOrCreate<InventoryRecord>());   // a new table: the cache keeps the list it hands out
             System.Func<InventoryRecord, InventoryRecord, bool> sameId = (a, b) => a.Id == b.Id;
@@ -92,6 +99,9 @@ namespace Game.Tests
             game.AddRecords(new[] { new InventoryRecord(13000001, 2) { Name = "Berry" }, new InventoryRecord(12000001, 1) }, sameId, merge);
             game.AddRecords(new[] { new InventoryRecord(13000001, 3) }, sameId, merge);
             game.AddRecords(new[] { new InventoryRecord(11000001, 1) }, sameId, merge);
+            game.AddRecords(new[] { new InventoryRecord(13000001, 1) }, sameId, (a, b) => new InventoryRecord(a.Id, a.Count + b.Count));   // a merge into a new record
+            game.AddRecord(new InventoryRecord(12000001, 1), r => r.Id == 12000001, (a, b) => new InventoryRecord(a.Id, a.Count + b.Count));
+            Assert.Equal(new[] { 2 }, game.GetRecords<InventoryRecord>(r => r.Id == 12000001).Select(r => r.Count));
             game.Write(game.GetCachedTableOrCreate<InventoryRecord>());
             game.RemoveRecord(game.GetRecord<InventoryRecord>(r => r.Id == 11000001));
             game.Write(game.GetCachedTableOrCreate<InventoryRecord>());
@@ -99,7 +109,7 @@ namespace Game.Tests
 
             var reopened = new UltimateDataService("1AndroidGameUltimate.db");
             var rows = reopened.GetCachedTableOrCreate<InventoryRecord>();
-            Assert.Equal(new[] { (12000001, 1), (13000001, 5) }, rows.Select(r => (r.Id, r.Count)).OrderBy(r => r.Id));
+            Assert.Equal(new[] { (12000001, 2), (13000001, 6) }, rows.Select(r => (r.Id, r.Count)).OrderBy(r => r.Id));
             reopened.RemoveRecord(rows.Single(r => r.Id == 12000001));
             reopened.Write(reopened.GetCachedTableOrCreate<InventoryRecord>());
             reopened.CloseConnection();
@@ -198,6 +208,7 @@ namespace Game.Tests
             Assert.Equal(0, CountOf(19000112));
 
             equip.Equip(new InventoryRecord(12000001, 1));     // armour with 5 bonus slots
+            Assert.Equal(1, new InventoryRecord(12000001, 1) { EquipedCount = 1 }.Copy().EquipedCount);
             lost = db.AddInventoryRecords(Enumerable.Range(20, 6).Select(i => new InventoryRecord(19000100 + i, 1)).ToList());
             Assert.Equal(new[] { 19000125 }, lost.Select(r => r.Id));
             Assert.Equal(16, db.TotalInventorySlots());

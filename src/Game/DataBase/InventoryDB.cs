@@ -137,7 +137,8 @@ namespace Game.DataBase
 			    Durability = this.Durability,
 			    Name = this.Name, 
 			    RecoveryTime = this.RecoveryTime,
-			    Pickuped = this.Pickuped
+			    Pickuped = this.Pickuped,
+				EquipedCount = this.EquipedCount
 			};
 		}
 
