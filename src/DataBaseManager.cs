@@ -20,7 +20,7 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
         {
             if (_balanceDataBase == null)
             {
-                if (System.IO.File.Exists(Application.persistentDataPath))
+                if (System.IO.File.Exists(Application.persistentDataPath+System.IO.Path.DirectorySeparatorChar+"BalanceUltimate.db"))
                 {
                     Debug.LogWarning("[DataBaseManager] -> Connectiong loaded balance. ");
                     _balanceDataBase=new UltimateDataService(Application.persistentDataPath+System.IO.Path.DirectorySeparatorChar, "BalanceUltimate.db");
