@@ -100,6 +100,7 @@ public class AttackBehaviourState : SmartAIBehaviourState
     /// </summary>
     public override void Execute()
     {
+        attackTimer += Time.deltaTime;
         if(Entity.TargetObject == null)
         {
             return;
@@ -109,8 +110,6 @@ public class AttackBehaviourState : SmartAIBehaviourState
         Entity.SelfTransform.forward = Vector3.Lerp(
              Entity.SelfTransform.forward, Vector3.ProjectOnPlane(Entity.TargetObject.transform.position - Entity.SelfTransform.position, Vector3.up).normalized, Time.deltaTime * RotationSpeed);
          
-        attackTimer += Time.deltaTime;
-
         // Past the window, the stamp refreshes every tick, so the cooldown counts from the last
         // tick spent in this state.
         if (!IsAttackInProgress())

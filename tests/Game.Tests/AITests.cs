@@ -113,6 +113,26 @@ namespace Game.Tests
             Assert.True(player.Health.CurrentValue <= health - wolf.Data.DamageScores);   // bitten when an attack ends
         }
 
+        /// <summary>A wolf and a savage whose target runs off mid-attack leave the attack and move again.</summary>
+        [Fact]
+        public void AttackEndsWhenTheTargetRunsOff()
+        {
+            var player = Player(Home + new Vector3(1, 0, 0));
+            var creatures = new[] { Animal("Wolf", Home), Creature<CharacterBehaviour>("Savage", Home) };
+            Engine.Frame();
+            foreach (var ai in creatures)
+            {
+                player.transform.position = Home + new Vector3(1, 0, 0);
+                for (int i = 0; i < 600 && !In(ai, States.Attack); i++) Engine.Frame();
+                Assert.True(In(ai, States.Attack));
+                player.transform.position = Home + new Vector3(100, 0, 0);
+                Engine.RunFor(3f);
+                Assert.False(In(ai, States.Attack));
+                Assert.False(ai.NavAgent.isStopped);
+                Object.Destroy(ai.gameObject);
+            }
+        }
+
         [Fact]
         public void HarmlessAnimalEscapesAndFollowerReturnsToItsLeader()
         {

@@ -105,6 +105,7 @@ namespace GALMEZA.Game.Person.AI
 
         public override void Execute()
         {
+            attackTimer += Time.deltaTime;
             // The target can vanish mid-attack; without this check the look and rotation steps
             // below would dereference it.
             if (Entity.TargetObject == null) return;
@@ -115,7 +116,6 @@ namespace GALMEZA.Game.Person.AI
             // Turns toward the target on the horizontal plane only, blending by deltaTime *
             // RotationSpeed, so higher values turn faster.
             Entity.SelfTransform.forward = Vector3.Lerp(Entity.SelfTransform.forward, Vector3.ProjectOnPlane(Entity.TargetObject.transform.position - Entity.SelfTransform.position, Vector3.up).normalized, Time.deltaTime * RotationSpeed);
-            attackTimer += Time.deltaTime;
             // A leader keeps its agent's destination on the target while stopped, so the path is
             // current when the attack ends and the agent restarts.
             if (Entity.Leader == Entity.SelfTransform && Entity.TargetObject)
