@@ -222,7 +222,7 @@ public class CraftManager : Singleton<CraftManager>
             var record = DataBaseManager.GameDataBase.GetRecord<DB.InventoryRecord, DB.InventoryRecord>(rec => rec.Id == craftRecord.ResourceId);
 
             if (record != null)
-                record.Count -= (craftRecord.ResourceCount * _multiplier) * (isAdd ? -1 : 1);
+                record.Count -= (craftRecord.ResourceCount * (isAdd ? _activeWorkbenchData.Multiplier : _multiplier)) * (isAdd ? -1 : 1);
         }
     }
 

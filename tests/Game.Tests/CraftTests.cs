@@ -162,7 +162,9 @@ namespace Game.Tests
             Choose(1);
             Panel.Craft();
             Engine.Frame();
+            Singleton<CraftManager>.Instance.ChangeMultiplier(1);   // x2 once the x1 craft runs: the refund is the craft's own
             Panel.Cancel();
+            Singleton<CraftManager>.Instance.ChangeMultiplier(-1);
             Assert.Equal((4, 2), (CountOf(Wood), CountOf(Stone)));
             Assert.Equal(CraftPanelUIController.CraftStates.Recipie, Panel.State);
 
