@@ -111,7 +111,7 @@ public class FarmInteractable : InteractableBase
 
     public void CheckSavedData()
     {
-        if (_instanceSave && IsGrowing)
+        if (InstanceSave && IsGrowing)
         {
             InitializePlant();
         }

@@ -162,7 +162,7 @@ public class XMassInteractable : GALMEZA.Game.Interact.InteractableBase
     }
     public void CheckSavedData()
     {
-        if (_instanceSave && IsGrowing)
+        if (InstanceSave && IsGrowing)
         {
             Lerp(10);
             InitializePlant();

@@ -416,6 +416,34 @@ namespace Game.Tests
             Assert.False(tree.IsGrowing);
         }
 
+        /// <summary>A growing farm plot and Christmas tree whose save handle is on their object but not set on them come back growing, with their countdowns.</summary>
+        [Fact]
+        public void AGrowingPlotAndTreeComeBackWithTheSaveHandleOfTheirObject()
+        {
+            Scene();
+            var countdown = new GameObject("WorldTimeCanvas").AddComponent<SimpleWorldCanvas>().gameObject;
+            GameObject Grower(string key, int handler, int hours)
+            {
+                var go = Inactive(key);
+                go.AddComponent<InstanceSave>().HandlerId = handler;
+                SaveController.WriteKey(key + handler, TimeManager.CurrentDateTime.AddHours(hours).ToString(), SaveController.GlobalSaveId);
+                return go;
+            }
+            var plot = Grower(FarmInteractable.FARM_KEY, 71, 1);
+            var farm = plot.AddComponent<FarmInteractable>();
+            farm.worldTimeCanvas = countdown;
+            plot.AddComponent<GALMEZA.Game.Interact.InteractableStateMachine>().allInteractable = new GALMEZA.Game.Interact.InteractableBase[] { farm, farm.DropBase };
+            var tree = Grower(XMassInteractable.XMAS_KEY, 72, 24);
+            var xmas = tree.AddComponent<XMassInteractable>();
+            xmas.worldTimeCanvas = countdown;
+            xmas.MaterialLerp = new Material((Shader)null);
+            plot.SetActive(true);
+            tree.SetActive(true);
+            Engine.Frame();
+            PlayerStats.PlayerUpdate();
+            Assert.All(new[] { plot, tree }, go => Assert.NotNull(go.GetComponentInChildren<SimpleWorldCanvas>()));
+        }
+
         [Fact]
         public void CastIntoWaterStartsFishingAndPullsLandTheCatch()
         {
