@@ -461,11 +461,17 @@ namespace Game.Tests
             rod.ProcessThrow(water.transform);                   // the cork fell in the water
             Assert.Same(drop, rod.WaterFound);
             var fishing = Singleton<Game.Fishing.FishingSystem>.Instance;
+            var pull = Inactive("FishingPull").AddComponent<Game.Fishing.FishingPullUIController>();
+            var rotate = new GameObject("Rotate").AddComponent<RectTransform>();
+            Set(Set(Set(pull, "rotateImage", rotate), "tip", new GameObject("Tip")), "randomLimitsVector2", new Vector4(10, 20, 30, 40));
+            Set(fishing, "_pullUI", pull);
             fishing.StartFishing();
             Assert.True(fishing.IsActive);
             Engine.RunFor(fishing.BiteTimeMin - 0.1f);
             Assert.False(fishing.IsBiting);
             while (!fishing.IsBiting) Engine.Frame();            // a bite
+            Assert.InRange(rotate.anchoredPosition.x, 10f, 20f);   // the pull's image at a random place within its limits
+            Assert.InRange(rotate.anchoredPosition.y, 30f, 40f);
             for (int i = 0; i < 3; i++) fishing.PullBtn();
             Engine.Frame();
             Assert.False(fishing.IsActive);

@@ -55,8 +55,8 @@ namespace Game.Fishing
 
         private void Randomize()
         {
-            rotateImage.anchoredPosition = new Vector3(Random.Range(randomLimitsVector2.x, randomLimitsVector2.y), Random.Range(randomLimitsVector2.z, randomLimitsVector2.w), 0);
             rotateImage.localPosition = Vector3.zero;
+            rotateImage.anchoredPosition = new Vector3(Random.Range(randomLimitsVector2.x, randomLimitsVector2.y), Random.Range(randomLimitsVector2.z, randomLimitsVector2.w), 0);
         }
     }
 }
