@@ -50,7 +50,7 @@ public class SpecialAttackBehaviourState : SmartAIBehaviourState
 
     public override void Execute()
     {
-        Entity.SelfTransform.forward = Vector3.Lerp(Entity.SelfTransform.forward, Vector3.ProjectOnPlane(Entity.SelfTransform.position - Entity.TargetObject.transform.position, Vector3.up).normalized, Time.deltaTime * RotationSpeed);
+        Entity.SelfTransform.forward = Vector3.Lerp(Entity.SelfTransform.forward, Vector3.ProjectOnPlane(Entity.TargetObject.transform.position - Entity.SelfTransform.position, Vector3.up).normalized, Time.deltaTime * RotationSpeed);
     }
 
     public override void Exit()
