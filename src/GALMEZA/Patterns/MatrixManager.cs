@@ -49,7 +49,7 @@ namespace GALMEZA.Patterns
                         switch (matrix[z][y][x].BuildType)
                         {
                             case BuildType.Null:
-                                break;
+                                continue;
                             case BuildType.Foundation:
                                 primitive = GameObject.CreatePrimitive(PrimitiveType.Cube);
                                 break;
