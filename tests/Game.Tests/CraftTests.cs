@@ -162,7 +162,9 @@ namespace Game.Tests
             Choose(1);
             Panel.Craft();
             Engine.Frame();
+            Singleton<CraftManager>.Instance.ChangeMultiplier(1);   // x2 once the x1 craft runs: the refund is the craft's own
             Panel.Cancel();
+            Singleton<CraftManager>.Instance.ChangeMultiplier(-1);
             Assert.Equal((4, 2), (CountOf(Wood), CountOf(Stone)));
             Assert.Equal(CraftPanelUIController.CraftStates.Recipie, Panel.State);
 
@@ -414,6 +416,34 @@ namespace Game.Tests
             Assert.False(tree.IsGrowing);
         }
 
+        /// <summary>A growing farm plot and Christmas tree whose save handle is on their object but not set on them come back growing, with their countdowns.</summary>
+        [Fact]
+        public void AGrowingPlotAndTreeComeBackWithTheSaveHandleOfTheirObject()
+        {
+            Scene();
+            var countdown = new GameObject("WorldTimeCanvas").AddComponent<SimpleWorldCanvas>().gameObject;
+            GameObject Grower(string key, int handler, int hours)
+            {
+                var go = Inactive(key);
+                go.AddComponent<InstanceSave>().HandlerId = handler;
+                SaveController.WriteKey(key + handler, TimeManager.CurrentDateTime.AddHours(hours).ToString(), SaveController.GlobalSaveId);
+                return go;
+            }
+            var plot = Grower(FarmInteractable.FARM_KEY, 71, 1);
+            var farm = plot.AddComponent<FarmInteractable>();
+            farm.worldTimeCanvas = countdown;
+            plot.AddComponent<GALMEZA.Game.Interact.InteractableStateMachine>().allInteractable = new GALMEZA.Game.Interact.InteractableBase[] { farm, farm.DropBase };
+            var tree = Grower(XMassInteractable.XMAS_KEY, 72, 24);
+            var xmas = tree.AddComponent<XMassInteractable>();
+            xmas.worldTimeCanvas = countdown;
+            xmas.MaterialLerp = new Material((Shader)null);
+            plot.SetActive(true);
+            tree.SetActive(true);
+            Engine.Frame();
+            PlayerStats.PlayerUpdate();
+            Assert.All(new[] { plot, tree }, go => Assert.NotNull(go.GetComponentInChildren<SimpleWorldCanvas>()));
+        }
+
         [Fact]
         public void CastIntoWaterStartsFishingAndPullsLandTheCatch()
         {
@@ -431,11 +461,17 @@ namespace Game.Tests
             rod.ProcessThrow(water.transform);                   // the cork fell in the water
             Assert.Same(drop, rod.WaterFound);
             var fishing = Singleton<Game.Fishing.FishingSystem>.Instance;
+            var pull = Inactive("FishingPull").AddComponent<Game.Fishing.FishingPullUIController>();
+            var rotate = new GameObject("Rotate").AddComponent<RectTransform>();
+            Set(Set(Set(pull, "rotateImage", rotate), "tip", new GameObject("Tip")), "randomLimitsVector2", new Vector4(10, 20, 30, 40));
+            Set(fishing, "_pullUI", pull);
             fishing.StartFishing();
             Assert.True(fishing.IsActive);
             Engine.RunFor(fishing.BiteTimeMin - 0.1f);
             Assert.False(fishing.IsBiting);
             while (!fishing.IsBiting) Engine.Frame();            // a bite
+            Assert.InRange(rotate.anchoredPosition.x, 10f, 20f);   // the pull's image at a random place within its limits
+            Assert.InRange(rotate.anchoredPosition.y, 30f, 40f);
             for (int i = 0; i < 3; i++) fishing.PullBtn();
             Engine.Frame();
             Assert.False(fishing.IsActive);
