@@ -143,6 +143,8 @@ namespace GALMEZA.Game.Interact
         {
             var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, position, rot);
             var dbItem = obj.GetComponentInParent<DropBase>();
+            if (dbItem == null || dbItem.CanInteract)
+                return;
 
             var value = itemsToAdd.FirstOrDefault(x => x.items != null && x.items[0].record.Id == dbItem.items[0].record.Id);
             if (value == null)
