@@ -255,7 +255,10 @@ namespace GALMEZA.Plugins.Advertise.Appodeal
                 switch (showType)
                 {
                     case ShowFailBehavior.ShowError:
-                        ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.RewardNotReady);
+                        if (ErrorDialog.HasInstance)
+                            ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.RewardNotReady);
+                        else
+                            ErrorDialog.CreateInstance(this, () => ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.RewardNotReady));
                         break;
 
                     case ShowFailBehavior.ShowOnLoad:
