@@ -83,6 +83,7 @@ public class ArrowScript : MonoBehaviour
     private IEnumerator FollowTargetSimple(System.Action<EnvironmentObject, Transform> callback)
     {
         yield return Throw(transform.up);
+        if (callback != null) callback(null, transform);
     }
 
     public IEnumerator _throw;
