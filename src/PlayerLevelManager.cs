@@ -107,7 +107,7 @@ public class PlayerLevelManager : SingletonMonoBehaviour<PlayerLevelManager>
 
     public float GetExpToNextLevel(int experience)
     {
-        return ((experience - ExpToLevel(CurrentLevel)) / (ExpToLevel(CurrentLevel + 1) - ExpToLevel(CurrentLevel)));
+        return ((experience - ExpToLevel((int)CurrentLevel)) / (ExpToLevel((int)CurrentLevel + 1) - ExpToLevel((int)CurrentLevel)));
     }
 
     private void FishingSucseed(bool state)
