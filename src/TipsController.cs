@@ -75,6 +75,7 @@ public class TipsController : SingletonMonoBehaviour<TipsController>
 		{
 			_border.enabled = true;
 		}
+		_tipText.enabled = true;
 		_tipText.text = ((Localization.GetTip(msg) == string.Empty) ? msg : Localization.GetTip(msg));
 		_tipText.color = Color.white;
 	}
