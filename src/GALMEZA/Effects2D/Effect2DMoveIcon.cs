@@ -50,7 +50,9 @@ namespace GALMEZA.Effects2D
         {
             // ButtonDynamic destroys itself at the end of its move, so a later call usually adds a
             // fresh component.
-            var icon = go.GetComponent<ButtonDynamic>() ?? go.AddComponent<ButtonDynamic>();
+            var icon = go.GetComponent<ButtonDynamic>();
+            if (icon == null)
+                icon = go.AddComponent<ButtonDynamic>();
             icon.Init(go, ViewportPosition, destination, speedButton, canvas, 3f, scaleStart, scaleFinish);
         }
     }
