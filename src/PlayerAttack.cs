@@ -66,6 +66,7 @@ public class PlayerAttack : AutoSingletonMonoBehaviour<PlayerAttack>
 		UserControl.OnClicked -= OnClick;
 		PlayerEquipManager.OnWeaponEquiped -= SetWeapon;
 		PlayerStats.OnPlayerUpdate -= PlayerUpdate;
+		Clear();
 	}
 
 	public void SetWeapon(Weapon weapon)
