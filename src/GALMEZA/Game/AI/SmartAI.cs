@@ -1,5 +1,5 @@
 /*
- * Missing type: an animal or NPC. An EnvironmentObject (health from its balance row, drop, damage)
+ * An animal or NPC. An EnvironmentObject (health from its balance row, drop, damage)
  * that owns a SmartAIBehaviourBase (AnimalBehaviour or CharacterBehaviour) on the same object.
  * Start initializes the behaviour; each frame the AI takes the player as its target while the
  * player is within ReactionRadius, eases its NavMeshAgent toward the speed the states ask for, and

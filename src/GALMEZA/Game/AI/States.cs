@@ -1,4 +1,4 @@
-// Missing type: the states of the smart AI's state machine (keys only).
+// The states of the smart AI's state machine (keys only).
 namespace GALMEZA.Game.AI
 {
     public enum States

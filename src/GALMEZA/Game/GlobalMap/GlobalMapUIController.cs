@@ -1,4 +1,4 @@
-// Missing type: the global-map panel. Showing it turns the map camera on (GlobalMapController.SetActive) and raises
+// The global-map panel. Showing it turns the map camera on (GlobalMapController.SetActive) and raises
 // OnMapOpen; hiding it turns the player's camera back on.
 using System;
 using Game.UI;

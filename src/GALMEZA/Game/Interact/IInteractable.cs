@@ -1,4 +1,4 @@
-// Missing type: something the player can use by tapping it.
+// Something the player can use by tapping it.
 namespace GALMEZA.Game.Interact
 {
     public interface IInteractable

@@ -1,4 +1,4 @@
-// Missing type: which interaction icon an interactable shows (matched against InteractionController.IconPaths).
+// Which interaction icon an interactable shows (matched against InteractionController.IconPaths).
 namespace GALMEZA.Game.Interact
 {
     public enum IconPath

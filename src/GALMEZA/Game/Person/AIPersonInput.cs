@@ -1,5 +1,5 @@
 /*
- * Missing type: the AI counterpart of PersonInput. While UpdateLook is on (an NPC attacking), the
+ * The AI counterpart of PersonInput. While UpdateLook is on (an NPC attacking), the
  * character's animator looks at the last look target.
  */
 using UnityEngine;

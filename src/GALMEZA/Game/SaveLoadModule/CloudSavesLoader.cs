@@ -1,4 +1,4 @@
-// Missing type: uploads a save slot's files (keys, buildings, game database) to the cloud through CloudServicesManager.
+// Uploads a save slot's files (keys, buildings, game database) to the cloud through CloudServicesManager.
 using System.IO;
 
 namespace GALMEZA.Game.SaveLoadModule {

@@ -1,4 +1,4 @@
-// Missing type: an object saved under its own handler id.
+// An object saved under its own handler id.
 namespace GALMEZA.Game.SaveLoadModule {
     public interface IInstanceSave {
         int HandlerId { get; set; }

@@ -1,4 +1,4 @@
-// Missing type: a thing with health (read by powerups through GetComponent).
+// A thing with health (read by powerups through GetComponent).
 using GALMEZA.Reusable;
 
 namespace GALMEZA.Interfaces.Survival

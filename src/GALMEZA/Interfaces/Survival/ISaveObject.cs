@@ -1,4 +1,4 @@
-// Missing type: marker of an object that saves and loads its state (PlayerStats); nothing calls through it.
+// Marker of an object that saves and loads its state (PlayerStats); nothing calls through it.
 namespace GALMEZA.Interfaces.Survival
 {
     public interface ISaveObject

@@ -1,4 +1,4 @@
-// Missing type: a thing with a movement speed (read by powerups through GetComponent).
+// A thing with a movement speed (read by powerups through GetComponent).
 using GALMEZA.Reusable;
 
 namespace GALMEZA.Interfaces.Survival

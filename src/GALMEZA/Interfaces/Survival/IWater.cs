@@ -1,4 +1,4 @@
-// Missing type: marker of a survivor that drinks (PlayerStats); nothing calls through it.
+// Marker of a survivor that drinks (PlayerStats); nothing calls through it.
 namespace GALMEZA.Interfaces.Survival
 {
     public interface IWater

@@ -1,4 +1,4 @@
-// Missing type: loads a scene out of an asset bundle. LoadSceneAnync is yielded on: it has AssetBundleManager fetch
+// Loads a scene out of an asset bundle. LoadSceneAnync is yielded on: it has AssetBundleManager fetch
 // the bundle (download or cache), then loads the scene it holds and calls back. Update ticks AssetBundleManager.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Missing type: schedules and cancels local notifications.
+// Schedules and cancels local notifications.
 using System;
 
 namespace GALMEZA.Services.Push

@@ -1,4 +1,4 @@
-// Missing type: polls for remote push messages.
+// Polls for remote push messages.
 using System;
 
 namespace GALMEZA.Services.Push

@@ -1,4 +1,4 @@
-// Missing type: callback with the remote push messages just received.
+// Callback with the remote push messages just received.
 using System.Collections.Generic;
 using GALMEZA.Services.Push.Data;
 

@@ -1,4 +1,4 @@
-// Missing type: ad types an AdvertiseCaller requests, OR-ed into the same mask as AppodealAdType.
+// Ad types an AdvertiseCaller requests, OR-ed into the same mask as AppodealAdType.
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
     public enum AdvertiseTypes

@@ -1,4 +1,4 @@
-// Missing type: the ad types as the Appodeal int mask bits (RewardedVideo = 128 as ShopManager passes; the others distinct bits).
+// The ad types as the Appodeal int mask bits (RewardedVideo = 128 as ShopManager passes; the others distinct bits).
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
     public enum AppodealAdType

@@ -1,4 +1,4 @@
-// Missing type: marker of an Appodeal callback listener (AdListener); nothing calls through it.
+// Marker of an Appodeal callback listener (AdListener); nothing calls through it.
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
     public interface IAdListener

@@ -1,4 +1,4 @@
-// Missing type: the reward of an AdvertiseCaller; its number indexes AdvertiseCaller.RewardsList.
+// The reward of an AdvertiseCaller; its number indexes AdvertiseCaller.RewardsList.
 namespace GALMEZA.Plugins.Advertise.Appodeal
 {
     public enum RewardTypes

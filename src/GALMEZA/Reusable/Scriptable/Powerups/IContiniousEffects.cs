@@ -1,4 +1,4 @@
-// Missing type: marker of a powerup effect that lasts over time (SimpleEndlessEffect); nothing calls through it.
+// Marker of a powerup effect that lasts over time (SimpleEndlessEffect); nothing calls through it.
 namespace GALMEZA.Reusable.Scriptable.Powerups {
     public interface IContiniousEffects {
     }

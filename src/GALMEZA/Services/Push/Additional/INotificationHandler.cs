@@ -1,4 +1,4 @@
-// Missing type: acts on one remote push message; true when handled.
+// Acts on one remote push message; true when handled.
 using GALMEZA.Services.Push.Data;
 
 namespace GALMEZA.Services.Push.Additional
