@@ -20,7 +20,7 @@ namespace GALMEZA.Game
         }
         public virtual void SetActive(bool state)
         {
-            this.gameObject.SetActive(state);
+            gameObject.SetActive(state);
             OnActivate(state);
             if (state) GameSignals.Events?.ReportEvent(EventConstants.UI.OPEN_MENU, Name.ToString());
         }

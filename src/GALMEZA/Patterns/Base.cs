@@ -173,11 +173,9 @@ namespace GALMEZA.Patterns
 			// Picks the first enum value, in declaration order, whose name contains value as a
 			// substring, so "Red" would match "DarkRed" if it came first. If nothing matches, the
 			// result is default(T), the value 0.
-			var item = Enum.GetValues(typeof(T))
+			return Enum.GetValues(typeof(T))
 				.Cast<T>()
 				.FirstOrDefault(x => x.ToString().Contains(value));
-
-			return item;
 		}
 
 		public static string InsertSymbol (this string value,char symbol)
@@ -341,12 +339,10 @@ namespace GALMEZA.Patterns
 			string[] sArray = sVector.Split (new char[]{ ',' });
 
 			// store as a Vector3
-			Vector3 result = new Vector3 (
+			return new Vector3 (
 				float.Parse (sArray [0], System.Globalization.CultureInfo.InvariantCulture),
 				float.Parse (sArray [1], System.Globalization.CultureInfo.InvariantCulture),
 				float.Parse (sArray [2], System.Globalization.CultureInfo.InvariantCulture));
-
-			return result;
 		}
 
 		public static Vector3 Round(this Vector3 vector,float accuracy = 1f)

@@ -23,8 +23,7 @@ namespace GALMEZA.Reusable
         [ContextMenu("Get Random Value")]
         public float GetRandomValue()
         {
-            float result = UnityEngine.Random.Range(MinValue, MaxValue);
-            return result;
+            return UnityEngine.Random.Range(MinValue, MaxValue);
         }
 
         public bool RangeContains(float value)

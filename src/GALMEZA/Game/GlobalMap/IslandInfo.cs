@@ -63,7 +63,7 @@ namespace GALMEZA.Game.GlobalMap
                  datas == null
               || datas.Length == 0) return;
 
-            this.IslandDatas = datas;
+            IslandDatas = datas;
         }
         public void SetActive(bool state)
         {

@@ -106,7 +106,7 @@ namespace GALMEZA.Game.GlobalMap
         }
         void Save()
         {
-            string xml_string = XmlSerial.GetXML(this.Data);
+            string xml_string = XmlSerial.GetXML(Data);
             Debug.Log(xml_string);
             GALMEZA.Game.SaveLoadModule.SaveController.WriteKey(PAT_MANAGER_KEY, 
                                                            xml_string, 

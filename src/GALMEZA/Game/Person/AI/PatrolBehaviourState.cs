@@ -67,7 +67,7 @@ namespace GALMEZA.Game.Person.AI
                 // With no group, the search centre is one radius ahead of the leader and half as
                 // wide: radius 10 gives a 5-unit circle 10 units ahead.
                 matter = (entity.Leader.position + entity.Leader.forward * patrolRadius);
-                return SmartAI.RandomNavMeshPoint(matter, patrolRadius / 2, null); ;
+                return SmartAI.RandomNavMeshPoint(matter, patrolRadius / 2, null);
             }
         }
 

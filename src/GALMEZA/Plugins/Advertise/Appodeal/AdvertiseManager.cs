@@ -128,7 +128,7 @@ namespace GALMEZA.Plugins.Advertise.Appodeal
             Appodeal.disableNetwork("inmobi");
             Appodeal.disableNetwork("vungle");
             Appodeal.initialize(appKey, _avalibleTypes);
-            Appodeal.cache((int)_avalibleTypes);
+            Appodeal.cache(_avalibleTypes);
             SetActiveListeneers(true);
             // Raised only when ads are enabled, because the early return skips it.
             OnInitFinished();
@@ -221,7 +221,7 @@ namespace GALMEZA.Plugins.Advertise.Appodeal
                 // Matches when all of a listener's type bits are present in type. With
                 // RewardedVideo and Interstitial together, non-skippable video does not match and
                 // the rewarded listener is returned. Returns null when nothing matches.
-                if ((AdsListeners[i].ListenerType & (int)type) == AdsListeners[i].ListenerType)
+                if ((AdsListeners[i].ListenerType & type) == AdsListeners[i].ListenerType)
                 {
                     return AdsListeners[i];
                 }

@@ -133,8 +133,7 @@ namespace GALMEZA.Services.Push.Behaviors
                     dict[res.Key] = res.Value;
                 }
             }
-            var data = new RemoteData(string.Empty, title, body, dict);
-            return data;
+            return new RemoteData(string.Empty, title, body, dict);
         }
 
         KeyValuePair<string, string> GetFromMessage(string pattern)
@@ -146,9 +145,7 @@ namespace GALMEZA.Services.Push.Behaviors
             {
                 splits[i] = splits[i].Trim();
             }
-            var pair = new KeyValuePair<string, string>(splits[0], splits.Length > 1 ? splits[1] : string.Empty);
-
-            return pair;
+            return new KeyValuePair<string, string>(splits[0], splits.Length > 1 ? splits[1] : string.Empty);
         }
 
         /// <summary>
