@@ -209,7 +209,7 @@ namespace GALMEZA.Patterns
 			{
 
 				var response = (HttpWebResponse) request.GetResponse();
-				if ((int)response.StatusCode == 200)
+				if (response.StatusCode == HttpStatusCode.OK)
 				{
 					response.Close();
 					return true;
