@@ -19,10 +19,10 @@ namespace GALMEZA.Patterns
 
         public void NewMatrix(BuildData placeItem)
         {
-            Matrix<BuildObject> TempMatrix = new Matrix<BuildObject>(placeItem.GetInstanceID(), placeItem, placeItem.transform.rotation);
+            Matrix<BuildObject> matrix = new Matrix<BuildObject>(placeItem.GetInstanceID(), placeItem, placeItem.transform.rotation);
             Debug.LogWarning("Crating New Matrix: " + placeItem.GetInstanceID());
             placeItem.MatrixId = placeItem.GetInstanceID();
-            MatrixList.Add(TempMatrix);
+            MatrixList.Add(matrix);
         }
 
         public Matrix<BuildObject> FindMatrixById(int id)
@@ -108,11 +108,11 @@ namespace GALMEZA.Patterns
             Debug.Log("DELTA: " + (dot == null ? "NULL" : delta.ToString()));
             placeItem.MatrixId = rootItem.MatrixId;
             placeItem.Parent = rootItem;
-            Matrix<BuildObject> tempMatrix = FindMatrixById(rootItem.MatrixId);
-            tempMatrix.ExpandMatrixWithElement((int)delta.x, (int)delta.y, (int)delta.z, placeItem, rootItem);
-            PrintMatrix(tempMatrix);
+            Matrix<BuildObject> matrix = FindMatrixById(rootItem.MatrixId);
+            matrix.ExpandMatrixWithElement((int)delta.x, (int)delta.y, (int)delta.z, placeItem, rootItem);
+            PrintMatrix(matrix);
 
-            DeactivateCombines(tempMatrix, placeItem, tempMatrix.Elements.FindPositions(placeItem).FirstOrDefault());
+            DeactivateCombines(matrix, placeItem, matrix.Elements.FindPositions(placeItem).FirstOrDefault());
             placeItem.MatrixId = rootItem.MatrixId;
         }
 
@@ -206,8 +206,8 @@ namespace GALMEZA.Patterns
             if (!IsStable(matrix, buildData, buildDataMatrixPosition))
             {
                 Vector3 posDelta = buildDataMatrixPosition - Vector3.up * 3;
-                BuildObject dopposition = matrix.Elements.GetElement(posDelta);
-                if (dopposition == null)
+                BuildObject occupant = matrix.Elements.GetElement(posDelta);
+                if (occupant == null)
                 {
                     Debug.LogWarning("Move " + buildData.BuildType + " To Free Position " + posDelta);
                     buildData.transform.position -= buildData.transform.up * 4;
@@ -353,16 +353,16 @@ namespace GALMEZA.Patterns
 
                     break;
                 case global::BuildType.Floor:
-                    int elCount3 = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.right + Vector3.forward);
-                    if (elCount3 < 3)
+                    int floorSupports = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.right + Vector3.forward);
+                    if (floorSupports < 3)
                     {
                         return false;
                     }
 
                     break;
                 case global::BuildType.Wall:
-                    int elCount = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.one - Vector3.up);
-                    if (elCount == 0)
+                    int wallSupports = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.one - Vector3.up);
+                    if (wallSupports == 0)
                     {
                         return false;
                     }
@@ -371,16 +371,16 @@ namespace GALMEZA.Patterns
                 case global::BuildType.Stairs:
                     break;
                 case global::BuildType.Pole:
-                    int counter3 = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.one - Vector3.up);
-                    if (counter3 == 0)
+                    int poleSupports = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.one - Vector3.up);
+                    if (poleSupports == 0)
                     {
                         return false;
                     }
 
                     break;
                 case global::BuildType.Roof:
-                    int counter2 = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.right + Vector3.forward);
-                    if (counter2 < 3)
+                    int roofSupports = matrix.NotNullCount(matrixPosition - Vector3.up, Vector3.right + Vector3.forward);
+                    if (roofSupports < 3)
                     {
                         return false;
                     }
@@ -461,10 +461,10 @@ namespace GALMEZA.Patterns
             Debug.LogError("[MatrixManager] -> LOADING DATA: " + savedData.Count);
 
             MatrixList.Clear();
-            foreach (SaveLoadMatrix.MatrixPivot matrix in pivots)
+            foreach (SaveLoadMatrix.MatrixPivot pivot in pivots)
             {
-                Matrix<BuildObject> tempMatrix = new Matrix<BuildObject>(matrix, savedData.Where(x => x.MatrixId == matrix.MatrixId).ToArray(), matrix.MatrixId);
-                MatrixList.Add(tempMatrix);
+                Matrix<BuildObject> matrix = new Matrix<BuildObject>(pivot, savedData.Where(x => x.MatrixId == pivot.MatrixId).ToArray(), pivot.MatrixId);
+                MatrixList.Add(matrix);
             }
         }
 
@@ -778,11 +778,11 @@ namespace GALMEZA.Patterns
             {
                 foreach (var line in row)
                 {
-                    foreach (var pillat in line)
+                    foreach (var element in line)
                     {
-                        if (pillat != null && pillat is BuildData)
+                        if (element != null && element is BuildData)
                         {
-                            return pillat;
+                            return element;
                         }
                     }
                 }
