@@ -83,13 +83,13 @@ namespace GALMEZA.Game.Interact
             }
         }
 
-        public void Interact(InteractableBase obj)
+        public void Interact(InteractableBase interactable)
         {
             if (pickup != null && interactionStarted)
                 StopCoroutine(pickup);
-            if (obj == null)
+            if (interactable == null)
                 return;
-            pickup = DelayedInteraction(obj);
+            pickup = DelayedInteraction(interactable);
             Singleton<InteractionController>.Instance.StartCoroutine(pickup);
         }
 
@@ -141,17 +141,17 @@ namespace GALMEZA.Game.Interact
 
         public void SpawnPickupable(GameObject prefab, Vector3 position, Quaternion rot)
         {
-            var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, position, rot);
-            var dbItem = obj.GetComponentInParent<DropBase>();
+            var spawned = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, position, rot);
+            var dbItem = spawned.GetComponentInParent<DropBase>();
             if (dbItem == null || dbItem.CanInteract)
                 return;
 
-            var value = itemsToAdd.FirstOrDefault(x => x.items != null && x.items[0].record.Id == dbItem.items[0].record.Id);
-            if (value == null)
+            var queued = itemsToAdd.FirstOrDefault(x => x.items != null && x.items[0].record.Id == dbItem.items[0].record.Id);
+            if (queued == null)
                 itemsToAdd.Add(dbItem);
             else
             {
-                value.items[0].record.Count += dbItem.items[0].record.Count;
+                queued.items[0].record.Count += dbItem.items[0].record.Count;
             }
 
             if (dbItem != null && !dbItem.CanInteract)

@@ -66,11 +66,11 @@ namespace GALMEZA.Game.Interact
         }
 
 
-        public void AddIcon(InteractableBase pi)
+        public void AddIcon(InteractableBase interactable)
         {
-            icons.Add(pi);
+            icons.Add(interactable);
             SetIconColor();
-            pi.Icon.GetComponent<Renderer>().material.SetFloat("_Value", 1.05f);
+            interactable.Icon.GetComponent<Renderer>().material.SetFloat("_Value", 1.05f);
             OnIconAdded.Invoke();
         }
         public  void RemoveExtras()
@@ -118,19 +118,19 @@ namespace GALMEZA.Game.Interact
                 dirty[i] = null;
             }
 
-            var deleted = interactables;
-            deleted = deleted.Where(x => x != null).ToList();
+            var previous = interactables;
+            previous = previous.Where(x => x != null).ToList();
 
             Physics.OverlapSphereNonAlloc(transform.position, SphereCollider.radius, dirty, 1 << 29, QueryTriggerInteraction.Collide);
             interactables.Clear();
-            foreach (var dirt in dirty)
+            foreach (var hit in dirty)
             {
-                if (dirt == null)
+                if (hit == null)
                     continue;
-                var array = dirt.GetComponentsInParent<InteractableBase>();
-                array = array.Where(x=>x.enabled).ToArray();
-                if (array != null)
-                    interactables.AddRange(array);
+                var found = hit.GetComponentsInParent<InteractableBase>();
+                found = found.Where(x=>x.enabled).ToArray();
+                if (found != null)
+                    interactables.AddRange(found);
             }
             interactables = interactables.Where(x => x != null && x.CanInteract).ToList();
 
@@ -140,16 +140,16 @@ namespace GALMEZA.Game.Interact
                     interactables.Remove(interactables[i]);
             }
 
-            for (int i = 0; i < deleted.Count; i++)
+            for (int i = 0; i < previous.Count; i++)
             {
-                if (!interactables.Contains(deleted[i]) && deleted[i] != null)
+                if (!interactables.Contains(previous[i]) && previous[i] != null)
                 {
-                    deleted[i].DespawnIcon();
+                    previous[i].DespawnIcon();
                 }
             }
             for (int i = 0; i < interactables.Count; i++)
             {
-                if (!deleted.Contains(interactables[i]))
+                if (!previous.Contains(interactables[i]))
                 {
                     interactables[i].SpawnIcon();
                     if (OnIconAdded != null)
