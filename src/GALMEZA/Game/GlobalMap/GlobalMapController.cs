@@ -73,9 +73,9 @@ namespace GALMEZA.Game.GlobalMap
 
                 Debug.Log("Raycasted " + hit.transform.gameObject);
 
-                Transform forward = hit.transform;
+                Transform hitTransform = hit.transform;
 
-                IslandInfo mapicon = forward.GetComponentInParent<IslandInfo>() ?? forward.GetComponent<IslandInfo>();
+                IslandInfo mapicon = hitTransform.GetComponentInParent<IslandInfo>() ?? hitTransform.GetComponent<IslandInfo>();
 
                 infoPanel.SetInfo(mapicon);
             }
@@ -92,9 +92,9 @@ namespace GALMEZA.Game.GlobalMap
             NeedPosition.z = target.z;
         }
 
-        void SetHieght(float v)
+        void SetHieght(float height)
         {
-            NeedPosition.y = v;
+            NeedPosition.y = height;
         }
 
         public Vector3 PreviousPosition;
@@ -116,8 +116,8 @@ namespace GALMEZA.Game.GlobalMap
 
             NeedPosition = NeedPosition.Clamp(ClampRoot, ClampSize);
 
-            var needPosition = Vector3.Scale(NeedPosition, Vector3.one - Vector3.up) + -CameraTransform.transform.forward * NeedPosition.y;
-            CameraTransform.transform.position = Vector3.Lerp(CameraTransform.transform.position, needPosition, Time.deltaTime * 10);
+            var cameraPosition = Vector3.Scale(NeedPosition, Vector3.one - Vector3.up) + -CameraTransform.transform.forward * NeedPosition.y;
+            CameraTransform.transform.position = Vector3.Lerp(CameraTransform.transform.position, cameraPosition, Time.deltaTime * 10);
         }
     }
 }

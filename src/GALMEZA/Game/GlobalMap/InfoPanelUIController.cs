@@ -33,16 +33,15 @@ namespace GALMEZA.Game.GlobalMap
 
             foreach (var data in info.IslandDatas)
             {
-                var obj = SmartPool.Instance.Spawn(prefab, resourcesRoot, Vector3.one);
+                var spawned = SmartPool.Instance.Spawn(prefab, resourcesRoot, Vector3.one);
 
-                var slot = obj.GetComponent<SimpleUISlot>();
+                var slot = spawned.GetComponent<SimpleUISlot>();
 
                 slot.Clear();
                 slot.Init(string.Empty, DataBaseManager.ToSprite(data.Resources), Color.white, 0);
             }
 
-            bool state = BoatManager.Instance.BoatController != null;
-            SetSwimButtons(state);
+            SetSwimButtons(BoatManager.Instance.BoatController != null);
             Debug.Log("InfoPanelUIController-> SetInfo");
         }
 
