@@ -53,21 +53,21 @@ namespace GALMEZA.Game.Person.AI
 
         public Vector3 CalculateDestination(SmartAI entity)
         {
-            Vector3 matter = Vector3.zero;
+            Vector3 center = Vector3.zero;
             // The leader patrols the group-sized radius around the group, and followers use their
             // own radius around the leader.
             float patrolRadius = entity.Leader == entity.SelfTransform ? entity.Data.GroupPatrolRadius: entity.Data.PatrolRadius;
             if (entity.Group)
             {
-                matter = (entity.Leader == entity.SelfTransform) ? entity.Group.transform.position : entity.Leader.position;
-                return SmartAI.RandomNavMeshPoint(matter, patrolRadius, null);
+                center = (entity.Leader == entity.SelfTransform) ? entity.Group.transform.position : entity.Leader.position;
+                return SmartAI.RandomNavMeshPoint(center, patrolRadius, null);
             }
             else
             {
                 // With no group, the search centre is one radius ahead of the leader and half as
                 // wide: radius 10 gives a 5-unit circle 10 units ahead.
-                matter = (entity.Leader.position + entity.Leader.forward * patrolRadius);
-                return SmartAI.RandomNavMeshPoint(matter, patrolRadius / 2, null);
+                center = (entity.Leader.position + entity.Leader.forward * patrolRadius);
+                return SmartAI.RandomNavMeshPoint(center, patrolRadius / 2, null);
             }
         }
 
