@@ -123,10 +123,10 @@ namespace GALMEZA.Reusable.SceneLoader
 		{
 			// When the scene is already queued, clearing bundleLoading lets LoadLevel's next pass
 			// retry it. Otherwise the scene is loaded immediately, outside the queue and panel.
-			var operationCopy = _scenesToLoad.FirstOrDefault( x => x.sceneName == sceneName );
-			if( operationCopy != null )
+			var queued = _scenesToLoad.FirstOrDefault( x => x.sceneName == sceneName );
+			if( queued != null )
 			{
-				operationCopy.bundleLoading = null;
+				queued.bundleLoading = null;
 			}
 			else
 			{
@@ -208,9 +208,9 @@ namespace GALMEZA.Reusable.SceneLoader
 			// entries leave the queue, since they never get an operation to mark as done.
 			_scenesToLoad.RemoveAll( x => string.Equals( x.sceneName.ToLower(), scene.name.ToLower() ) );
 			Debug.Log( "[SceneLoaded] " + scene.name + _scenesToLoad.Count );
-			foreach( PairStringOperation scen in _scenesToLoad )
+			foreach( PairStringOperation queued in _scenesToLoad )
 			{
-				Debug.Log( "[SceneLoaded] stringOperation: " + scen.sceneName );
+				Debug.Log( "[SceneLoaded] stringOperation: " + queued.sceneName );
 			}
 			if( _scenesToLoad.Count == 0 )
 				Panel.SetActive( false );
@@ -303,9 +303,9 @@ namespace GALMEZA.Reusable.SceneLoader
 		/// loaded scene is "loadingScene".
 		/// </summary>
 		static UnityEngine.Events.UnityAction< Scene, LoadSceneMode > _contentManagerLoaded =
-				new UnityEngine.Events.UnityAction< Scene, LoadSceneMode >( ( Scene sc, LoadSceneMode mode ) =>
+				new UnityEngine.Events.UnityAction< Scene, LoadSceneMode >( ( Scene scene, LoadSceneMode mode ) =>
 				{
-					if( sc.name == Name )
+					if( scene.name == Name )
 					{
 						SceneManager.sceneLoaded -= _contentManagerLoaded;
 						_instance = GameObject.FindObjectOfType< SceneLoader >();
