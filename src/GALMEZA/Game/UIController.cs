@@ -78,13 +78,13 @@ namespace GALMEZA.Game
             }
             return controller;
         }
-        public virtual UIController SetActiveController(UIController go = null)
+        public virtual UIController SetActiveController(UIController target = null)
         {
             UIController controller = null;
 
             for (int i = 0; i < UIControllers.Length; i++)
             {
-                bool current = go == UIControllers[i];
+                bool current = target == UIControllers[i];
                 if (current)
                 {
                     controller = UIControllers[i];
