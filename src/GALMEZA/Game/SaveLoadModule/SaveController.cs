@@ -25,23 +25,23 @@ namespace GALMEZA.Game.SaveLoadModule {
         public String[] tirs = {"Cane", "Wooden", "Stone"};
 
 
-        public void AddObject(BuildObject go, int instanceId) {
-            objects.Add(instanceId, go);
+        public void AddObject(BuildObject buildObject, int instanceId) {
+            objects.Add(instanceId, buildObject);
         }
 
 
         public void SaveLocation(int saveID) {
             Hashtable objHash = new Hashtable();
-            foreach (KeyValuePair<int, BuildObject> obj in objects) {
-                if (obj.Value != null && obj.Value.gameObject.activeSelf) {
-                    if (obj.Value.MatrixId == 0)
-                        objHash.Add(obj.Key, new SerialObject(obj.Value.gameObject, obj.Value.name.Split('(')[0]));
+            foreach (KeyValuePair<int, BuildObject> entry in objects) {
+                if (entry.Value != null && entry.Value.gameObject.activeSelf) {
+                    if (entry.Value.MatrixId == 0)
+                        objHash.Add(entry.Key, new SerialObject(entry.Value.gameObject, entry.Value.name.Split('(')[0]));
                 }
             }
 
             if (isDestroyOnSave) {
-                foreach (KeyValuePair<int, BuildObject> obj in objects) {
-                    if (obj.Value != null) SmartPool.Instance.Despawn(obj.Value.gameObject);
+                foreach (KeyValuePair<int, BuildObject> entry in objects) {
+                    if (entry.Value != null) SmartPool.Instance.Despawn(entry.Value.gameObject);
                 }
             }
 
@@ -62,19 +62,19 @@ namespace GALMEZA.Game.SaveLoadModule {
 
             GameObject spawn = null;
             foreach (DictionaryEntry pair in loc) {
-                SerialObject sO = (SerialObject) loc[pair.Key];
+                SerialObject saved = (SerialObject) loc[pair.Key];
 
-                spawn = Instantiate(Resources.Load(resoursesPath + DataBaseManager.GetResourcesPath(sO.ObjectName)) as GameObject);
-                spawn.transform.position = sO.Position;
-                spawn.transform.rotation = sO.Rotation;
-                spawn.name = sO.ObjectName;
+                spawn = Instantiate(Resources.Load(resoursesPath + DataBaseManager.GetResourcesPath(saved.ObjectName)) as GameObject);
+                spawn.transform.position = saved.Position;
+                spawn.transform.rotation = saved.Rotation;
+                spawn.name = saved.ObjectName;
 
                 IInstanceSave instanceSaveable = spawn.GetComponent<IInstanceSave>();
                 if (instanceSaveable == null) instanceSaveable = spawn.GetComponentInChildren<IInstanceSave>();
                 if (instanceSaveable!=null) {instanceSaveable.HandlerId = (int)pair.Key;}
 
-                BuildObject bo = spawn.GetComponent<BuildObject>();
-                if (bo != null) bo.Place(instanceSaveable, true);
+                BuildObject buildObject = spawn.GetComponent<BuildObject>();
+                if (buildObject != null) buildObject.Place(instanceSaveable, true);
             }
         }
         
