@@ -46,12 +46,12 @@ namespace GALMEZA.Services.Push.Behaviors
             GoogleCloudMessageService.Instance.LoadLastMessage();
         }
 
-        void OnPushRecieved(string arg1, Dictionary<string, object> arg2)
+        void OnPushRecieved(string message, Dictionary<string, object> data)
         {
-            Debug.Log(GCM_DEBUG_TITLE + arg1);
-            foreach (var inPU in arg2)
+            Debug.Log(GCM_DEBUG_TITLE + message);
+            foreach (var pair in data)
             {
-                Debug.Log("GCM_REMOTE::" + "key:" + inPU.Key + " value:" + inPU.Value.ToString());
+                Debug.Log("GCM_REMOTE::" + "key:" + pair.Key + " value:" + pair.Value.ToString());
             }
         }
 
@@ -81,9 +81,9 @@ namespace GALMEZA.Services.Push.Behaviors
             LoadMessage();
         }
 
-        private void OnRegistrationResult(GP_GCM_RegistrationResult obj)
+        private void OnRegistrationResult(GP_GCM_RegistrationResult result)
         {
-            Debug.LogFormat("GCM_REMOTE::On registration result.msg:{0}, \n id:{1}", obj.Message, obj.RegistrationDeviceId);
+            Debug.LogFormat("GCM_REMOTE::On registration result.msg:{0}, \n id:{1}", result.Message, result.RegistrationDeviceId);
         }
 
         public void Dispose()
