@@ -360,12 +360,12 @@ namespace GALMEZA.Patterns
 			vector.z = Mathf.Clamp(vector.z, min.z, max.z);
 			return vector;
 		}
-		public static int Round(this int vector,int accuracy = 1)
+		public static int Round(this int value,int accuracy = 1)
 		{
 			// Integer division truncates toward zero, so 17 with accuracy 5 gives 15 and -17 gives
 			// -15; an accuracy of 0 throws DivideByZeroException.
-			vector /=accuracy;
-			return vector*accuracy;
+			value /=accuracy;
+			return value*accuracy;
 		}
 		public static Vector3 Floor(Vector3 vector,float accuracy = 1f)
 		{
@@ -446,9 +446,9 @@ namespace GALMEZA.Patterns
 			public static string GetXML<T> (T obj)where T : new()
 			{
 				XmlSerializer xmlser = new XmlSerializer (typeof(T));
-				using (StringWriter ostremm = new StringWriter()) {
-					xmlser.Serialize (ostremm, obj);
-					return ostremm.ToString ();
+				using (StringWriter writer = new StringWriter()) {
+					xmlser.Serialize (writer, obj);
+					return writer.ToString ();
 				}
 			}
 
