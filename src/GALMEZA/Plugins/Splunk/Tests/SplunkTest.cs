@@ -42,9 +42,9 @@ namespace GALMEZA.Plugins.Splunk.Tests
             Application.logMessageReceived -= HandleCallback;
         }
 
-        void HandleCallback( string condition, string stackTrace, LogType log )
+        void HandleCallback( string condition, string stackTrace, LogType type )
         {
-            logMsg += string.Format( "\nLEVEL:{0}, CONDITION:{1}\nSTACKTRACE {2}", log.ToString(), condition, stackTrace );
+            logMsg += string.Format( "\nLEVEL:{0}, CONDITION:{1}\nSTACKTRACE {2}", type.ToString(), condition, stackTrace );
         }
 
         void OnGUI()
