@@ -26,9 +26,9 @@ namespace GALMEZA.Game.Chests
         {
         }
 
-        private void ChestRefresh(ChestBase db_ch)
+        private void ChestRefresh(ChestBase chest)
         {
-            itemsListChest = db_ch.itemsListChest;
+            itemsListChest = chest.itemsListChest;
         }
 
 
