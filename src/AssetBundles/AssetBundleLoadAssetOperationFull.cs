@@ -1,4 +1,4 @@
-// Missing type: loads an asset out of a bundle. It waits, ticked by AssetBundleManager.Update, until the bundle is
+// Loads an asset out of a bundle. It waits, ticked by AssetBundleManager.Update, until the bundle is
 // loaded, then starts the asset request; it is done when the request is, or when the bundle failed.
 using System;
 using UnityEngine;

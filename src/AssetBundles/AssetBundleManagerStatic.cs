@@ -1,4 +1,4 @@
-// Missing type: the static side of AssetBundleManager. It downloads a bundle by name from the bundle folder (the
+// The static side of AssetBundleManager. It downloads a bundle by name from the bundle folder (the
 // stand-in for the bundle server; setting: environment variable GAME_BUNDLES_PATH, else StreamingAssets/AssetBundles),
 // keeps the download in a cache under persistentDataPath, loads it, and ticks the operations that wait on bundles.
 using System;

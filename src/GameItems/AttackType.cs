@@ -1,4 +1,4 @@
-// Missing type: how a weapon attacks; stored on Weapon/Supply rows by name.
+// How a weapon attacks; stored on Weapon/Supply rows by name.
 namespace GameItems {
     public enum AttackType
     {

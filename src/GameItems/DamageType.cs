@@ -1,4 +1,4 @@
-// Missing type: material of a hit object (picks the hit particles).
+// Material of a hit object (picks the hit particles).
 namespace GameItems {
     public enum DamageType
     {

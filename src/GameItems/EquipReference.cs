@@ -1,4 +1,4 @@
-// Missing type: the equipment slot an item takes; stored on item rows by name.
+// The equipment slot an item takes; stored on item rows by name.
 namespace GameItems {
     public enum EquipReference
     {

@@ -1,4 +1,4 @@
-// Missing type: marker of an inventory slot view.
+// Marker of an inventory slot view.
 namespace GameItems {
     public interface ISlot
     {

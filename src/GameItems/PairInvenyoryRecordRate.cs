@@ -1,4 +1,4 @@
-// Missing type: a drop item with its chance (0..1).
+// A drop item with its chance (0..1).
 using System;
 
 namespace GameItems {

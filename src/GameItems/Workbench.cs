@@ -1,4 +1,4 @@
-// Missing type: kind of workbench; compared as a byte with CraftPivot.WorkbenchType (0 = none needed), in the order of the bench item ids (96-99).
+// Kind of workbench; compared as a byte with CraftPivot.WorkbenchType (0 = none needed), in the order of the bench item ids (96-99).
 namespace GameItems {
     public enum Workbench : byte
     {

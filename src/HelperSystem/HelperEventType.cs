@@ -1,4 +1,4 @@
-// Missing type: a game event the helper listens for.
+// A game event the helper listens for.
 namespace HelperSystem
 {
     public enum HelperEventType

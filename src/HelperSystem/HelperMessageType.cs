@@ -1,4 +1,4 @@
-// Missing type: a helper (tutorial) message; helperConfig.xml and the helper progress save it by name.
+// A helper (tutorial) message; helperConfig.xml and the helper progress save it by name.
 namespace HelperSystem
 {
     public enum HelperMessageType

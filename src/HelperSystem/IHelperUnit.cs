@@ -1,4 +1,4 @@
-// Missing type: a helper condition, action or message, keyed by its message.
+// A helper condition, action or message, keyed by its message.
 namespace HelperSystem
 {
     public interface IHelperUnit

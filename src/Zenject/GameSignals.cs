@@ -1,4 +1,4 @@
-// Missing join: the game's own objects (singletons, pickups, UI) are not made by the game scene's container, so they
+// The game's own objects (singletons, pickups, UI) are not made by the game scene's container, so they
 // reach its quest signals here. The EventAggregator, made once per game scene with all of them, hands them on.
 // Null outside a game scene.
 using Zenject;

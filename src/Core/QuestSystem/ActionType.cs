@@ -1,4 +1,4 @@
-// Missing type: what a quest condition waits for (QuestCondition.QuestAction, by name or number from the quest JSON).
+// What a quest condition waits for (QuestCondition.QuestAction, by name or number from the quest JSON).
 namespace Core.QuestSystem
 {
     public enum ActionType

@@ -1,4 +1,4 @@
-// Missing type: the active quests. Each gets one observer per condition while it is active.
+// The active quests. Each gets one observer per condition while it is active.
 using System;
 using System.Collections.Generic;
 using Core.QuestSystem.Observers;

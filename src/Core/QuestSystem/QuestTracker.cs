@@ -1,4 +1,4 @@
-// Missing type: every quest by ID (built once from QuestDataController's configs), the completed ones, and the givers.
+// Every quest by ID (built once from QuestDataController's configs), the completed ones, and the givers.
 using System.Collections.Generic;
 using System.Linq;
 using Core.QuestSystem.Data;

@@ -1,4 +1,4 @@
-// Missing type: a quest config in play. Its conditions are its own copies, so the observers' progress
+// A quest config in play. Its conditions are its own copies, so the observers' progress
 // ("progress", "progress_percent", "c_complete") never reaches the loaded config.
 using System;
 using System.Collections.Generic;

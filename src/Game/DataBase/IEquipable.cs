@@ -1,4 +1,4 @@
-// Missing type: an item that takes an equipment slot (Armour, Supply, Weapon).
+// An item that takes an equipment slot (Armour, Supply, Weapon).
 namespace Game.DataBase
 {
     public interface IEquipable

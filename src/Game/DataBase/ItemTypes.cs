@@ -1,4 +1,4 @@
-// Missing type: item group of an item id (value = id / 1000000 - 10, DataBaseManager.IdToType); Armour, Weapon, Consumable, Constructions fixed by callers.
+// Item group of an item id (value = id / 1000000 - 10, DataBaseManager.IdToType).
 namespace Game.DataBase
 {
     public enum ItemTypes

@@ -1,4 +1,4 @@
-// Missing type: the fishing game. StartFishing (the cork fell in water) waits for a bite, then shows the pull UI:
+// The fishing game. StartFishing (the cork fell in water) waits for a bite, then shows the pull UI:
 // each pull (PullBtn) fills the swipe bar, which drains while the fish fights. A full bar lands the catch (the drops
 // of the water's DropBase go to the inventory); an empty bar loses the fish and a hook. IsActive while it runs.
 using System;

@@ -1,4 +1,4 @@
-// Missing type: names of the UI controllers that UIControllerParent switches between.
+// Names of the UI controllers that UIControllerParent switches between.
 namespace Game.UI
 {
     public enum ControllerNames

@@ -1,4 +1,4 @@
-// Missing type: the root of the game's UI (on the scene's main canvas). Its UIControllers are the top panels
+// The root of the game's UI (on the scene's main canvas). Its UIControllers are the top panels
 // (game canvas, player canvas, build, global map, game over, settings); callers switch them through Instance.
 using GALMEZA.Game;
 

@@ -1,4 +1,4 @@
-// Missing type: the quests one tab of the quest panel lists.
+// The quests one tab of the quest panel lists.
 using System.Collections.Generic;
 
 using Core.QuestSystem;

@@ -1,4 +1,4 @@
-// Missing type: tabs of the quest panel; SetContent(int) casts the tab index.
+// Tabs of the quest panel; SetContent(int) casts the tab index.
 namespace GameUI.Quest
 {
     public enum TabType

@@ -1,4 +1,4 @@
-// Missing type: the player's answer to the rate-us window; stored as a number in RateUsWindowState (missing key = None).
+// The player's answer to the rate-us window; stored as a number in RateUsWindowState (missing key = None).
 namespace GameUI.RateUs
 {
     public enum RateUsState

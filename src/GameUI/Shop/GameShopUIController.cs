@@ -1,4 +1,4 @@
-// Missing type: the shop tab of the player canvas. Its content is one scrolled list of sections (the crystal
+// The shop tab of the player canvas. Its content is one scrolled list of sections (the crystal
 // offers, the gold offers of the store...), each under a header; opening a shop scrolls to its section, and the gold shop shows a
 // tile for each product of the store.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Missing type: where the helper window shows a message (config field PositionID, by name); values not named in the code, left/right as HelperUtils.GetSide.
+// Where the helper window shows a message (config field PositionID, by name): on the left or the right.
 namespace HelperSystem.Data
 {
     public enum HelperUIPositionType

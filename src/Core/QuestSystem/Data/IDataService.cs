@@ -1,4 +1,4 @@
-// Missing type: source of the quest and quest-giver configurations.
+// Source of the quest and quest-giver configurations.
 using System;
 using System.Collections.ObjectModel;
 using Core.QuestSystem.Configuration;

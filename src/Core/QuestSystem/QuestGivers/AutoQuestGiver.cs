@@ -1,4 +1,4 @@
-// Missing type: gives its quest once the events of its Triggers marked true were reported to the EventAggregator
+// Gives its quest once the events of its Triggers marked true were reported to the EventAggregator
 // and those marked false were not.
 using System;
 using System.Collections.Generic;

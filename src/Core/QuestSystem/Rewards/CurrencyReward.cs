@@ -1,4 +1,4 @@
-// Missing type: a reward paid to the Wallet; value = {"Code": currency code such as "SOFT", "Count": amount}.
+// A reward paid to the Wallet; value = {"Code": currency code such as "SOFT", "Count": amount}.
 using Newtonsoft.Json.Linq;
 
 namespace Core.QuestSystem.Rewards

@@ -1,4 +1,4 @@
-// Missing type: a reward of inventory items; value = {"Id": item id, "Count": count}.
+// A reward of inventory items; value = {"Id": item id, "Count": count}.
 using Game.DataBase;
 using GALMEZA.Patterns;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,4 @@
-// Missing type: a reward that gives the next quest; value = its quest ID.
+// A reward that gives the next quest; value = its quest ID.
 using System;
 using Zenject;
 

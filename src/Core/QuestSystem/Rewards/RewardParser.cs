@@ -1,4 +1,4 @@
-// Missing type: turns a reward entry of the quest data (its RewardType and value) into the RewardItem kind that applies it.
+// Turns a reward entry of the quest data (its RewardType and value) into the RewardItem kind that applies it.
 using Zenject;
 
 namespace Core.QuestSystem.Rewards

@@ -1,4 +1,4 @@
-// Missing type: base of the single stat bars (PlayerEnergyIndicator, PlayerHealthIndicator...). The subclasses
+// Base of the single stat bars (PlayerEnergyIndicator, PlayerHealthIndicator...). The subclasses
 // subscribe OnPlayerStart and UpdateBar to PlayerStats' events; the bar fills like PlayerStatsUIController's and
 // flashes when it falls while low.
 using UnityEngine;
