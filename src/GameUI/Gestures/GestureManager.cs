@@ -30,26 +30,26 @@ namespace GameUI.Gestures
 
 		public void OnEnable()
 		{
-			_handAnimator.SetBool("UseAction", value: false);
+			_handAnimator.SetBool(BOOL_ACTION, false);
 		}
 
 		private void OnDisable()
 		{
-			_handAnimator.SetBool("UseAction", value: false);
+			_handAnimator.SetBool(BOOL_ACTION, false);
 		}
 
 		public void StartGesture(GestureType gesture)
 		{
-			base.gameObject.SetActive(value: true);
-			SetActiveAll(state: false);
-			_hand.SetActive(value: true);
+			gameObject.SetActive(true);
+			SetActiveAll(false);
+			_hand.SetActive(true);
 			SetAnimation(gesture);
 		}
 
 		private void SetAnimation(GestureType gesture)
 		{
-			_handAnimator.SetInteger("ActionID", (int)gesture);
-			_handAnimator.SetBool("UseAction", value: true);
+			_handAnimator.SetInteger(ACTION_ID, (int)gesture);
+			_handAnimator.SetBool(BOOL_ACTION, true);
 		}
 
 		public void SetActiveAll(bool state)
