@@ -40,11 +40,11 @@ namespace GameUI.DailyBonus
 
 		public DailyBonusContentView SetBalance(ShopBalance balance)
 		{
-			if ((bool)_costLabel)
+			if (_costLabel)
 			{
 				_costLabel.text = balance.ItemCount.ToString();
 			}
-			if ((bool)_slotIcon)
+			if (_slotIcon)
 			{
 				_slotIcon.sprite = DataBaseManager.ToSprite(balance.ItemId);
 			}
@@ -53,8 +53,7 @@ namespace GameUI.DailyBonus
 
 		public DailyBonusContentView SetTitle(string localizationKey)
 		{
-			string valueWithinCategory = Localization.GetValueWithinCategory("DailyBonus", localizationKey);
-			_titleLabel.text = valueWithinCategory;
+			_titleLabel.text = Localization.GetValueWithinCategory("DailyBonus", localizationKey);
 			return this;
 		}
 	}
