@@ -27,8 +27,8 @@ namespace GameItems {
 
         public void ChangeActive(ref BaseSlot activeSlot)
         {
-            if ((BaseSlot)activeSlot == this) return;
-            if ((BaseSlot)activeSlot != null)
+            if (activeSlot == this) return;
+            if (activeSlot != null)
             {
                 activeSlot.backGround.color = inactiveColor;
             }
