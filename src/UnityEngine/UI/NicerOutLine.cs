@@ -34,9 +34,9 @@ namespace UnityEngine.UI
             set
             {
                 this.m_EffectColor = value;
-                if (base.graphic != null)
+                if (graphic != null)
                 {
-                    base.graphic.SetVerticesDirty();
+                    graphic.SetVerticesDirty();
                 }
             }
         }
@@ -72,9 +72,9 @@ namespace UnityEngine.UI
                     return;
                 }
                 this.m_EffectDistance = value;
-                if (base.graphic != null)
+                if (graphic != null)
                 {
-                    base.graphic.SetVerticesDirty();
+                    graphic.SetVerticesDirty();
                 }
             }
         }
@@ -88,9 +88,9 @@ namespace UnityEngine.UI
             set
             {
                 this.m_UseGraphicAlpha = value;
-                if (base.graphic != null)
+                if (graphic != null)
                 {
-                    base.graphic.SetVerticesDirty();
+                    graphic.SetVerticesDirty();
                 }
             }
         }
@@ -117,17 +117,17 @@ namespace UnityEngine.UI
                 position.x += x;
                 position.y += y;
                 item.position = position;
-                Color32 color2 = color;
+                Color32 outlineColor = color;
 
                 if (m_UseGraphicAlpha)
                 {
                     // This reads the slot before it is overwritten below, so it uses the source
                     // vertex alpha. For example, an effect alpha of 128 on a vertex alpha of 51
                     // gives 128*51/255 = 25 with integer division.
-                    color2.a = (byte)((color2.a * verts[i].color.a) / 255);
+                    outlineColor.a = (byte)((outlineColor.a * verts[i].color.a) / 255);
                 }
 
-                item.color = color2;
+                item.color = outlineColor;
                 verts[i] = item;
             }
         }
