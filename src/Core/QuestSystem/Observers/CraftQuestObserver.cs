@@ -78,7 +78,7 @@ namespace Core.QuestSystem.Observers
             _craftedCount = 0;
             WritePair(key, progress.ToString());
             WriteProgress(string.Format("{0}/{1}", progress, _craftTargetCount));
-            WriteProgressPercent((float)progress/(float)_craftTargetCount);
+            WriteProgressPercent((float)progress/_craftTargetCount);
 
             if(progress >= _craftTargetCount)
             {
