@@ -118,12 +118,12 @@ namespace HelperSystem
 
 
         #region Reports
-        void OnCrouchRecieved(bool obj)
+        void OnCrouchRecieved(bool isCrouching)
         {
             AddEvent(HelperEventType.Crouch);
         }
 
-        void OnRunRecieved(bool obj)
+        void OnRunRecieved(bool isRunning)
         {
             AddEvent(HelperEventType.Run);
         }
@@ -248,8 +248,8 @@ namespace HelperSystem
         {
             if (_recievedEvents.Contains(HelperEventType.DetectResource))
                 return false;
-            EnvironmentObject obj = _resourceCache.GetResource(col);
-            if(obj == null)
+            EnvironmentObject resource = _resourceCache.GetResource(col);
+            if(resource == null)
                 return false;
             
             return false;
