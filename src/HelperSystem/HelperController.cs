@@ -131,7 +131,7 @@ namespace HelperSystem
             SaveController.WriteKey(LOCAL_HELPER_PROGRESS, data, id);
         }
         
-        void OnActiveSceneChanged(Scene arg0, Scene arg1)
+        void OnActiveSceneChanged(Scene previousScene, Scene activeScene)
         {
             if (!SceneManager.GetSceneByName(HELPER_SCENE_NAME).isLoaded)
             {
