@@ -87,13 +87,13 @@ namespace GameUI.Quest
 
         private void CreateQuestView(QuestUnit quest)
         {
-            var obj = _pool.Spawn();
-            obj.SetQuest(quest);
-            obj.transform.SetParent(_questViewsContent);
-            obj.transform.localScale = Vector3.one;
-            obj.gameObject.SetActive(true);
+            var view = _pool.Spawn();
+            view.SetQuest(quest);
+            view.transform.SetParent(_questViewsContent);
+            view.transform.localScale = Vector3.one;
+            view.gameObject.SetActive(true);
 
-            _createdViews.Add(quest.ID, obj);
+            _createdViews.Add(quest.ID, view);
         }
 
 
