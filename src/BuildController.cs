@@ -1,4 +1,4 @@
-// Missing type: the placement mode of constructions. ContextMenuUIController.OnBuild (the player builds an item)
+// The placement mode of constructions. ContextMenuUIController.OnBuild (the player builds an item)
 // spawns the item's piece from Resources "BuildPrimitives/…" before the player; each frame the piece snaps to the
 // nearest free connection dot of its BuildType on a placed building (BuildData's CarcassAsset dots), else it stays
 // before the player. Rotate turns it by its type's rotation step; AcceptPlaceItem places it, registers it with

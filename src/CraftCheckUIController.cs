@@ -1,4 +1,4 @@
-// Missing type: the resource check of the craft panel: each resource of the shown recipe with the count the
+// The resource check of the craft panel: each resource of the shown recipe with the count the
 // inventory has and the count the craft needs (times the multiplier). Raises OnCraftInfoSet when a recipe is shown.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Missing type: the craft panel of the craft tab. It shows the chosen recipe (its resources through
+// The craft panel of the craft tab. It shows the chosen recipe (its resources through
 // CraftCheckUIController, its results), starts the craft through CraftManager and offers cancel, speed-up and take.
 // CraftManager switches its states: Recipie (craft button), Progress (progress view, cancel, speed-up), Take.
 // While enabled it shows its results again when the multiplier changes.

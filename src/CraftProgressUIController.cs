@@ -1,4 +1,4 @@
-// Missing type: the progress view of the craft panel: the time left and a fill of the time passed.
+// The progress view of the craft panel: the time left and a fill of the time passed.
 using System;
 using UnityEngine;
 using UnityEngine.UI;

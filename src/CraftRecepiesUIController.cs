@@ -1,4 +1,4 @@
-// Missing type: the recipe list of the craft tab: the recipes of the active workbench (none: the hand recipes),
+// The recipe list of the craft tab: the recipes of the active workbench (none: the hand recipes),
 // one slot a recipe; a slot click shows the recipe in the craft panel.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Missing type: the craft tab of the player canvas. Its button's badge counts the new recipes and is cleared
+// The craft tab of the player canvas. Its button's badge counts the new recipes and is cleared
 // when the tab is opened.
 using GALMEZA.Game;
 
