@@ -150,11 +150,11 @@ public static class BalanceManager
                 return _sourceBalance;
             }
 
-            var menegerrOnlyCrush = GALMEZA.Patterns.Base.XmlSerial.ReadXml<List<Resource>>(Application.persistentDataPath + "/" + itemSourcesSaveName);
+            var savedSources = GALMEZA.Patterns.Base.XmlSerial.ReadXml<List<Resource>>(Application.persistentDataPath + "/" + itemSourcesSaveName);
 
-            if (menegerrOnlyCrush != null && menegerrOnlyCrush.Count > 0)
+            if (savedSources != null && savedSources.Count > 0)
             {
-                _sourceBalance = menegerrOnlyCrush;
+                _sourceBalance = savedSources;
                 
                 return _sourceBalance;
             }
@@ -180,7 +180,7 @@ public static class BalanceManager
                 }
             }
 
-            if (menegerrOnlyCrush != null && menegerrOnlyCrush.Count == 0)
+            if (savedSources != null && savedSources.Count == 0)
             {
                 Debug.LogWarning("ItemSources not found");
             }
