@@ -59,9 +59,9 @@ public class BalanceLoader : MonoBehaviour
 
         Debug.Log(path);
 
-        var f = File.Create(path);
-        f.Write(bytes, 0, bytes.Length);
-        f.Dispose();
+        var file = File.Create(path);
+        file.Write(bytes, 0, bytes.Length);
+        file.Dispose();
     }
 
     void Start()
@@ -86,9 +86,9 @@ public class BalanceLoader : MonoBehaviour
                 {
                     Connected = true;
 
-                    var d = JsonUtility.ToJson(_balanceConfig);
-                    var sd = d.Select(c => (byte) c).ToArray();
-                    Base.SaveFile(sd, Application.persistentDataPath + "/BalanceConfig.txt", Base.SaveMode.Rewrite);
+                    var json = JsonUtility.ToJson(_balanceConfig);
+                    var bytes = json.Select(c => (byte) c).ToArray();
+                    Base.SaveFile(bytes, Application.persistentDataPath + "/BalanceConfig.txt", Base.SaveMode.Rewrite);
                 }
             }
             catch
