@@ -13,7 +13,7 @@ public class AttackWeapon : AttackWeaponBase
         Animator.SetBool("IsAttack", true);
         while (Animator.GetFloat("AttackProgress") < 0.5f)
             yield return null;
-        Animator.SetBool("IsAttack", false); ;
+        Animator.SetBool("IsAttack", false);
     }
     public override IEnumerator OnPeak()
     {
