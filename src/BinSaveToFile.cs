@@ -25,16 +25,16 @@ public class BinSaveToFile
         }
     }
 
-    public void WriteAll(Hashtable obj = null)
+    public void WriteAll(Hashtable records = null)
     {
-        if (obj == null)
-            obj = CurrentRecords;
+        if (records == null)
+            records = CurrentRecords;
 
         FileStream stream = new FileStream(FilePath, FileMode.Create);
         BinaryFormatter binaryFormatter = new BinaryFormatter();
         try
         {
-            binaryFormatter.Serialize(stream, obj);
+            binaryFormatter.Serialize(stream, records);
         }
         catch (System.Runtime.Serialization.SerializationException ex)
         {
