@@ -82,7 +82,7 @@ public class BoatController : InteractableBase
         UserControl.OnClicked -= Init;
     }
 
-    void Init( Vector3 vector )
+    void Init( Vector3 screenPosition )
     {
         if( !_nearTransforms.Contains( SingletonMonoBehaviour<PersonInput>.Instance.transform ) )
         {
@@ -192,11 +192,11 @@ public class BoatController : InteractableBase
         Debug.Log( "_syncTransforms: " + _syncTransforms.Length);
         foreach( var t in _syncTransforms )
         {
-            var p = t.parent;
+            var parent = t.parent;
             t.SetParent( transform );
             var dir = ( transform.position - _lastFramePosition );
             transform.rotation = Quaternion.Lerp( transform.rotation, _targetRotation, Time.deltaTime * Mathf.Abs( _currentSpeed ) * ROTATION_FACTOR );
-            t.SetParent( p );
+            t.SetParent( parent );
             if( _nearTransforms.Contains( SingletonMonoBehaviour<PersonInput>.Instance.transform ) )
             {
                 t.position += dir;
