@@ -16,17 +16,17 @@ public class BowAttack : AttackWeapon
     {
         get
         {
-            bool CanStart = _attack.GetSupply(_attack.EquipedWeapon) != null;
-            if (!CanStart)
+            bool hasSupply = _attack.GetSupply(_attack.EquipedWeapon) != null;
+            if (!hasSupply)
                 TipsController.Instance.SetTip("Wrong Supply Equiped.", false);
-            return CanStart;
+            return hasSupply;
         }
     }
 
     public override void OnBegin()
     {
-        var supplyDot = PlayerEquipManager.Instance.EquipedItems.FirstOrDefault(x => x.Key.EquipReference == GameItems.EquipReference.Supply);
-        var supplyRecord = supplyDot.Value;
+        var supply = PlayerEquipManager.Instance.EquipedItems.FirstOrDefault(x => x.Key.EquipReference == GameItems.EquipReference.Supply);
+        var supplyRecord = supply.Value;
 
         _arrow = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(Resources.Load("Items/" + supplyRecord.Name) as GameObject, ArrowDot.position, ArrowDot.rotation, ArrowDot, Vector3.one);
         _attack.StartCoroutine(Sync(_arrow.transform, ArrowTarget));
