@@ -83,7 +83,7 @@ public class BufferingDownloadHandler : DownloadHandlerScript
             return;
         }
         
-        if ((ulong) _startPos != (ulong) FileSize) {
+        if (_startPos != (ulong) FileSize) {
             return;
         }
 
