@@ -51,7 +51,7 @@ public class BuildData : BuildObject, IEnvironmentDestoyReaction
     [ContextMenu("SaveDots")]
     public void SaveDots()
     {
-        var match = ScriptableObject.CreateInstance<CarcassData>();
+        var carcass = ScriptableObject.CreateInstance<CarcassData>();
 
         CarcassDot[] dotDatas = new CarcassDot[DotsData.Length];
 
@@ -65,9 +65,9 @@ public class BuildData : BuildObject, IEnvironmentDestoyReaction
             dotDatas[i].BuildType = DotsData[i]._buildType;
         }
        
-        match.Dots = dotDatas;
+        carcass.Dots = dotDatas;
 
-        ScriptableObjectUtility.SaveAsset(match);
+        ScriptableObjectUtility.SaveAsset(carcass);
     }
     [SerializeField] private Transform _carcassTransform;
 #region Placing
