@@ -41,21 +41,20 @@ public class BuildObject : MonoBehaviour , IMatrixPart
 			return;
 		}
 		
-		Extensions.GameObjectVector3Pair finded = null;
+		Extensions.GameObjectVector3Pair found = null;
 		foreach (var pair in combineDeactivate)
 		{
 			Vector3 combineDelta = transform.TransformVector(pair.second * 2);
-			bool state1 = Base.Round(combineDelta, 0.1f) == Base.Round(worldSpaceCombines, 0.1f);
-			if (state1)
+			if (Base.Round(combineDelta, 0.1f) == Base.Round(worldSpaceCombines, 0.1f))
 			{
-				finded = pair;
+				found = pair;
 				break;
 			}
 		}
 		
-		if (finded != null && finded.first != null )
+		if (found != null && found.first != null )
 		{
-			finded.first.SetActive(false);
+			found.first.SetActive(false);
 		}
 	}
 
