@@ -9,12 +9,12 @@ public class CategoryInterface : GALMEZA.Patterns.Singleton<CategoryInterface> {
 
 	public Transform ThemesRoot;
 	
-	public void InitThemes(GameObject questionButtonPrefab , IEnumerable<string> _questions) {
+	public void InitThemes(GameObject questionButtonPrefab , IEnumerable<string> themes) {
 		AutoSingletonMonoBehaviour<SmartPool>.Instance.DespawnAll ( ThemesRoot );
-		foreach ( string question in _questions ) {
+		foreach ( string theme in themes ) {
 			AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn ( questionButtonPrefab, ThemesRoot, Vector3.one )
 				.GetComponent <QuestionButton> ()
-				.Init ( question );
+				.Init ( theme );
 		}
 	}
 }
