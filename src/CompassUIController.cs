@@ -6,7 +6,7 @@ public class CompassUIController : MonoBehaviour
 {
     private Transform targetTransform;
 
-    private RectTransform links;
+    private RectTransform rectTransform;
 
     private Vector3 defaultPosition;
 
@@ -17,9 +17,9 @@ public class CompassUIController : MonoBehaviour
 
     private void Start()
     {
-        links = GetComponent<RectTransform>();
+        rectTransform = GetComponent<RectTransform>();
 
-        defaultPosition = links.localPosition;
+        defaultPosition = rectTransform.localPosition;
     }
 
     private void OnEnable()
@@ -46,7 +46,7 @@ public class CompassUIController : MonoBehaviour
             if (angle > 180) angle -= 360;
 
             defaultPosition.x = -angle * multiplier;
-            links.localPosition = defaultPosition;
+            rectTransform.localPosition = defaultPosition;
         }
     }
 
