@@ -42,57 +42,57 @@ public class ContextMenuUIController : Singleton<ContextMenuUIController>
 
     private Dictionary<ItemTypes, Action<InventoryRecord>> ActionDictionary = new Dictionary<ItemTypes, Action<InventoryRecord>>()
     {
-        { ItemTypes.Armour, id =>
+        { ItemTypes.Armour, record =>
             {
                 Debug.Log("Use Armour");
-                if (OnCallEquip != null) OnCallEquip(id);
+                if (OnCallEquip != null) OnCallEquip(record);
             }
         },
-        { ItemTypes.Destroy, id =>
+        { ItemTypes.Destroy, record =>
             {
-                DataBaseManager.Instance.RemoveInventoryRecord(id);
+                DataBaseManager.Instance.RemoveInventoryRecord(record);
             }
         },
-        { ItemTypes.Weapon, id =>
+        { ItemTypes.Weapon, record =>
             {
-                  if (OnCallEquip != null) OnCallEquip(id);
+                  if (OnCallEquip != null) OnCallEquip(record);
                 Debug.Log("Use Weapon");
             }
         },
-        { ItemTypes.Consumable, id =>
+        { ItemTypes.Consumable, record =>
             {
-                if (OnEat != null) OnEat(id);
+                if (OnEat != null) OnEat(record);
                 Debug.Log("Use Consumable");
             }
         },
-        { ItemTypes.Constructions, id =>
+        { ItemTypes.Constructions, record =>
             {
-                if (OnBuild != null) OnBuild(id);
+                if (OnBuild != null) OnBuild(record);
 
                 GameUIManager.Instance.SetActiveController( ControllerNames.BuildController );
                 Debug.Log("Use Constructions");
             }
         },
-        { ItemTypes.Supply, id =>
+        { ItemTypes.Supply, record =>
             {
-                if (OnTakeSupply != null) OnTakeSupply(id);
+                if (OnTakeSupply != null) OnTakeSupply(record);
                 Debug.Log("Use Supply");
             }
         },
 
-        { ItemTypes.Chest, id =>
+        { ItemTypes.Chest, record =>
             {
-                   SingletonMonoBehaviour<OpenPackUIController>.Instance.Initialize(id);
+                   SingletonMonoBehaviour<OpenPackUIController>.Instance.Initialize(record);
                 Debug.Log("Use Chest");
          
             }
         },
-        { ItemTypes.Crystals, id =>
+        { ItemTypes.Crystals, record =>
             {
-                if (id.Count <= 0)
+                if (record.Count <= 0)
                     return;
 
-                id.Count--;
+                record.Count--;
                 ShopManager.Activate(new ShopBalance()
                 {
                     Chance = 1f,
@@ -163,14 +163,14 @@ public class ContextMenuUIController : Singleton<ContextMenuUIController>
         SmartPool.Instance.DespawnAll(_root);
         
 
-        if (ActionDictionary.ContainsKey((ItemTypes)type))
+        if (ActionDictionary.ContainsKey(type))
         {
-            var obj = SmartPool.Instance.Spawn(_buttonPrefab, _root, Vector3.one);
-            var view = obj.GetComponent<SimpleUISlot>();
+            var button = SmartPool.Instance.Spawn(_buttonPrefab, _root, Vector3.one);
+            var view = button.GetComponent<SimpleUISlot>();
             view.Clear();
             view.Init(ActionNameDictionary[type]);
 
-            view.SetCallback(record, obj2 =>
+            view.SetCallback(record, data =>
             {
                 if (record.Count > 0)
                 {
@@ -231,12 +231,12 @@ public class ContextMenuUIController : Singleton<ContextMenuUIController>
     {
         if (ActionDictionary.ContainsKey(type))
         {
-            var obj = SmartPool.Instance.Spawn(_buttonPrefab, root, Vector3.one);
-            var view = obj.GetComponent<SimpleUISlot>();
+            var button = SmartPool.Instance.Spawn(_buttonPrefab, root, Vector3.one);
+            var view = button.GetComponent<SimpleUISlot>();
             view.Clear();
             view.Init(ActionNameDictionary[type]);
 
-            view.SetCallback(record, obj2 =>
+            view.SetCallback(record, data =>
             {
                 if (record.Count > 0)
                 {
