@@ -104,12 +104,12 @@ public class CraftManager : Singleton<CraftManager>
 
     public void UpdateGameUI(int level)
     {
-        int i = GetAvalibleRecepiesByLevel(level).Count - GetAvalibleRecepiesByLevel(level - 1).Count;
+        int newRecipes = GetAvalibleRecepiesByLevel(level).Count - GetAvalibleRecepiesByLevel(level - 1).Count;
 
         if (GameUIManager.Instance)
-            GameUIManager.Instance.GetController<PlayerCanvasUIController>().GetController<CraftTabUIController>().ButtonIndicator.Indicate(i > 0 ? i.ToString() : null);
+            GameUIManager.Instance.GetController<PlayerCanvasUIController>().GetController<CraftTabUIController>().ButtonIndicator.Indicate(newRecipes > 0 ? newRecipes.ToString() : null);
 
-        if (i > 0) RecepiesUiController.CreateSlots();
+        if (newRecipes > 0) RecepiesUiController.CreateSlots();
     }
 
     #region Database
@@ -423,14 +423,14 @@ public class CraftManager : Singleton<CraftManager>
         public int Multiplier;
         public bool IsInited = false;
 
-        public CraftingData(DB.CraftPivot[] pivots, int _multiplier, System.DateTime currenTime, Game.DataBase.CraftRecord[] records)
+        public CraftingData(DB.CraftPivot[] pivots, int multiplier, System.DateTime currenTime, Game.DataBase.CraftRecord[] records)
         {
             CraftingPivots = pivots;
-            Multiplier = _multiplier;
+            Multiplier = multiplier;
             Records = records;
 
             StartTime = currenTime;
-            EndTime = currenTime.AddSeconds(pivots[0].Time * _multiplier);
+            EndTime = currenTime.AddSeconds(pivots[0].Time * multiplier);
             IsInited = true;
         }
 
