@@ -27,16 +27,16 @@ public class CrossHairUIController : SingletonMonoBehaviour<CrossHairUIControlle
 
     public int byteState;
 
-    public void AddState(CrossHairStates ch, bool isAdd = true)
+    public void AddState(CrossHairStates state, bool isAdd = true)
     {
-        byte num = (byte) Mathf.Pow(2, (int) ch);
+        byte bit = (byte) Mathf.Pow(2, (int) state);
         if (isAdd)
         {
-            byteState = byteState | num;
+            byteState = byteState | bit;
         }
         else
         {
-            byteState = byteState & ~num;
+            byteState = byteState & ~bit;
         }
 
         UpdateState();
@@ -104,12 +104,12 @@ public class CrossHairUIController : SingletonMonoBehaviour<CrossHairUIControlle
             return;
         }
        
-        IEquipable lWeapon   = PlayerEquipManager.Instance.EquipedItems.Keys.FirstOrDefault(x => x.EquipReference == GameItems.EquipReference.Weapon);
+        IEquipable weapon   = PlayerEquipManager.Instance.EquipedItems.Keys.FirstOrDefault(x => x.EquipReference == GameItems.EquipReference.Weapon);
 
 
-        if (lWeapon != null)
+        if (weapon != null)
         {
-            ChangeCrossHair(lWeapon as Weapon);
+            ChangeCrossHair(weapon as Weapon);
         }
     }
 
