@@ -125,14 +125,14 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
     [ContextMenu("Food")]
     void Food()
     {
-        var pe = Expression.Parameter(typeof(Food), "x");
+        var parameter = Expression.Parameter(typeof(Food), "x");
 
         var stopWatch = new Stopwatch();
         
         stopWatch.Start();
         var count =
             BalanceDataBase.GetRecords<Food, UltimateData>(
-                Expression.Lambda<Func<Food, bool>>(Expression.Equal(Expression.Property(pe, typeof(BaseItem).GetMethod("get_Name")), Expression.Field(Expression.Constant(this), typeof(DataBaseManager).GetField("_foodName", System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.NonPublic)), false, typeof(string).GetMethod("op_Equality", System.Reflection.BindingFlags.Static|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic, null, new Type[]{typeof(string), typeof(string)}, null)), new ParameterExpression[]{pe}))
+                Expression.Lambda<Func<Food, bool>>(Expression.Equal(Expression.Property(parameter, typeof(BaseItem).GetMethod("get_Name")), Expression.Field(Expression.Constant(this), typeof(DataBaseManager).GetField("_foodName", System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.NonPublic)), false, typeof(string).GetMethod("op_Equality", System.Reflection.BindingFlags.Static|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic, null, new Type[]{typeof(string), typeof(string)}, null)), new ParameterExpression[]{parameter}))
 
                 .Length;
 
@@ -264,9 +264,9 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
     public InventoryRecord AddInventoryRecordLimited(InventoryRecord recodToAdd)
     {
         recodToAdd = recodToAdd.Copy();
-        var r = GameDataBase.GetRecord<InventoryRecord>(rec => rec.Id == recodToAdd.Id);
+        var record = GameDataBase.GetRecord<InventoryRecord>(rec => rec.Id == recodToAdd.Id);
         int drop = 0;
-        if (r == null)
+        if (record == null)
         {
             drop = recodToAdd.Count - DataBaseManager.SLOT_STACK_LIMIT;
             if (drop > 0)
@@ -277,16 +277,16 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
         }
         else
         {
-            drop = r.Count + recodToAdd.Count - DataBaseManager.SLOT_STACK_LIMIT;
+            drop = record.Count + recodToAdd.Count - DataBaseManager.SLOT_STACK_LIMIT;
             if (drop > 0)
             {
-                r.Count = DataBaseManager.SLOT_STACK_LIMIT;
+                record.Count = DataBaseManager.SLOT_STACK_LIMIT;
             }
             else
             {
-                r.Count += recodToAdd.Count;
+                record.Count += recodToAdd.Count;
             }
-            GameDataBase.InsertOrReplaceCache(r);
+            GameDataBase.InsertOrReplaceCache(record);
         }
         recodToAdd.Count = drop;
         Debug.Log("Drop: " + recodToAdd.Count);
@@ -324,7 +324,7 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
         PlayerEquipManager.OnArmourEquiped -= OnArmourEquipedHandler;
     }
 
-    void OnChangeId(int i)
+    void OnChangeId(int saveId)
     {
         if (_gameDataBase != null)
             _gameDataBase.CloseConnection();
