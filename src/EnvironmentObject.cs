@@ -107,10 +107,10 @@ public class EnvironmentObject : MonoBehaviour, IEnviromentObject, IHealth
 	{
 		_drop = null;
 
-		var strings = name.Split(' ');
-		var strings2 = strings[0].Split('(');
+		var words = name.Split(' ');
+		var firstWordParts = words[0].Split('(');
 
-		SourceName = strings2[0];
+		SourceName = firstWordParts[0];
 
 		var source = DataBaseManager.BalanceDataBase.GetRecord<SourceBalance>(x => x.SourceName == SourceName);
 		if (source != null)
@@ -129,10 +129,10 @@ public class EnvironmentObject : MonoBehaviour, IEnviromentObject, IHealth
 	{
 		_drop = null;
 
-		var strings = name.Split(' ');
-		var strings2 = strings[0].Split('(');
+		var words = name.Split(' ');
+		var firstWordParts = words[0].Split('(');
 
-		SourceName = strings2[0];
+		SourceName = firstWordParts[0];
 
 		var source = DataBaseManager.BalanceDataBase.GetRecord<SourceBalance>(x => x.SourceName == SourceName);
 
@@ -164,12 +164,12 @@ public class EnvironmentObject : MonoBehaviour, IEnviromentObject, IHealth
 	void SetParent()
 	{
 		var ray = new Ray(transform.position + Vector3.up * 100,Vector3.down);
-		var rcastAll = Physics.RaycastAll(ray);
+		var hits = Physics.RaycastAll(ray);
 		
-		foreach (var hit in rcastAll)
+		foreach (var hit in hits)
 		{
-			var componentM = hit.transform.GetComponent<MeshCollider>();
-			if (componentM)
+			var meshCollider = hit.transform.GetComponent<MeshCollider>();
+			if (meshCollider)
 			{
 				transform.SetParent(hit.transform);
 			}
