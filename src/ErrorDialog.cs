@@ -87,7 +87,7 @@ public class ErrorDialog : MonoBehaviour
 
     static IEnumerator Creating(Action onComplete)
     {
-        AsyncOperation operation = (AsyncOperation)SceneManager.LoadSceneAsync("ErrorScene", LoadSceneMode.Additive);
+        AsyncOperation operation = SceneManager.LoadSceneAsync("ErrorScene", LoadSceneMode.Additive);
 
         yield return operation;
         _enumerator = null;
@@ -160,12 +160,12 @@ public class ErrorDialog : MonoBehaviour
 
     public void SetError(ErrorType error, UnityAction action = null, UnityAction canselAction = null)
     {
-        string str;
-        errorString.TryGetValue(error, out str);
-        if (string.IsNullOrEmpty(str))
+        string message;
+        errorString.TryGetValue(error, out message);
+        if (string.IsNullOrEmpty(message))
             Debug.LogError("Cant Get Text By ErrorType: " + error.ToString());
 
-        SetError(error.ToString(), str, action , canselAction);
+        SetError(error.ToString(), message, action , canselAction);
 
         if (StoreButton != null)
             StoreButton.SetActive(_showWithStore.Contains(error));
