@@ -38,24 +38,24 @@ public static class Extensions
         return element;
     }
 
-    public static bool CheckOutOfRange<T>(this T[][][] mas, Vector3 position)
+    public static bool CheckOutOfRange<T>(this T[][][] matrix, Vector3 position)
     {
         if (position.x < 0 || position.z < 0 || position.y < 0)
         {
             return true;
         }
 
-        if (mas.Length - 1 < position.x)
+        if (matrix.Length - 1 < position.x)
         {
             return true;
         }
 
-        if (mas[0].Length - 1 < position.z)
+        if (matrix[0].Length - 1 < position.z)
         {
             return true;
         }
 
-        if (mas[0][0].Length - 1 < position.y)
+        if (matrix[0][0].Length - 1 < position.y)
         {
             return true;
         }
@@ -63,24 +63,24 @@ public static class Extensions
         return false;
     }
 
-    public static bool CheckOutOfRange<T>(this T[][][] mas, int x, int y, int z)
+    public static bool CheckOutOfRange<T>(this T[][][] matrix, int x, int y, int z)
     {
         if (x < 0 || z < 0 || y < 0)
         {
             return true;
         }
 
-        if (mas.Length - 1 < x)
+        if (matrix.Length - 1 < x)
         {
             return true;
         }
 
-        if (mas[0].Length - 1 < z)
+        if (matrix[0].Length - 1 < z)
         {
             return true;
         }
 
-        if (mas[0][0].Length - 1 < y)
+        if (matrix[0][0].Length - 1 < y)
         {
             return true;
         }
@@ -153,17 +153,17 @@ public static class Extensions
         return vectors;
     }
 
-    public static T GetElement<T>(this T[][][] mas, int x, int z, int y)
+    public static T GetElement<T>(this T[][][] matrix, int x, int z, int y)
     {
-        if (mas.CheckOutOfRange(x, y, z))
+        if (matrix.CheckOutOfRange(x, y, z))
         {
             return default(T);
         }
 
-        return mas[x][z][y];
+        return matrix[x][z][y];
     }
 
-    public static T[] GetElements<T>(this T[][][] mas, Vector3 position, Vector3 size)
+    public static T[] GetElements<T>(this T[][][] matrix, Vector3 position, Vector3 size)
         where T : MonoBehaviour
     {
         List<T> elements = new List<T>();
@@ -173,9 +173,9 @@ public static class Extensions
             {
                 for (int y = (int) (position.y - size.y); y < (int) (position.y + size.y) + 1; y++)
                 {
-                    if (mas.GetElement(x, z, y))
+                    if (matrix.GetElement(x, z, y))
                     {
-                        elements.Add(mas.GetElement(x, z, y));
+                        elements.Add(matrix.GetElement(x, z, y));
                     }
                 }
             }
@@ -184,28 +184,28 @@ public static class Extensions
         return elements.ToArray();
     }
 
-    public static T GetElement<T>(this T[][][] mas, Vector3 vector)
+    public static T GetElement<T>(this T[][][] matrix, Vector3 vector)
     {
-        return mas.GetElement((int) vector.x, (int) vector.z, (int) vector.y);
+        return matrix.GetElement((int) vector.x, (int) vector.z, (int) vector.y);
     }
 
-    public static bool SetElement<T>(this T[][][] mas, T element, Vector3 vector)
+    public static bool SetElement<T>(this T[][][] matrix, T element, Vector3 vector)
     {
-        return mas.SetElement(element, (int) vector.x, (int) vector.z, (int) vector.y);
+        return matrix.SetElement(element, (int) vector.x, (int) vector.z, (int) vector.y);
     }
 
-    public static bool SetElement<T>(this T[][][] mas, T element, int x, int z, int y)
+    public static bool SetElement<T>(this T[][][] matrix, T element, int x, int z, int y)
     {
-        if (mas.CheckOutOfRange(x, y, z))
+        if (matrix.CheckOutOfRange(x, y, z))
         {
             return false;
         }
 
-        mas[x][z][y] = element;
+        matrix[x][z][y] = element;
         return true;
     }
 
-    public static bool CheckElements<T>(this T[][][] mas)
+    public static bool CheckElements<T>(this T[][][] matrix)
     {
         return false;
     }
