@@ -381,8 +381,8 @@ public class CraftManager : Singleton<CraftManager>
         if (data == null)
             return;
 
-        string s = XmlSerial.GetXML(data);
-        SaveController.WriteKey(key, s, SaveController.GlobalSaveId);
+        string xml = XmlSerial.GetXML(data);
+        SaveController.WriteKey(key, xml, SaveController.GlobalSaveId);
     }
 
     private void DeleteData(string key)
@@ -398,16 +398,16 @@ public class CraftManager : Singleton<CraftManager>
 
     public CraftingData LoadData(string key)
     {
-        string s = SaveController.GetKey<string>(key, SaveController.GlobalSaveId);
+        string xml = SaveController.GetKey<string>(key, SaveController.GlobalSaveId);
 
-        if (string.IsNullOrEmpty(s))
+        if (string.IsNullOrEmpty(xml))
         {
             Debug.Log("[CraftManager] Data not found.");
             return null;
         }
 
-        Debug.LogError(string.Format("[CraftManager] LoadData. {0}", s));
-        return XmlSerial.GetObjectFromXML<CraftingData>(s);
+        Debug.LogError(string.Format("[CraftManager] LoadData. {0}", xml));
+        return XmlSerial.GetObjectFromXML<CraftingData>(xml);
     }
 
     #endregion
