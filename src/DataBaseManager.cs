@@ -407,13 +407,13 @@ public class DataBaseManager : GALMEZA.Patterns.Singleton<DataBaseManager>
 
     public static string IdToName(int id)
     {
-        var name = BalanceDataBase.GetRecord<UltimateData>(data => data.Id == id && data.PropertyName=="Name");
-        if (name == null)
+        var nameData = BalanceDataBase.GetRecord<UltimateData>(data => data.Id == id && data.PropertyName=="Name");
+        if (nameData == null)
         {
             Debug.LogError(id+" Name Not found");
             return null;
         }
-        return name.Value;
+        return nameData.Value;
     }
 
     public static int NameToId(string name)
