@@ -104,12 +104,12 @@ public class CraftManager : Singleton<CraftManager>
 
     public void UpdateGameUI(int level)
     {
-        int i = GetAvalibleRecepiesByLevel(level).Count - GetAvalibleRecepiesByLevel(level - 1).Count;
+        int newRecipes = GetAvalibleRecepiesByLevel(level).Count - GetAvalibleRecepiesByLevel(level - 1).Count;
 
         if (GameUIManager.Instance)
-            GameUIManager.Instance.GetController<PlayerCanvasUIController>().GetController<CraftTabUIController>().ButtonIndicator.Indicate(i > 0 ? i.ToString() : null);
+            GameUIManager.Instance.GetController<PlayerCanvasUIController>().GetController<CraftTabUIController>().ButtonIndicator.Indicate(newRecipes > 0 ? newRecipes.ToString() : null);
 
-        if (i > 0) RecepiesUiController.CreateSlots();
+        if (newRecipes > 0) RecepiesUiController.CreateSlots();
     }
 
     #region Database
@@ -381,8 +381,8 @@ public class CraftManager : Singleton<CraftManager>
         if (data == null)
             return;
 
-        string s = XmlSerial.GetXML(data);
-        SaveController.WriteKey(key, s, SaveController.GlobalSaveId);
+        string xml = XmlSerial.GetXML(data);
+        SaveController.WriteKey(key, xml, SaveController.GlobalSaveId);
     }
 
     private void DeleteData(string key)
@@ -398,16 +398,16 @@ public class CraftManager : Singleton<CraftManager>
 
     public CraftingData LoadData(string key)
     {
-        string s = SaveController.GetKey<string>(key, SaveController.GlobalSaveId);
+        string xml = SaveController.GetKey<string>(key, SaveController.GlobalSaveId);
 
-        if (string.IsNullOrEmpty(s))
+        if (string.IsNullOrEmpty(xml))
         {
             Debug.Log("[CraftManager] Data not found.");
             return null;
         }
 
-        Debug.LogError(string.Format("[CraftManager] LoadData. {0}", s));
-        return XmlSerial.GetObjectFromXML<CraftingData>(s);
+        Debug.LogError(string.Format("[CraftManager] LoadData. {0}", xml));
+        return XmlSerial.GetObjectFromXML<CraftingData>(xml);
     }
 
     #endregion
@@ -423,14 +423,14 @@ public class CraftManager : Singleton<CraftManager>
         public int Multiplier;
         public bool IsInited = false;
 
-        public CraftingData(DB.CraftPivot[] pivots, int _multiplier, System.DateTime currenTime, Game.DataBase.CraftRecord[] records)
+        public CraftingData(DB.CraftPivot[] pivots, int multiplier, System.DateTime currenTime, Game.DataBase.CraftRecord[] records)
         {
             CraftingPivots = pivots;
-            Multiplier = _multiplier;
+            Multiplier = multiplier;
             Records = records;
 
             StartTime = currenTime;
-            EndTime = currenTime.AddSeconds(pivots[0].Time * _multiplier);
+            EndTime = currenTime.AddSeconds(pivots[0].Time * multiplier);
             IsInited = true;
         }
 
