@@ -1,4 +1,4 @@
-// Missing type: the farm panel of the inventory tab: one slot (a farm plot or an animal to tame) that takes an item
+// The farm panel of the inventory tab: one slot (a farm plot or an animal to tame) that takes an item
 // of its category from the inventory ("Seeds": feed items named *Seed*, "AnimalFeed": any feed item).
 // The slot holds the first fitting record of the inventory; its click moves that item into the slot: one is taken from
 // the inventory and OnItemMoved raised.

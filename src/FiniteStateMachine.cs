@@ -1,5 +1,5 @@
 /*
- * Missing type: a finite state machine over one owner. States are registered once, bound to the
+ * A finite state machine over one owner. States are registered once, bound to the
  * owner and keyed by their StateID in registration order (callers walk Keys from last to first as
  * priority). ChangeState leaves the current state and enters the new one; Update runs the current
  * state's Execute. CurrentState is null until the first ChangeState.

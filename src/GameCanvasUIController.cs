@@ -1,4 +1,4 @@
-// Missing type: the gameplay canvas, holding the HUD and the player's controls (joystick, touch pad, attack
+// The gameplay canvas, holding the HUD and the player's controls (joystick, touch pad, attack
 // and use buttons). It is the panel shown for GAME_CANVAS, for Gameplay and while placing a building (BuildController:
 // its build panel's Rotate, Accept and Cancel).
 using GALMEZA.Game;

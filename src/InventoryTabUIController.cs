@@ -1,4 +1,4 @@
-// Missing type: the inventory tab of the player canvas (inventory grid, farm slot...). Its button's badge
+// The inventory tab of the player canvas (inventory grid, farm slot...). Its button's badge
 // counts the new items and is cleared when the tab is opened.
 using GALMEZA.Game;
 

@@ -1,4 +1,4 @@
-// Missing type: the inventory grid of the inventory tab. It shows one slot for each inventory record and
+// The inventory grid of the inventory tab. It shows one slot for each inventory record and
 // opens the item's context menu when a slot is clicked; it is rebuilt when items come in or are used.
 using System;
 using System.Collections.Generic;

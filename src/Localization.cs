@@ -1,4 +1,4 @@
-// Missing type: the game's texts by key, handed on to SmartLocalization's LanguageManager.
+// The game's texts by key, handed on to SmartLocalization's LanguageManager.
 using SmartLocalization;
 
 public static class Localization

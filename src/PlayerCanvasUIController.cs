@@ -1,4 +1,4 @@
-// Missing type: the player menu canvas; its UIControllers are the tabs (inventory first, craft, shop...).
+// The player menu canvas; its UIControllers are the tabs (inventory first, craft, shop...).
 // It is the panel shown for PLAYER_CANVAS and for Inventory, which shows the inventory tab with its grid.
 using GALMEZA.Game;
 using Game.UI;
