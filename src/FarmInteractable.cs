@@ -72,7 +72,7 @@ public class FarmInteractable : InteractableBase
 
     public void OnEnable()
     {
-        Base.SetLayer(gameObject, 29);
+        Base.SetLayer(gameObject, (int)Layers.PhysicLayers.Interactable);
     }
 
     public GameObject worldTimeCanvas;

@@ -71,7 +71,7 @@ public class FishingAttack : AttackWeapon
 
         BendFunc(1);
         _cork.Initialize(5, 0.15f);
-        _cork.StartThrow(_attack.transform.forward, (1 << 4) | (1 << 31), ProcessThrow);
+        _cork.StartThrow(_attack.transform.forward, (1 << (int)Layers.PhysicLayers.Water) | (1 << (int)Layers.PhysicLayers.Ground), ProcessThrow);
         BendFunc(0);
 
         while (!Processed)

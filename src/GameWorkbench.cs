@@ -41,7 +41,7 @@ public class GameWorkbench : InteractableBase
     // Use this for initialization
     void Start()
     {
-        gameObject.SetLayer(29);
+        gameObject.SetLayer((int)Layers.PhysicLayers.Interactable);
         foreach (var state in _wbStates) GameSignals.Craft?.Fire(EventConstants.Craft.ADD_WORKBENCH, (int)state.Type + "|" + state.Level, string.Empty);
     }
 
