@@ -140,7 +140,7 @@ public class LocationManager_v2 : MonoBehaviour
 	/// </summary>
 	private Dictionary<SeamlessWorld, GameObject[]> fogs = new Dictionary<SeamlessWorld, GameObject[]>();
 	private List<Scene> LoadedScenes = new List<Scene>();
-	protected bool SetKinematic;
+	protected bool _isKinematicPlayer;
 	private bool reciveMarker;
 	/// <summary>
 	/// Registers the singleton, reloads the island table and subscribes to spawn and scene-load
@@ -250,9 +250,9 @@ public class LocationManager_v2 : MonoBehaviour
 			yield return null;
 		}
 
-		Transform temp = PersonInput.Instance.transform;
+		Transform playerTransform = PersonInput.Instance.transform;
 
-        oldPos = GetProectedPosition(temp.position);
+        oldPos = GetProectedPosition(playerTransform.position);
         var ws = FindScenesToLoad(oldPos);
         if (ws.Length > 0)
         {
@@ -263,7 +263,7 @@ public class LocationManager_v2 : MonoBehaviour
             IsKinematicPlayer = false;
         }
 
-        player = temp;
+        player = playerTransform;
     }
 	/// <summary>
 	/// Setting this to true disables PersonInput's character controller, and setting it to false
@@ -271,10 +271,10 @@ public class LocationManager_v2 : MonoBehaviour
 	/// </summary>
 	private bool IsKinematicPlayer
     {
-		get => SetKinematic;
+		get => _isKinematicPlayer;
 		set 
 		{
-			SetKinematic = value;
+			_isKinematicPlayer = value;
 			PersonInput.Instance._controller.Cc.enabled = !value;
 		}
 	}
@@ -326,14 +326,14 @@ public class LocationManager_v2 : MonoBehaviour
 			else
 			{
 				// Matches by BundleName rather than by reference.
-				var temp = fogs.Keys.FirstOrDefault((x) => { return x.BundleName == ws.BundleName; });
-				if (temp != null)
+				var fogged = fogs.Keys.FirstOrDefault((x) => { return x.BundleName == ws.BundleName; });
+				if (fogged != null)
 				{
-					foreach (var item in fogs[temp])
+					foreach (var item in fogs[fogged])
 					{
 						Destroy(item);
 					}
-					fogs.Remove(temp);
+					fogs.Remove(fogged);
 				}
 				else
 				{
@@ -348,11 +348,11 @@ public class LocationManager_v2 : MonoBehaviour
 	/// <summary>
 	/// Zeroing y keeps jumps and slopes from counting as movement between islands.
 	/// </summary>
-	Vector3 GetProectedPosition(Vector3 vector)
+	Vector3 GetProectedPosition(Vector3 position)
 	{
-		var temp = vector;
-		temp.y = 0;
-		return temp;
+		var projected = position;
+		projected.y = 0;
+		return projected;
 	}
 
 	/// <summary>
@@ -431,9 +431,9 @@ public class LocationManager_v2 : MonoBehaviour
 	/// Only the flag matters here, and the answer is just logged. A refusal is recorded by the
 	/// cancel callback.
 	/// </summary>
-	void ReciveMessage(bool b)
+	void ReciveMessage(bool answer)
 	{
-		Debug.LogWarning("ReciveMessage " + b);
+		Debug.LogWarning("ReciveMessage " + answer);
 
 		reciveMarker = true;
 	}
