@@ -72,74 +72,74 @@ public class Matrix<T> : Object where T : MonoBehaviour
         }
 	}
 
-	public Matrix(SaveLoadMatrix.MatrixPivot pivot, SaveLoadMatrix.MatrixData[] sm, int MatrixId)
+	public Matrix(SaveLoadMatrix.MatrixPivot pivot, SaveLoadMatrix.MatrixData[] data, int matrixId)
 	{
-		if (MatrixId == 0)
+		if (matrixId == 0)
 		{
-			Debug.Log("[Matrix] -> What a fuck?!. matrixID: " + MatrixId);
+			Debug.Log("[Matrix] -> What a fuck?!. matrixID: " + matrixId);
 			return;
 		}
-		Id = MatrixId;
+		Id = matrixId;
 
 		MatrixRotation = Quaternion.Euler(pivot.eulerRotation);
  
         Elements = CreateMatrix((int)pivot.MatrixSize.x,(int) pivot.MatrixSize.z,(int) pivot.MatrixSize.y);
         
-        for (int i = 0; i < sm.Length; i++)
+        for (int i = 0; i < data.Length; i++)
         {
-	        if (Elements[(int) sm[i].ParsedMatrixPosition.x][(int) sm[i].ParsedMatrixPosition.z][(int) sm[i].ParsedMatrixPosition.y] != null)
+	        if (Elements[(int) data[i].ParsedMatrixPosition.x][(int) data[i].ParsedMatrixPosition.z][(int) data[i].ParsedMatrixPosition.y] != null)
 	        {
-		        Debug.LogError("[Matrix] Full House |"+ sm[i].ObjectId +"|");
+		        Debug.LogError("[Matrix] Full House |"+ data[i].ObjectId +"|");
 		        continue;
 	        }
-	        if (string.IsNullOrEmpty(sm[i].ObjectId)) continue;
+	        if (string.IsNullOrEmpty(data[i].ObjectId)) continue;
 
 	        var prefabResources =
-		        Resources.Load("BuildPrimitives/" + DataBaseManager.GetResourcesPath(sm[i].ObjectId));
+		        Resources.Load("BuildPrimitives/" + DataBaseManager.GetResourcesPath(data[i].ObjectId));
 	        if (prefabResources == null)
 	        {
-		        Debug.LogError("[Matrix] Try to spawn Null |"+ sm[i].ObjectId +"|");
+		        Debug.LogError("[Matrix] Try to spawn Null |"+ data[i].ObjectId +"|");
 		        continue;
 	        }
 	        
 	        GameObject go = Instantiate(prefabResources) as GameObject;
-	        go.transform.position = sm[i].parsedPosition;
-	        go.transform.rotation = Quaternion.Euler(sm[i].eulerRotation);
+	        go.transform.position = data[i].parsedPosition;
+	        go.transform.rotation = Quaternion.Euler(data[i].eulerRotation);
                     
 	        BuildObject matrixPart = go.GetComponent<BuildObject>();
 	        matrixPart.ActivateColliders();
 	        if (matrixPart.InstanceSave)
 	        {
-		        matrixPart.InstanceSave.HandlerId = sm[i].InstanceId;
+		        matrixPart.InstanceSave.HandlerId = data[i].InstanceId;
 	        }
 
 	        for (int j = 0; j < matrixPart.Size.y; j++)
 	        {
-		        if (Elements.CheckOutOfRange((int)sm[i].ParsedMatrixPosition.x , (int)sm[i].ParsedMatrixPosition.y + j, (int)sm[i].ParsedMatrixPosition.z))
+		        if (Elements.CheckOutOfRange((int)data[i].ParsedMatrixPosition.x , (int)data[i].ParsedMatrixPosition.y + j, (int)data[i].ParsedMatrixPosition.z))
 		        {
-			        SplunkController.Instance.LogException(string.Format("[Out Of Range] Insert {0} (Swap Y And Z), i: {1} ; MatrixSize : {2}",sm[i].ParsedMatrixPosition, j,  pivot.MatrixSize),string.Empty);
+			        SplunkController.Instance.LogException(string.Format("[Out Of Range] Insert {0} (Swap Y And Z), i: {1} ; MatrixSize : {2}",data[i].ParsedMatrixPosition, j,  pivot.MatrixSize),string.Empty);
 			        continue;
 		        }
-		        Elements[(int) sm[i].ParsedMatrixPosition.x][(int) sm[i].ParsedMatrixPosition.z][(int) sm[i].ParsedMatrixPosition.y + j] = matrixPart as T;
+		        Elements[(int) data[i].ParsedMatrixPosition.x][(int) data[i].ParsedMatrixPosition.z][(int) data[i].ParsedMatrixPosition.y + j] = matrixPart as T;
 	        }
 	        
-	        MatrixManager.DeactivateCombinesNearby(this as Matrix<BuildObject>, matrixPart, sm[i].ParsedMatrixPosition);
-	        matrixPart.MatrixId = MatrixId;
+	        MatrixManager.DeactivateCombinesNearby(this as Matrix<BuildObject>, matrixPart, data[i].ParsedMatrixPosition);
+	        matrixPart.MatrixId = matrixId;
         }
         
         var matrix = Elements as BuildObject[][][];
 
         for (int i = 0; i < matrix.Length; i++)
         {
-	        var value = matrix[i];
-	        for (int j = 0; j < value.Length; j++)
+	        var slice = matrix[i];
+	        for (int j = 0; j < slice.Length; j++)
 	        {
-		        for (int k = 0; k < value[j].Length; k++)
+		        for (int k = 0; k < slice[j].Length; k++)
 		        {
-			        if (value[j][k] != null)
+			        if (slice[j][k] != null)
 			        {
 
-				        MatrixManager.DeactivateCombinesNearby(this as Matrix<BuildObject>,value[j][k], new Vector3(i,k,j));
+				        MatrixManager.DeactivateCombinesNearby(this as Matrix<BuildObject>,slice[j][k], new Vector3(i,k,j));
 			        }
 
 		        }
@@ -231,24 +231,24 @@ public class Matrix<T> : Object where T : MonoBehaviour
 		}
 	}
 
-	public static bool CheckOutOfRange(int x, int y, int z, T[][][] mas)
+	public static bool CheckOutOfRange(int x, int y, int z, T[][][] matrix)
 	{
 		if (x < 0 || z < 0 || y < 0)
 		{
 			return true;
 		}
 
-		if (mas.Length - 1 < x)
+		if (matrix.Length - 1 < x)
 		{
 			return true;
 		}
 		
-		if (mas[0].Length - 1 < z)
+		if (matrix[0].Length - 1 < z)
 		{
 			return true;
 		}
 		
-		if (mas[0][0].Length - 1 < y)
+		if (matrix[0][0].Length - 1 < y)
 		{
 			return true;
 		}
@@ -320,15 +320,15 @@ public class Matrix<T> : Object where T : MonoBehaviour
 	{
 		for (int x = 0; x < matrix.Length; x++)
 		{
-			string ln = x.ToString();
+			string line = x.ToString();
 			for (int z = 0; z < matrix[x].Length; z++)
 			{
 				for (int y = 0; y < matrix[x][z].Length; y++)
 				{
-					ln += "\t\t" + ((Elements.GetElement(x,z,y)) != null ? matrix[x][z][y].transform.position.ToString() : "NULL");
+					line += "\t\t" + ((Elements.GetElement(x,z,y)) != null ? matrix[x][z][y].transform.position.ToString() : "NULL");
 				}
 			}
-			Debug.Log(ln);
+			Debug.Log(line);
 		}
 	}
 
