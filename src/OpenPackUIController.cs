@@ -75,25 +75,25 @@ public class OpenPackUIController : SingletonMonoBehaviour<OpenPackUIController>
 		ActiveBalances = pack;
 
 		while (_uiSlots.Count < 10 && ActiveBalances.pairs.pairs.Length > 0) {
-			foreach (var b in ActiveBalances.pairs.pairs) {
+			foreach (var pair in ActiveBalances.pairs.pairs) {
 				var go = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(simpleUiSlot, root, Vector3.one);
-				var splt = go.GetComponent<SimpleUISlot>();
-				_uiSlots.Add(splt);
-				splt.Clear();
-				var itemName = DataBaseManager.IdToName(b.itemId);
-				Debug.Log(itemName + b.itemId);
-				splt.Init(string.Empty, DataBaseManager.ToSprite(itemName), Color.white);
-				splt.SetCallback(b);
+				var slot = go.GetComponent<SimpleUISlot>();
+				_uiSlots.Add(slot);
+				slot.Clear();
+				var itemName = DataBaseManager.IdToName(pair.itemId);
+				Debug.Log(itemName + pair.itemId);
+				slot.Init(string.Empty, DataBaseManager.ToSprite(itemName), Color.white);
+				slot.SetCallback(pair);
 			}
 
-			foreach (var b in ActiveBalances.pairs.pairs) {
+			foreach (var pair in ActiveBalances.pairs.pairs) {
 				var go = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(simpleUiSlot, root, Vector3.one);
-				var splt = go.GetComponent<SimpleUISlot>();
-				_uiSlots.Add(splt);
-				splt.Clear();
-				var itemName = DataBaseManager.IdToName(b.itemId);
-				splt.Init(string.Empty, DataBaseManager.ToSprite(itemName), Color.white);
-				splt.SetCallback(b);
+				var slot = go.GetComponent<SimpleUISlot>();
+				_uiSlots.Add(slot);
+				slot.Clear();
+				var itemName = DataBaseManager.IdToName(pair.itemId);
+				slot.Init(string.Empty, DataBaseManager.ToSprite(itemName), Color.white);
+				slot.SetCallback(pair);
 			}
 		}
 	}
@@ -112,7 +112,7 @@ public class OpenPackUIController : SingletonMonoBehaviour<OpenPackUIController>
 
 	private IEnumerator Slide() {
 		SetActive(false);
-		var rnd = PickRandom();
+		var reward = PickRandom();
 
 		int counter = 0;
 		while (counter < _slideTimes) {
@@ -125,10 +125,10 @@ public class OpenPackUIController : SingletonMonoBehaviour<OpenPackUIController>
 			yield return null;
 		}
 
-		var t = FindLocalPosition(rnd, root.position.x);
+		var rewardSlot = FindLocalPosition(reward, root.position.x);
 
-		while (System.Math.Abs(t.position.x - targetDot.position.x) > 25f) {
-			root.position -= Vector3.right * Mathf.Clamp(System.Math.Abs(t.position.x - targetDot.position.x) / 25, 0, _slideSpeed.CurrentValue);
+		while (System.Math.Abs(rewardSlot.position.x - targetDot.position.x) > 25f) {
+			root.position -= Vector3.right * Mathf.Clamp(System.Math.Abs(rewardSlot.position.x - targetDot.position.x) / 25, 0, _slideSpeed.CurrentValue);
 			if (root.localPosition.x < -(root.rect.width / 2) - slotOffset) {
 				root.localPosition = Vector3.zero;
 				Debug.Log(root.localPosition);
@@ -138,11 +138,11 @@ public class OpenPackUIController : SingletonMonoBehaviour<OpenPackUIController>
 			yield return null;
 		}
 
-		name.text = GALMEZA.Patterns.Base.InsertSymbol(DataBaseManager.IdToName(rnd.itemId), ' ');
+		name.text = GALMEZA.Patterns.Base.InsertSymbol(DataBaseManager.IdToName(reward.itemId), ' ');
 		ActiveRecord.Count--;
 		SetCount(ActiveRecord.Count);
-		GALMEZA.Patterns.Singleton<DataBaseManager>.Instance.AddInventoryRecordNoLimit(new InventoryRecord(rnd.itemId, 1) {
-			Name = DataBaseManager.IdToName(rnd.itemId)
+		GALMEZA.Patterns.Singleton<DataBaseManager>.Instance.AddInventoryRecordNoLimit(new InventoryRecord(reward.itemId, 1) {
+			Name = DataBaseManager.IdToName(reward.itemId)
 		});
 		_slideSpeed.CurrentValue = _slideSpeed.MinValue;
 		takeButton.SetActive(true);
