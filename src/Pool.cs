@@ -40,13 +40,13 @@ public class Pool
     {
         // Reuse is matched by name, so the argument only decides which name to look for, and it is
         // copied when no idle instance matches.
-        var GO = Find( prefab, despawned ) ?? AddewObject( prefab );
+        var instance = Find( prefab, despawned ) ?? AddewObject( prefab );
 
-        despawned.Remove( GO );
-        spawned.Add( GO );
+        despawned.Remove( instance );
+        spawned.Add( instance );
 
-        GO.SetActive( true );
-        return GO;
+        instance.SetActive( true );
+        return instance;
     }
 
     static T Find<T>( T prefab, List<T> source )
@@ -58,22 +58,22 @@ public class Pool
         return source.FirstOrDefault( obj => obj.name == prefab.name );
     }
 
-    public void Despawn( GameObject prefab )
+    public void Despawn( GameObject instance )
     {
-        prefab.SetActive( false );
-        despawned.Add( prefab );
-        spawned.Remove( prefab );
+        instance.SetActive( false );
+        despawned.Add( instance );
+        spawned.Remove( instance );
         // Returns the idle object under root even if it was spawned under another parent.
-        prefab.transform.SetParent( root );
+        instance.transform.SetParent( root );
     }
 
     public void DespawnAll()
     {
-        var pls = spawned.ToArray();
+        var spawnedNow = spawned.ToArray();
 
-        foreach( var prefab in pls )
+        foreach( var instance in spawnedNow )
         {
-            Despawn( prefab );
+            Despawn( instance );
         }
     }
 
@@ -85,12 +85,12 @@ public class Pool
             return;
         }
 
-        var pls = spawned.ToArray();
-        for( var i = 0; i < pls.Length; i++ )
+        var spawnedNow = spawned.ToArray();
+        for( var i = 0; i < spawnedNow.Length; i++ )
         {
             // Only direct children of the parent match; deeper descendants stay spawned.
-            if( pls[i] != null && pls[i].transform.parent == parent )
-                Despawn( pls[i] );
+            if( spawnedNow[i] != null && spawnedNow[i].transform.parent == parent )
+                Despawn( spawnedNow[i] );
         }
     }
 
@@ -102,11 +102,11 @@ public class Pool
             return;
         }
 
-        var pls = spawned.ToArray();
-        for( var i = 0; i < pls.Length; i++ )
+        var spawnedNow = spawned.ToArray();
+        for( var i = 0; i < spawnedNow.Length; i++ )
         {
-            if( objects.Contains( pls[i] ) )
-                Despawn( pls[i] );
+            if( objects.Contains( spawnedNow[i] ) )
+                Despawn( spawnedNow[i] );
         }
     }
 
