@@ -139,7 +139,7 @@ public class PlayerAttack : AutoSingletonMonoBehaviour<PlayerAttack>
 		return result;
 	}
 
-	public Supply GetSupply(Weapon EquipedWeapon)
+	public Supply GetSupply(Weapon weapon)
 	{
 		var items = PlayerEquipManager.Instance.EquipedItems;
 		var supplyPair = items.FirstOrDefault(x => 
@@ -149,7 +149,7 @@ public class PlayerAttack : AutoSingletonMonoBehaviour<PlayerAttack>
 		var supplyKey =supplyPair.Key as Supply;
 
 		if (supplyKey != null && 
-			supplyKey.AttackType == EquipedWeapon.AttackType
+			supplyKey.AttackType == weapon.AttackType
 			&& inventoryRecord != null 
 			&& inventoryRecord.Count > 0
 			&& inventoryRecord.EquipedCount > 0)
@@ -344,11 +344,11 @@ public class PlayerAttack : AutoSingletonMonoBehaviour<PlayerAttack>
 
 			if (hitted)
 			{
-				var r = hitted as GALMEZA.Game.AI.SmartAI;
-				if (r)
+				var ai = hitted as GALMEZA.Game.AI.SmartAI;
+				if (ai)
 				{
-					SingletonMonoBehaviour<CrossHairUIController>.Instance.UpdateTarget(r != null ? r.RigidCollider.bounds.center : hitted.transform.position + hitted.transform.up);
-					if (r.SmartAiTame && r.SmartAiTame.IsTamed)
+					SingletonMonoBehaviour<CrossHairUIController>.Instance.UpdateTarget(ai != null ? ai.RigidCollider.bounds.center : hitted.transform.position + hitted.transform.up);
+					if (ai.SmartAiTame && ai.SmartAiTame.IsTamed)
 					{
 						SingletonMonoBehaviour<CrossHairUIController>.Instance.AddState(CrossHairUIController.CrossHairStates.Peace, true);
 					}
