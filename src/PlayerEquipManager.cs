@@ -108,9 +108,9 @@ public class PlayerEquipManager : SingletonMonoBehaviour<PlayerEquipManager>
             return 0;
         }
         Armour[] armours = EquipedItems.Keys.Select(x => x as Armour).Where(x => x != null).ToArray();
-        float FullDefense = armours.Sum(x => x.Defense);
-        Debug.Log("Player Defence: " + FullDefense);
-        inputDamage *= Mathf.Clamp01(inputPenetration / FullDefense);
+        float fullDefense = armours.Sum(x => x.Defense);
+        Debug.Log("Player Defence: " + fullDefense);
+        inputDamage *= Mathf.Clamp01(inputPenetration / fullDefense);
 
         // disdurable
         foreach (var littleArmour in armours)

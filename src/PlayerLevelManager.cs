@@ -37,16 +37,16 @@ public class PlayerLevelManager : SingletonMonoBehaviour<PlayerLevelManager>
         get { return _experience; }
         set
         {
-            float tmp = CurrentLevel;
+            float previousLevel = CurrentLevel;
             Debug.Log("Adding exp " + (value - _experience));
             _experience = value;
-            float lvl = CurrentLevel;
-            if ((int)lvl != (int)tmp)
+            float level = CurrentLevel;
+            if ((int)level != (int)previousLevel)
             {
-                GoogleAnalyticsService.SendEvent("Player", "LevelUp", (int)lvl, 0);
+                GoogleAnalyticsService.SendEvent("Player", "LevelUp", (int)level, 0);
                 if (OnPlayerLevelUp != null)
-                    OnPlayerLevelUp((int)lvl);
-                GameSignals.Player?.Fire(EventConstants.Player.GET_LEVEL, ((int)lvl).ToString());
+                    OnPlayerLevelUp((int)level);
+                GameSignals.Player?.Fire(EventConstants.Player.GET_LEVEL, ((int)level).ToString());
             }
             if (OnAddExperience != null)
                 OnAddExperience(CurrentLevel);

@@ -27,10 +27,10 @@ public class PlayerSpawn : SingletonMonoBehaviour<PlayerSpawn>
     [ContextMenu("SpawnPlayer")]
     public Transform Spawn(Vector3 position, Quaternion rotation)
     {
-        var obj = Instantiate(_prefab, position, rotation);
+        var player = Instantiate(_prefab, position, rotation);
         // The new object is moved into the scene named GameScene, whichever scene Instantiate
         // placed it in.
-        SceneManager.MoveGameObjectToScene(obj, SceneManager.GetSceneByName("GameScene"));
-        return obj.transform;
+        SceneManager.MoveGameObjectToScene(player, SceneManager.GetSceneByName("GameScene"));
+        return player.transform;
     }
 }

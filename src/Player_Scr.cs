@@ -182,9 +182,9 @@ public class Player_Scr : MonoBehaviour
         return (anim.transform.position - _chest.transform.position).magnitude;
     }
 
-    public void SetCameraSpeed(float spd)
+    public void SetCameraSpeed(float speed)
     {
-        camSpeed = spd;
+        camSpeed = speed;
     }
 
     public void SetRHIKState(bool isActive)
