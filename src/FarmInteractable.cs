@@ -138,8 +138,7 @@ public class FarmInteractable : InteractableBase
         var leftTime = GrowTime - TimeManager.CurrentDateTime;
         if (leftTime.TotalSeconds > 0)
         {
-            string Text = leftTime.ToString().Split('.')[0];
-            _canvas.SetText(Text);
+            _canvas.SetText(leftTime.ToString().Split('.')[0]);
             _canvas.SetFill(1 - (float)leftTime.TotalSeconds/3600);
         }
         else

@@ -16,8 +16,7 @@ public class PathTimeController : MonoBehaviour {
 
 	public void SetActive(NavMeshAgent agent) {
 		_agent = agent;
-		bool dataNotNUll = agent != null;
-		if (dataNotNUll) {
+		if (agent != null) {
 			_agent.speed = GALMEZA.Game.GlobalMap.PathManager.Instance.Data.Passive ? distanceDivider.MinValue : distanceDivider.MaxValue;
 		}
 		_UiController.SetActive(agent);

@@ -16,8 +16,7 @@ public class PathVisualController : MonoBehaviour {
 
 	public void SetActive(NavMeshAgent agent) {
 		_agent = agent;
-		bool dataNotNUll = agent != null;
-		_renderer.enabled = dataNotNUll;
+		_renderer.enabled = agent != null;
 	}
 
 	public void UpdateController() {

@@ -86,7 +86,7 @@ public class PatrolBehaviourState : SmartAIBehaviourState
         {
             // Example: a lone leader at the origin facing +z with radius 10 samples within 5 of
             // (0,0,10).
-            point = (Vector3)entity.Leader.position + entity.Leader.forward * radius;
+            point = entity.Leader.position + entity.Leader.forward * radius;
             PatrolDestination = GALMEZA.Game.AI.SmartAI.RandomNavMeshPoint(point, radius / 2);
         }
     }
