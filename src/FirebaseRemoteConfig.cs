@@ -124,10 +124,10 @@ public class FirebaseRemoteConfig : GALMEZA.Patterns.Singleton<FirebaseRemoteCon
 
         Pair[] pairs = new Pair[Firebase.RemoteConfig.FirebaseRemoteConfig.Keys.Count()];
 
-        int temp = 0;
+        int index = 0;
         foreach (var key in Firebase.RemoteConfig.FirebaseRemoteConfig.Keys) {
-            pairs[temp] = new Pair(key, Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(key).StringValue);
-            temp++;
+            pairs[index] = new Pair(key, Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(key).StringValue);
+            index++;
         }
 
         if (pairs.Length == 0) {

@@ -22,10 +22,10 @@ public class FishingAttack : AttackWeapon
     {
         get
         {
-            bool CanStart = _attack.GetSupply(_attack.EquipedWeapon) != null;
-            if (!CanStart)
+            bool canStart = _attack.GetSupply(_attack.EquipedWeapon) != null;
+            if (!canStart)
                 TipsController.Instance.SetTip("Wrong Supply Equiped.", false);
-            return CanStart;
+            return canStart;
         }
     }
 

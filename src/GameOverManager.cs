@@ -60,9 +60,9 @@ public class GameOverManager : SingletonMonoBehaviour<GameOverManager>
 
     bool Load()
     {
-        string key = SaveController.GetKey<string>(GAME_OVER_KEY, SaveController.GlobalSaveId);
+        string savedDieTime = SaveController.GetKey<string>(GAME_OVER_KEY, SaveController.GlobalSaveId);
 
-        return DateTime.TryParse(key, out dieTime);
+        return DateTime.TryParse(savedDieTime, out dieTime);
     }
 
     void Clear()

@@ -44,11 +44,11 @@ public class GameOverUIConroller : UIController
 
     public void RespawnNow()
     {
-        int delta = Math.Max(0, (int)(TimeLasts.TotalSeconds / 2));
+        int price = Math.Max(0, (int)(TimeLasts.TotalSeconds / 2));
 
-        if (Wallet.GetCurrency("SOFT") >= delta)
+        if (Wallet.GetCurrency("SOFT") >= price)
         {
-            Wallet.Spend("SOFT", delta);
+            Wallet.Spend("SOFT", price);
             GameOverManager.Instance.Respawn();
         }
     }

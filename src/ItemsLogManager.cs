@@ -24,10 +24,10 @@ public class ItemsLogManager : Singleton<ItemsLogManager>
 
     public void AddLog(int id, int count)
     {
-        var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab);
-        obj.transform.SetParent(root ? root : transform);
-        obj.transform.localScale = Vector3.one;
-        obj.GetComponent<SimpleUISlot>().Init(id.ToString(), null, default(Color), 0f);
+        var entry = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab);
+        entry.transform.SetParent(root ? root : transform);
+        entry.transform.localScale = Vector3.one;
+        entry.GetComponent<SimpleUISlot>().Init(id.ToString(), null, default(Color), 0f);
     }
 
     public void AddLog(List<InventoryRecord> list)
@@ -39,24 +39,24 @@ public class ItemsLogManager : Singleton<ItemsLogManager>
     }
     public void AddLog(InventoryRecord rec)
     {
-        var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
-        var slot = obj.GetComponent<SimpleUISlot>();
+        var entry = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
+        var slot = entry.GetComponent<SimpleUISlot>();
         slot.Clear();
         slot.Init(rec.Name + " x" + rec.Count, DataBaseManager.ToSprite(rec.Id), Color.white, 0.0f);
 
-        AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(obj, 2);
+        AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(entry, 2);
     }
 
     public void AddLogLoosed(List<InventoryRecord> list)
     {
         foreach (var rec in list)
         {
-            var obj = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
-            var slot = obj.GetComponent<SimpleUISlot>();
+            var entry = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(prefab, root, Vector3.one);
+            var slot = entry.GetComponent<SimpleUISlot>();
             slot.Clear();
             slot.Init(rec.Name + " x" + rec.Count + " lost. " , DataBaseManager.ToSprite(rec.Id), Color.red + Color.grey, 0.0f);
             slot.SetTextColor(Color.red + Color.grey);
-            AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(obj, 2);
+            AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(entry, 2);
         }
     }
 }
