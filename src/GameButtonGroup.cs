@@ -8,7 +8,7 @@ public class GameButtonGroup : MonoBehaviour
 {
     [SerializeField] private bool InitOnAwake = true;
 
-    private GameButton[] _gameButtonSpriteSwap;
+    private GameButton[] _gameButtons;
 
     private void Awake()
     {
@@ -21,26 +21,26 @@ public class GameButtonGroup : MonoBehaviour
         // Without an explicit array it takes the GameButtons on this object and its active
         // children at the time of the call.
         if (gameButtons == null)
-            _gameButtonSpriteSwap = gameObject.GetComponentsInChildren<GameButton>();
+            _gameButtons = gameObject.GetComponentsInChildren<GameButton>();
         else
-            _gameButtonSpriteSwap = gameButtons;
+            _gameButtons = gameButtons;
 
 
         // Each Init call adds one handler per button, so one Drop undoes exactly one Init.
-        for (var i = 0; i < _gameButtonSpriteSwap.Length; i++)
+        for (var i = 0; i < _gameButtons.Length; i++)
         {
-            _gameButtonSpriteSwap[i].OnButtonClick += SetActiveToggle;
+            _gameButtons[i].OnButtonClick += SetActiveToggle;
         }
     }
 
     public void Drop()
     {
-        if (_gameButtonSpriteSwap == null) return;
+        if (_gameButtons == null) return;
         
-        for (var i = 0; i < _gameButtonSpriteSwap.Length; i++)
+        for (var i = 0; i < _gameButtons.Length; i++)
         {
-            _gameButtonSpriteSwap[i].OnButtonClick -= SetActiveToggle;
-            _gameButtonSpriteSwap[i].state = false;
+            _gameButtons[i].OnButtonClick -= SetActiveToggle;
+            _gameButtons[i].state = false;
         }
     }
 
@@ -49,11 +49,11 @@ public class GameButtonGroup : MonoBehaviour
     /// Clicking a button that is already on flips it off in OnClick, and then the group turns it
     /// back on.
     /// </summary>
-    public void SetActiveToggle(GameButton gameToggleSpriteSwap)
+    public void SetActiveToggle(GameButton clickedButton)
     {
-        for (var i = 0; i < _gameButtonSpriteSwap.Length; i++)
+        for (var i = 0; i < _gameButtons.Length; i++)
         {
-            _gameButtonSpriteSwap[i].state = gameToggleSpriteSwap == _gameButtonSpriteSwap[i];
+            _gameButtons[i].state = clickedButton == _gameButtons[i];
         }
     }
 }

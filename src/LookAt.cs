@@ -8,13 +8,13 @@ public class LookAt : MonoBehaviour {
     public bool FollowPlayer;
     public float Speed = 10;
 
-    public Transform TargetTargetTransform {
+    public Transform TargetTransform {
         get { return _targetTransform; }
         set { _targetTransform = value; }
     }
 
     private void LateUpdate() {
-        if (!TargetTargetTransform) {
+        if (!TargetTransform) {
             if (FollowPlayer && PersonInput.HasInstance) {
                 _targetTransform = PersonInput.Instance.transform;
             }
