@@ -33,7 +33,7 @@ public class GameWorkbench : InteractableBase
 
     public override float InteractTime => 1;
 
-    public override bool CanInteract => base.enabled && gameObject.activeInHierarchy;
+    public override bool CanInteract => enabled && gameObject.activeInHierarchy;
 
     public override InteractionIcon Icon { get; set; }
     public override IconPath IconName => IconPath.WorkbenchIcon;
