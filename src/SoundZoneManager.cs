@@ -13,8 +13,8 @@ public class SoundZone : MonoBehaviour
 	[ContextMenu("InitializeBounds")]
 	public void InitializeBounds()
 	{
-		Bounds.center = base.transform.position + Vector3.Scale(Pivot, base.transform.lossyScale);
-		Bounds.size = base.transform.lossyScale;
+		Bounds.center = transform.position + Vector3.Scale(Pivot, transform.lossyScale);
+		Bounds.size = transform.lossyScale;
 	}
 
 	public bool Check(Vector3 position)
@@ -57,17 +57,17 @@ public class SoundZoneManager : SingletonMonoBehaviour<SoundZoneManager>
 
 	public SoundZone GetSmalest(IEnumerable<SoundZone> zones)
 	{
-		float num = float.MaxValue;
-		SoundZone result = null;
+		float smallestSize = float.MaxValue;
+		SoundZone smallest = null;
 		foreach (SoundZone zone in zones)
 		{
 			float sqrMagnitude = zone.transform.lossyScale.sqrMagnitude;
-			if (sqrMagnitude < num)
+			if (sqrMagnitude < smallestSize)
 			{
-				result = zone;
-				num = sqrMagnitude;
+				smallest = zone;
+				smallestSize = sqrMagnitude;
 			}
 		}
-		return result;
+		return smallest;
 	}
 }
