@@ -51,12 +51,12 @@ public class GameSoundState : FSMState<SoundStateMachine, AmbientSoundState>
 
 	public override void Exit()
 	{
-		if ((bool)AudioSource)
+		if (AudioSource)
 		{
 			Entity.ActiveAudioSource = Entity.LastAudioSource;
 			Entity.LastAudioSource = AudioSource;
 		}
-		if ((bool)AudioEvent)
+		if (AudioEvent)
 		{
 			AudioEvent.Fade(0f, AudioSource, Entity);
 		}
@@ -81,8 +81,7 @@ public class SoundStateMachine : MonoBehaviour
 	public void InitializeStateMachine()
 	{
 		finiteStateMachine = new FiniteStateMachine<SoundStateMachine, AmbientSoundState>(this);
-		PairStateSound[] array = possibleStates;
-		foreach (PairStateSound pair in array)
+		foreach (PairStateSound pair in possibleStates)
 		{
 			finiteStateMachine.RegisterState(new GameSoundState(pair));
 		}
@@ -111,7 +110,7 @@ public class SoundStateMachine : MonoBehaviour
 				return;
 			}
 			GameSoundState gameSoundState = finiteStateMachine.CurrentState as GameSoundState;
-			if (gameSoundState != null && (bool)gameSoundState.AudioSource)
+			if (gameSoundState != null && gameSoundState.AudioSource)
 			{
 				ActiveAudioSource = LastAudioSource;
 				LastAudioSource = gameSoundState.AudioSource;
