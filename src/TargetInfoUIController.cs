@@ -25,8 +25,8 @@ public class TargetInfoUIController : SingletonMonoBehaviour<TargetInfoUIControl
 
 	public void SetInto(float fill, string name)
 	{
-		base.gameObject.SetActive(value: true);
-		SetActive(state: true);
+		gameObject.SetActive(true);
+		SetActive(true);
 		fillBar.fillAmount = fill;
 		targetName.text = name;
 		if (disable != null)
@@ -39,15 +39,15 @@ public class TargetInfoUIController : SingletonMonoBehaviour<TargetInfoUIControl
 
 	public void BarChanges(float fill, float hpFill, string name)
 	{
-		base.gameObject.SetActive(value: true);
-		SetActive(state: true);
-		if ((bool)tameFillBar)
+		gameObject.SetActive(true);
+		SetActive(true);
+		if (tameFillBar)
 		{
 			tameFillBar.fillAmount = fill;
 		}
 		fillBar.fillAmount = hpFill;
 		targetName.text = name;
-		if (base.gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy)
 		{
 			if (disable != null)
 			{
@@ -61,14 +61,14 @@ public class TargetInfoUIController : SingletonMonoBehaviour<TargetInfoUIControl
 	private IEnumerator Disable()
 	{
 		yield return new WaitForSeconds(3f);
-		SetActive(state: false);
+		SetActive(false);
 	}
 
 	private void SetActive(bool state)
 	{
 		backGroung.gameObject.SetActive(state);
 		fillBar.enabled = state;
-		if ((bool)tameFillBar)
+		if (tameFillBar)
 		{
 			tameFillBar.enabled = state;
 		}

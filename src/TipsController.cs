@@ -21,7 +21,7 @@ public class TipsController : SingletonMonoBehaviour<TipsController>
 
 	private void Start()
 	{
-		SetActive(state: false);
+		SetActive(false);
 	}
 
 	public static void SetBlock(bool state)
@@ -31,11 +31,11 @@ public class TipsController : SingletonMonoBehaviour<TipsController>
 
 	public IEnumerator Tip(string msg)
 	{
-		SetActive(state: true);
+		SetActive(true);
 		_tipText.text = ((Localization.GetTip(msg) == string.Empty) ? msg : Localization.GetTip(msg));
 		_tipText.color = Color.white;
 		yield return new WaitForSeconds(3f);
-		SetActive(state: false);
+		SetActive(false);
 		tip = null;
 	}
 
@@ -45,7 +45,7 @@ public class TipsController : SingletonMonoBehaviour<TipsController>
 		{
 			Debug.Log("Try set null message.");
 		}
-		else if (base.gameObject.activeInHierarchy && !isBlockedTip)
+		else if (gameObject.activeInHierarchy && !isBlockedTip)
 		{
 			if (isBlocked)
 			{
@@ -67,11 +67,11 @@ public class TipsController : SingletonMonoBehaviour<TipsController>
 			StopCoroutine(tip);
 			tip = null;
 		}
-		if ((bool)_background)
+		if (_background)
 		{
 			_background.enabled = true;
 		}
-		if ((bool)_border)
+		if (_border)
 		{
 			_border.enabled = true;
 		}
@@ -87,15 +87,15 @@ public class TipsController : SingletonMonoBehaviour<TipsController>
 			StopCoroutine(tip);
 			tip = null;
 		}
-		if ((bool)_background)
+		if (_background)
 		{
 			_background.enabled = state;
 		}
-		if ((bool)_border)
+		if (_border)
 		{
 			_border.enabled = state;
 		}
-		if ((bool)_tipText)
+		if (_tipText)
 		{
 			_tipText.enabled = state;
 		}
