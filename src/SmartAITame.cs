@@ -197,7 +197,7 @@ public class SmartAITame : InteractableBase
 
 	public bool IsDead => Health.Percents <= 0f;
 
-	public bool TameEnabled => (bool)Entity && !IsDead && Health.Percents < 0.1f && !IsTamed;
+	public bool TameEnabled => Entity && !IsDead && Health.Percents < 0.1f && !IsTamed;
 
 	public bool FeedEnabled => IsTamed && ((!IsDead && Health.Percents < 0.2f) || Hunger.Percents < 0.8f);
 
@@ -207,7 +207,7 @@ public class SmartAITame : InteractableBase
 
 	private void OnEnable()
 	{
-		Base.SetLayerRecursive(base.gameObject, 29);
+		Base.SetLayerRecursive(gameObject, 29);
 		SaveController.OnSave += Save;
 		SaveController.OnLoad += Load;
 	}
