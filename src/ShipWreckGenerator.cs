@@ -109,7 +109,7 @@ public class ShipWreckGenerator : MonoBehaviour {
                     Vector3 pos = this.transform.position + (Vector3.Scale(UnityEngine.Random.insideUnitSphere*radius,
                                        Vector3.one - Vector3.up)) + wreckData.additivePosition;
 
-                    GameObject inst = Instantiate(wreckData.obj, pos,Quaternion.Euler(wreckData.rotation)) as GameObject;
+                    GameObject inst = Instantiate(wreckData.obj, pos,Quaternion.Euler(wreckData.rotation));
                     // The random extra rotation is converted into the instance's local space and
                     // applied on top of the base rotation.
                     inst.transform.rotation *= Quaternion.Euler(inst.transform.InverseTransformVector(wreckData.randomRotation * UnityEngine.Random.value));
@@ -175,7 +175,7 @@ public class ShipWreckGenerator : MonoBehaviour {
             }
 
             GameObject inst = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(findWreck.obj,
-                wreckData.Position, wreckData.Rotation) as GameObject;
+                wreckData.Position, wreckData.Rotation);
 
             if (findWreck.mat != null)
             {
