@@ -166,16 +166,16 @@ public class ShipWreckGenerator : MonoBehaviour {
     /// </summary>
     public  void Spawn(SerialArray arr)
     {
-        foreach (var wreckData  in arr.SerialObjects)
+        foreach (var savedWreck  in arr.SerialObjects)
         {
-            var findWreck = data.FirstOrDefault(x => x.obj.name == wreckData.ObjectName);
+            var findWreck = data.FirstOrDefault(x => x.obj.name == savedWreck.ObjectName);
             if (findWreck == null)
             {
                 continue;
             }
 
             GameObject inst = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(findWreck.obj,
-                wreckData.Position, wreckData.Rotation);
+                savedWreck.Position, savedWreck.Rotation);
 
             if (findWreck.mat != null)
             {
