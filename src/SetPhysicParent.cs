@@ -7,7 +7,7 @@ using UnityEngine;
 public class SetPhysicParent: MonoBehaviour
 {
 
-    public int physicLayer = 31;
+    public int physicLayer = (int)Layers.PhysicLayers.Ground;
     [ContextMenu("Set")]
     void Set()
     {

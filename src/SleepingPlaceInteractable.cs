@@ -22,7 +22,7 @@ public class SleepingPlaceInteractable : InteractableBase
 
     private void OnEnable()
     {
-        GALMEZA.Patterns.Base.SetLayerRecursive(gameObject, 29);
+        GALMEZA.Patterns.Base.SetLayerRecursive(gameObject, (int)Layers.PhysicLayers.Interactable);
     }
 
     public void SetLaying()

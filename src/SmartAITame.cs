@@ -207,7 +207,7 @@ public class SmartAITame : InteractableBase
 
 	private void OnEnable()
 	{
-		Base.SetLayerRecursive(gameObject, 29);
+		Base.SetLayerRecursive(gameObject, (int)Layers.PhysicLayers.Interactable);
 		SaveController.OnSave += Save;
 		SaveController.OnLoad += Load;
 	}

@@ -19,7 +19,7 @@ public class TameBehaviourState : SmartAIBehaviourState
     {
         Entity.NavAgent.isStopped = true;
         Entity.SmartAiTame.Call();
-        Entity.RigidCollider.gameObject.layer = 29;
+        Entity.RigidCollider.gameObject.layer = (int)Layers.PhysicLayers.Interactable;
         Entity.Animator.SetBool("IsDead", true);
     }
 

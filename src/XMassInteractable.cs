@@ -133,7 +133,7 @@ public class XMassInteractable : GALMEZA.Game.Interact.InteractableBase
     public void OnEnable()
     {
         PlayerStats.OnPlayerUpdate += UpdateProgress;
-        GALMEZA.Patterns.Base.SetLayer(gameObject, 29);
+        GALMEZA.Patterns.Base.SetLayer(gameObject, (int)Layers.PhysicLayers.Interactable);
     }
     public void Start()
     {
