@@ -158,7 +158,7 @@ public class XMassInteractable : GALMEZA.Game.Interact.InteractableBase
     }
     public void SetTime()
     {
-        GrowTime = TimeManager.CurrentDateTime.AddHours(24);
+        GrowTime = TimeManager.CurrentDateTime.AddHours(WAIT_HOURS);
     }
     public void CheckSavedData()
     {
