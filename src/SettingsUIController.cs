@@ -55,9 +55,9 @@ public class SettingsUIController : UIController
     /// The auto-resolution flag is written straight to ResolutionManager rather than through
     /// SettingsController.
     /// </summary>
-    public void SetAutOResolution(Toggle golle)
+    public void SetAutOResolution(Toggle toggle)
     {
-        ResolutionManager.IsAutoEnabled = golle.isOn;
+        ResolutionManager.IsAutoEnabled = toggle.isOn;
     }
 
     /// <summary>
@@ -73,9 +73,9 @@ public class SettingsUIController : UIController
         AutoSingletonMonoBehaviour<SettingsController>.Instance.SetDefaults();
     }
 
-    public void SetSound(Toggle toggleSpriteSwap)
+    public void SetSound(Toggle toggle)
     {
-        AutoSingletonMonoBehaviour<SettingsController>.Instance.SetSound(toggleSpriteSwap.isOn);
+        AutoSingletonMonoBehaviour<SettingsController>.Instance.SetSound(toggle.isOn);
     }
 
     /// <summary>
