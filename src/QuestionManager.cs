@@ -53,8 +53,8 @@ public class QuestionManager : GALMEZA.Patterns.Singleton<QuestionManager> {
 		QuestionPanel.Instance.InitQuestion ( question );
 	}
 
-	public void SetTheme ( string num ) {
-		OnThemeChange ( GALMEZA.Patterns.Base.StringToEnum <Themes> ( num ) );
+	public void SetTheme ( string themeName ) {
+		OnThemeChange ( GALMEZA.Patterns.Base.StringToEnum <Themes> ( themeName ) );
 	}
 
 	public void SetTheme ( Themes theme ) {
