@@ -77,7 +77,7 @@ public class WreckManager : MonoBehaviour
             if (Active.ContainsKey(eventGen.EVENT_KEY)) Active[eventGen.EVENT_KEY].info.pointer.SetTitle(eventGen.TimeEvent.SecondsToEndString());
         }
     }
-    void Save(int i)
+    void Save(int saveId)
     {
         foreach (var wreckGen in Awalible) {
             if (Active.ContainsValue(wreckGen)) {
