@@ -432,10 +432,10 @@ public class UltimateDataService
             value = GetValue<object>(memberValue).ToString();
             return value;
         }
-        var isLeft = binaryExpression.Left as MemberExpression;
-        if (isLeft != null && !IsParameterMember(isLeft))
+        var leftMember = binaryExpression.Left as MemberExpression;
+        if (leftMember != null && !IsParameterMember(leftMember))
         {
-            value = GetValue<object>(isLeft).ToString();
+            value = GetValue<object>(leftMember).ToString();
             return value;
         }
 
