@@ -25,7 +25,7 @@ public class ScreenShoter : MonoBehaviour
 
 	public string Path;
 
-	private int i = 0;
+	private int _screenNumber = 0;
 
 	public string CubemapName = "Cubemap";
 	public string[] CubeMpsNames = new[] { "Z+", "X+", "Z-", "X-", "Y+", "Y-" };
@@ -95,9 +95,9 @@ public class ScreenShoter : MonoBehaviour
 	{
 		// The counter lives only in this component, so numbering starts from Screen0 each time the
 		// component is created.
-		string path = Application.persistentDataPath + "/Screen" + i + ".PNG";
+		string path = Application.persistentDataPath + "/Screen" + _screenNumber + ".PNG";
 		Application.CaptureScreenshot( path, superSize);
-		i++;
+		_screenNumber++;
 		Debug.Log( Application.persistentDataPath );
 	}
 
