@@ -24,7 +24,6 @@ public class QuickSlotsUIController : MonoBehaviour {
 	public void SpawnAll(InventoryRecord[] records) {
 		_slots = new SimpleUISlot[records.Length];
 		for (int k = 0; k < records.Length; k++) {
-			var item = records[k];
 			var go = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(_quickSlotPrefab.gameObject, _rootTransform, Vector3.one);
 			var slot = go.GetComponent<SimpleUISlot>();
 			slot.transform.rotation = Quaternion.identity;
@@ -57,8 +56,8 @@ public class QuickSlotsUIController : MonoBehaviour {
 		}
 	}
 
-	public void RemoveSlot(InventoryRecord slot) {
-		var val = _slots.FirstOrDefault(x => x.OnClickData == (object)slot);
+	public void RemoveSlot(InventoryRecord record) {
+		var val = _slots.FirstOrDefault(x => x.OnClickData == (object)record);
 		if (val) {
 			val.Clear();
 		}
