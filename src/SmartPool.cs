@@ -150,9 +150,7 @@ public class SmartPool : AutoSingletonMonoBehaviour<SmartPool>
 
     public void DespawnAll()
     {
-        var pls = pools.ToArray();
-
-        foreach( var pool in pls )
+        foreach( var pool in pools.ToArray() )
         {
             pool.DespawnAll();
         }
@@ -160,9 +158,7 @@ public class SmartPool : AutoSingletonMonoBehaviour<SmartPool>
 
     public void DespawnAll( Transform parent )
     {
-        var pls = pools.ToArray();
-
-        foreach( var pool in pls )
+        foreach( var pool in pools.ToArray() )
         {
             pool.DespawnAll( parent );
         }
