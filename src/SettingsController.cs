@@ -1,4 +1,4 @@
-// Missing type: the player's settings (sound, look sensitivity, graphics quality, shader LOD). It keeps them
+// The player's settings (sound, look sensitivity, graphics quality, shader LOD). It keeps them
 // in PlayerPrefs across runs and applies them to the engine and the player's PersonInput when loaded and on each
 // change (a player spawned later takes the sensitivity when it wakes).
 using System;

@@ -1,4 +1,4 @@
-// Missing type: the world-space canvas over a farm bed or the Christmas tree (a pooled prefab): a timer text
+// The world-space canvas over a farm bed or the Christmas tree (a pooled prefab): a timer text
 // and a fill, turned toward the camera it is given.
 using UnityEngine;
 using UnityEngine.UI;

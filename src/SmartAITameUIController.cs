@@ -1,5 +1,5 @@
 /*
- * Missing type: the world-space bars of a tamed animal (the "TameCanvas" prefab): health and hunger
+ * The world-space bars of a tamed animal (the "TameCanvas" prefab): health and hunger
  * as fill amounts.
  */
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Missing type: the player's currencies by code ("SOFT" crystals, "GOLD", "SLOT" bought inventory slots), kept across runs in the tamper-checked prefs.
+// The player's currencies by code ("SOFT" crystals, "GOLD", "SLOT" bought inventory slots), kept across runs in the tamper-checked prefs.
 public static class Wallet
 {
     const string KEY_PREFIX = "WALLET_";
