@@ -109,7 +109,7 @@ public class ShipWreckGenerator : MonoBehaviour {
                     Vector3 pos = this.transform.position + (Vector3.Scale(UnityEngine.Random.insideUnitSphere*radius,
                                        Vector3.one - Vector3.up)) + wreckData.additivePosition;
 
-                    GameObject inst = Instantiate(wreckData.obj, pos,Quaternion.Euler(wreckData.rotation)) as GameObject;
+                    GameObject inst = Instantiate(wreckData.obj, pos,Quaternion.Euler(wreckData.rotation));
                     // The random extra rotation is converted into the instance's local space and
                     // applied on top of the base rotation.
                     inst.transform.rotation *= Quaternion.Euler(inst.transform.InverseTransformVector(wreckData.randomRotation * UnityEngine.Random.value));
@@ -166,16 +166,16 @@ public class ShipWreckGenerator : MonoBehaviour {
     /// </summary>
     public  void Spawn(SerialArray arr)
     {
-        foreach (var wreckData  in arr.SerialObjects)
+        foreach (var savedWreck  in arr.SerialObjects)
         {
-            var findWreck = data.FirstOrDefault(x => x.obj.name == wreckData.ObjectName);
+            var findWreck = data.FirstOrDefault(x => x.obj.name == savedWreck.ObjectName);
             if (findWreck == null)
             {
                 continue;
             }
 
             GameObject inst = AutoSingletonMonoBehaviour<SmartPool>.Instance.Spawn(findWreck.obj,
-                wreckData.Position, wreckData.Rotation) as GameObject;
+                savedWreck.Position, savedWreck.Rotation);
 
             if (findWreck.mat != null)
             {
