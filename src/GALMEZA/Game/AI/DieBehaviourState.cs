@@ -36,7 +36,7 @@ namespace GALMEZA.Game.AI
             {
                 Entity.Drop.IsPickupAble = true;
             }
-            Entity.RigidCollider.gameObject.layer = 29;
+            Entity.RigidCollider.gameObject.layer = (int)Layers.PhysicLayers.Interactable;
             Entity.Animator.SetBool("IsDead", true);
         }
 
@@ -69,7 +69,7 @@ namespace GALMEZA.Game.AI
             {
                 Entity.Drop.IsPickupAble = state;
             }
-            Entity.RigidCollider.gameObject.layer = state ? 29 : 0;
+            Entity.RigidCollider.gameObject.layer = state ? (int)Layers.PhysicLayers.Interactable : 0;
 
             Entity.Animator.SetBool("IsDead", state);
         }

@@ -68,7 +68,7 @@ namespace GALMEZA.Game.GlobalMap
 
             RaycastHit hit;
 
-            if (Physics.Raycast(ray, out hit, 100000, 268435456))
+            if (Physics.Raycast(ray, out hit, 100000, 1 << (int)Layers.PhysicLayers.GlobalMap))
             {
 
                 Debug.Log("Raycasted " + hit.transform.gameObject);

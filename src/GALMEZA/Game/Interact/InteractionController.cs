@@ -62,7 +62,7 @@ namespace GALMEZA.Game.Interact
                 Debug.Log("Cant attack. ");
                 return;
             }
-            RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(pos), InteractionTrigger.Instance.InteractRange, 1 << 29);
+            RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(pos), InteractionTrigger.Instance.InteractRange, 1 << (int)Layers.PhysicLayers.Interactable);
             if (InteractionController.interactionStarted)
             {
                 if (pickup != null)
@@ -98,7 +98,7 @@ namespace GALMEZA.Game.Interact
             if (!Camera.main)
                 return null;
 
-            RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(pos), InteractionTrigger.Instance.InteractRange, 1 << 29);
+            RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(pos), InteractionTrigger.Instance.InteractRange, 1 << (int)Layers.PhysicLayers.Interactable);
             Debug.Log("OnClick " + hits.Length);
             for (int i = 0; i < hits.Length; i++)
             {

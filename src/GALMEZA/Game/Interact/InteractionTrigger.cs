@@ -121,7 +121,7 @@ namespace GALMEZA.Game.Interact
             var previous = interactables;
             previous = previous.Where(x => x != null).ToList();
 
-            Physics.OverlapSphereNonAlloc(transform.position, SphereCollider.radius, dirty, 1 << 29, QueryTriggerInteraction.Collide);
+            Physics.OverlapSphereNonAlloc(transform.position, SphereCollider.radius, dirty, 1 << (int)Layers.PhysicLayers.Interactable, QueryTriggerInteraction.Collide);
             interactables.Clear();
             foreach (var hit in dirty)
             {

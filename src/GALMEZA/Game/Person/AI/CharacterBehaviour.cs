@@ -179,7 +179,7 @@ namespace GALMEZA.Game.Person.AI
             {
                 Entity.Drop.IsPickupAble = true;
             }
-            Entity.RigidCollider.gameObject.layer = 29;
+            Entity.RigidCollider.gameObject.layer = (int)Layers.PhysicLayers.Interactable;
             Entity.Animator.SetBool("IsDead", true);
         }
 
@@ -208,7 +208,7 @@ namespace GALMEZA.Game.Person.AI
             {
                 Entity.Drop.IsPickupAble = state;
             }
-            Entity.RigidCollider.gameObject.layer = state ? 29 : 0;
+            Entity.RigidCollider.gameObject.layer = state ? (int)Layers.PhysicLayers.Interactable : 0;
             Entity.Animator.SetBool("IsDead", state);
         }
     }
