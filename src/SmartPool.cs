@@ -120,15 +120,15 @@ public class SmartPool : AutoSingletonMonoBehaviour<SmartPool>
     }
 
 
-    IEnumerator DespCor( GameObject prefab, float time )
+    IEnumerator DespCor( GameObject instance, float time )
     {
         yield return new WaitForSeconds( time );
-        Despawn( prefab );
+        Despawn( instance );
     }
 
-    public void Despawn( GameObject prefab )
+    public void Despawn( GameObject instance )
     {
-        if( prefab == null )
+        if( instance == null )
         {
             Debug.LogError( "TRY TO DESPAWN NULL" );
 
@@ -137,15 +137,15 @@ public class SmartPool : AutoSingletonMonoBehaviour<SmartPool>
 
         // An object whose name matches no pool gets a new pool, so objects this class never made
         // can still be stored.
-        var pool = FindTargetPool( prefab ) ?? AddPool( prefab );
-        pool.Despawn( prefab );
+        var pool = FindTargetPool( instance ) ?? AddPool( instance );
+        pool.Despawn( instance );
     }
 
-    public void Despawn( GameObject prefab, float time )
+    public void Despawn( GameObject instance, float time )
     {
         // The delay runs as a coroutine on this object, so it uses scaled time and stops if this
         // GameObject is deactivated or destroyed.
-        StartCoroutine( DespCor( prefab, time ) );
+        StartCoroutine( DespCor( instance, time ) );
     }
 
     public void DespawnAll()
