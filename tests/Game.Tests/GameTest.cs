@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,17 @@ namespace Game.Tests
             Host.GameScenes.Load();
             Engine.Frame(30);
             return UnityEngine.SceneManagement.SceneManager.GetSceneByName("PalmIsland");
+        }
+
+        /// <summary>Runs frames until the condition holds, for up to ten seconds (downloads finish on background tasks, which a
+        /// busy thread pool or a run's first request may start late).</summary>
+        protected static void FramesUntil(Func<bool> done)
+        {
+            for (var wait = System.Diagnostics.Stopwatch.StartNew(); wait.ElapsedMilliseconds < 10000 && !done();)
+            {
+                Engine.Frame();
+                Thread.Sleep(1);
+            }
         }
 
         public virtual void Dispose()

@@ -22,6 +22,7 @@ namespace Game.Tests
             using var clock = new LoopbackSite();
             Host.GameScenes.Load();
             Engine.Frame(10);
+            FramesUntil(() => TimeManager.IsInited);
             Assert.True(TimeManager.IsInited);
             Assert.True(SceneManager.GetSceneByName("NewGameCutscene").isLoaded);
             Assert.Null(Object.FindObjectOfType<PlayerStats>());
@@ -46,6 +47,7 @@ namespace Game.Tests
             using var clock = new LoopbackSite();   // the wreck events' clock
             Host.GameScenes.Load();
             Engine.Frame(10);
+            FramesUntil(() => TimeManager.IsInited);   // known before the player starts them
             Object.FindObjectOfType<SaveController>().SaveAll(SaveController.GlobalSaveId);
             Engine.Reset();
             Host.GameScenes.Load();   // a saved game: the player spawns at once, and LocationManager_v2 streams the island in

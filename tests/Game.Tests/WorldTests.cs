@@ -147,17 +147,6 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        /// <summary>Runs frames until the condition holds, for up to ten seconds (downloads finish on background tasks, which a
-        /// busy thread pool may start late).</summary>
-        static void FramesUntil(Func<bool> done)
-        {
-            for (var wait = System.Diagnostics.Stopwatch.StartNew(); wait.ElapsedMilliseconds < 10000 && !done();)
-            {
-                Engine.Frame();
-                Thread.Sleep(1);
-            }
-        }
-
         static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
         static SceneLoader Loader()
